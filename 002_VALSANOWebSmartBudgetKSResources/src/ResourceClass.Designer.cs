@@ -1,0 +1,6 @@
+namespace VALSANO.Web.SmartBudget.KSResources {
+    public sealed class ResourceClass {
+        private ResourceClass() {
+        }
+    }
+}

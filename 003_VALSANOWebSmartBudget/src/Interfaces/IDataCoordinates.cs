@@ -1,0 +1,19 @@
+namespace VALSANO.Web.SmartBudget.Interfaces
+{
+    /// <summary>
+    /// Identifies a data cell by alias plus field; only Field can be reassigned in place.
+    /// </summary>
+    public interface IDataCoordinates
+    {
+        string Alias { get; }
+        string Field { get; set; }
+        bool IsEmpty();
+        /// <summary>
+        /// Создание новых коорлинат
+        /// </summary>
+        /// <param name="newAlias">Новый псевдоним</param>
+        /// <param name="newField">Новое имя поля</param>
+        /// <returns>IDataCoordinates</returns>
+        IDataCoordinates SmartCopy(string newAlias, string newField);
+    }
+}

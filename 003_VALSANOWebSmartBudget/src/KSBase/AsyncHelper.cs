@@ -1,0 +1,7 @@
+namespace VALSANO.Web.SmartBudget.KSBase
+{
+    /// <summary>
+    /// Reports how an asynchronous operation ended.
+    /// </summary>
+    public delegate void AsyncCompletedHandler(object sender, OperationResult result);
+}
