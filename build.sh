@@ -1,0 +1,35 @@
+#!/usr/bin/env bash
+# Builds SmartBudget and, with "test", runs the tests under Mono.
+#   ./build.sh          build everything
+#   ./build.sh test     build, then run the tests; ends with "N passed, N failed"
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+
+# Debian packages a new machine lacks (only the .NET SDK is there).
+need() {
+    local missing=()
+    for p in "$@"; do dpkg -s "$p" >/dev/null 2>&1 || missing+=("$p"); done
+    if [ ${#missing[@]} -gt 0 ]; then
+        apt-get update -qq
+        DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null
+    fi
+}
+
+need mono-complete
+dotnet build SmartBudget.sln -nologo -v q
+
+if [ "${1:-}" = "test" ]; then
+    runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+    set +e
+    mono "$runner" tests/SmartBudget.Tests/bin/Debug/net48/SmartBudget.Tests.dll -noshadow -xml tests/results.xml | grep -v ' DEBUG \| INFO '
+    rc=${PIPESTATUS[0]}
+    set -e
+    total=$(grep -o 'total="[0-9]*"' tests/results.xml | head -1 | tr -dc 0-9)
+    failed=$(grep -o 'failed="[0-9]*"' tests/results.xml | head -1 | tr -dc 0-9)
+    errors=$(grep -o 'errors="[0-9]*"' tests/results.xml | head -1 | tr -dc 0-9)
+    skipped=$(grep -o 'skipped="[0-9]*"' tests/results.xml | head -1 | tr -dc 0-9)
+    failed=$((failed + errors))
+    echo "$((total - failed - skipped)) passed, $failed failed"
+    exit $rc
+fi

@@ -1,0 +1,70 @@
+using System;
+using System.Data;
+using VALSANO.Web.SmartBudget.KSPrimary;
+using Xunit;
+
+namespace SmartBudget.Tests
+{
+    /// <summary>
+    /// The packed wire format that the client and the service exchange.
+    /// </summary>
+    public class PackingTests
+    {
+        private static DataSet SampleDataSet()
+        {
+            DataSet ds = new DataSet("DS");
+            DataTable t = ds.Tables.Add("data");
+            t.Columns.Add("link", typeof(int));
+            t.Columns.Add("name", typeof(string));
+            t.Columns.Add("summa", typeof(decimal));
+            t.Columns.Add("dt", typeof(DateTime));
+            t.Rows.Add(1, "Бюджет", 12.5m, new DateTime(2024, 3, 15));
+            t.Rows.Add(2, DBNull.Value, 0m, new DateTime(2024, 12, 31));
+            return ds;
+        }
+
+        private static void AssertSameRows(DataSet expected, DataSet actual)
+        {
+            Assert.Equal(expected.Tables[0].TableName, actual.Tables[0].TableName);
+            Assert.Equal(expected.Tables[0].Rows.Count, actual.Tables[0].Rows.Count);
+            for (int r = 0; r < expected.Tables[0].Rows.Count; r++)
+                Assert.Equal(expected.Tables[0].Rows[r].ItemArray, actual.Tables[0].Rows[r].ItemArray);
+        }
+
+        [Fact]
+        public void DataSetComesBackEqualThroughSerializeAndCompress()
+        {
+            byte[] packed = Misc.SerializeAndCompress(SampleDataSet());
+
+            DataSet back = Misc.UnPackData<DataSet>(packed);
+
+            AssertSameRows(SampleDataSet(), back);
+        }
+
+        [Fact]
+        public void ServerQueryResultCarryingPackedDataSetComesBackEqual()
+        {
+            // The service answers with the packed data set in D, as NavigatorService does.
+            ServerQueryResult sent = new ServerQueryResult(Misc.SerializeAndCompress(SampleDataSet()), true, "сообщение", "журнал");
+
+            byte[] xml = ObjectSerializer.Serialize(sent).ToArray();
+            ServerQueryResult back = (ServerQueryResult)ObjectSerializer.Deserialize(xml, typeof(ServerQueryResult));
+
+            Assert.True(back.S);
+            Assert.Equal("сообщение", back.U);
+            Assert.Equal("журнал", back.L);
+            AssertSameRows(SampleDataSet(), Misc.UnPackData<DataSet>(back.D as byte[]));
+        }
+
+        [Fact]
+        public void DamagedBufferIsRefused()
+        {
+            byte[] packed = Misc.SerializeAndCompress(SampleDataSet());
+            byte[] damaged = new byte[packed.Length / 2];
+            Array.Copy(packed, damaged, damaged.Length);
+
+            Assert.ThrowsAny<Exception>(() => Misc.UnPackData<DataSet>(damaged));
+            Assert.Throws<ArgumentException>(() => ObjectSerializer.Deserialize(new byte[0], typeof(DataSet)));
+        }
+    }
+}
