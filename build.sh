@@ -16,13 +16,15 @@ need() {
     fi
 }
 
-need mono-complete
+need mono-complete xvfb xauth
 dotnet build SmartBudget.sln -nologo -v q
 
 if [ "${1:-}" = "test" ]; then
     runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
     set +e
-    mono "$runner" tests/SmartBudget.Tests/bin/Debug/net48/SmartBudget.Tests.dll -noshadow -xml tests/results.xml | grep -v ' DEBUG \| INFO '
+    # Tests that open forms need a display: Xvfb where there is none.
+    x=""; [ -z "${DISPLAY:-}" ] && x="xvfb-run -a"
+    $x mono "$runner" tests/SmartBudget.Tests/bin/Debug/net48/SmartBudget.Tests.dll -noshadow -xml tests/results.xml | grep -v ' DEBUG \| INFO '
     rc=${PIPESTATUS[0]}
     set -e
     total=$(grep -o 'total="[0-9]*"' tests/results.xml | head -1 | tr -dc 0-9)

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using VALSANO.Web.SmartBudget.Classes;
 
 using VALSANO.Web.SmartBudget.DocumentClasses;

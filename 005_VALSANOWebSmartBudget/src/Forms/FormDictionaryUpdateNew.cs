@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.DocumentClasses;

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using VALSANO.Web.SmartBudget.Classes;
 using VALSANO.Web.SmartBudget.KSBase;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using Infragistics.Win.UltraWinToolbars;
 
 namespace VALSANO.Web.SmartBudget.Forms

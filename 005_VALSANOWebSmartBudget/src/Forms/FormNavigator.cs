@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 using VALSANO.Web.SmartBudget.Classes;
 using VALSANO.Web.SmartBudget.Forms.Properties;
+using Resources = VALSANO.Web.SmartBudget.Forms.Properties.Resources;
 using VALSANO.Web.SmartBudget.Interfaces;
 using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSCommon;

@@ -6,6 +6,7 @@ using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinToolbars;
 using VALSANO.Web.SmartBudget.Classes;
 using VALSANO.Web.SmartBudget.Forms.Properties;
+using Resources = VALSANO.Web.SmartBudget.Forms.Properties.Resources;
 using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSCommon;
 using KSCommon.Services;

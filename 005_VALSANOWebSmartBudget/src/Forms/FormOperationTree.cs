@@ -12,6 +12,7 @@ using Infragistics.Win.UltraWinToolbars;
 
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.Forms.Properties;
+using Resources = VALSANO.Web.SmartBudget.Forms.Properties.Resources;
 using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.Settings;

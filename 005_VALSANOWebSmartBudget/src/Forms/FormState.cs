@@ -4,6 +4,8 @@ namespace VALSANO.Web.SmartBudget.Forms
     using DocumentClasses;
     using Infragistics.Win;
     using Infragistics.Win.UltraWinGrid;
+    using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
+    using ScrollBounds = Infragistics.Win.UltraWinGrid.ScrollBounds;
     using Infragistics.Win.UltraWinMaskedEdit;
     using Infragistics.Win.UltraWinStatusBar;
     using Infragistics.Win.UltraWinToolbars;

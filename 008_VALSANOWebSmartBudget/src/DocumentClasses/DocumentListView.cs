@@ -9,6 +9,7 @@ using VALSANO.Web.SmartBudget.Classes;
 
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using Infragistics.Win.UltraWinToolTip;
 
 using VALSANO.Web.SmartBudget.Interfaces;

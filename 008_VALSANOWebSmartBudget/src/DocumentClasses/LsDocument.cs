@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using Infragistics.Excel;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using Infragistics.Win.UltraWinGrid.ExcelExport;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.Classes;
