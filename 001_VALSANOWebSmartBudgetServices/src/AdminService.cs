@@ -54,7 +54,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 {
                     DataSet ds = CheckPrimaryList(connectionString);
 
-                    return new ServerQueryResult(ds.SerializeAndCompress(), true);
+                    return new ServerQueryResult(Misc.SerializeAndCompress(ds), true);
                 }
 
                 //чистить пока нечего
@@ -168,7 +168,12 @@ namespace VALSANO.Web.SmartBudget.Services
         /// <returns></returns>
         private static DataSet CheckPrimaryList(string connectionString)
         {
+#if DOCUMENT_SERVICE
             string path = DocumentService.GetPrimaryRootPath();
+#else
+            string path = null;
+            throw new NotSupportedException("DocumentService");
+#endif
             SortedDictionary<string, string> filesInDir = GetFilesList(path);
 
             //получение списка путей к файлам
@@ -269,10 +274,15 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             try
             {
-                string[] paths = compressedPaths.UnPackData<string[]>();
+                string[] paths = Misc.UnPackData<string[]>(compressedPaths);
 
                 //определяем папку первичных файлов в БД
+#if DOCUMENT_SERVICE
                 string primRoot = DocumentService.GetPrimaryRootPath();
+#else
+                string primRoot = null;
+                throw new NotSupportedException("DocumentService");
+#endif
                 string rootFull = Path.GetFullPath(primRoot + Path.DirectorySeparatorChar);
                 if (!rootFull.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     rootFull += Path.DirectorySeparatorChar;
@@ -293,7 +303,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 string[] dirs0 = Directory.GetDirectories(primRoot);
                 foreach (string d0 in dirs0)
                 {
-                    if(d0.GetDirectorySize() == 0)
+                    if(Misc.GetDirectorySize(d0) == 0)
                     {
                         Directory.Delete(d0, true);
                     }
@@ -303,7 +313,7 @@ namespace VALSANO.Web.SmartBudget.Services
                         string[] dirs1 = Directory.GetDirectories(d0);
                         foreach (string d1 in dirs1)
                         {
-                            if(d1.GetDirectorySize() == 0)
+                            if(Misc.GetDirectorySize(d1) == 0)
                             {
                                 Directory.Delete(d1, true);
                             }

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using Allabex.Misc;
 using System.Data.SqlClient;
 using Microsoft.ApplicationBlocks.Data;
 using VALSANO.Web.SmartBudget.KSPrimary;
@@ -16,7 +15,7 @@ namespace VALSANO.Web.SmartBudget.Services
 	{
 		public NewReportService()
 		{
-            Logger.configPath = HttpContext.Current.Server.MapPath("log.config");
+            Allabex.Loggers.Logger.configPath = HttpContext.Current.Server.MapPath("log.config");
 		}
 
         public static void SaveReportSettings(string connectionString, string variant, string link,

@@ -8,18 +8,10 @@ using System.Web;
 using System.Xml.Serialization;
 using Allabex.Reports;
 using Allabex.Repmaker.Compiler;
-using Allabex.Repmaker.Document;
-using Allabex.Repmaker.Tag;
 using Microsoft.ApplicationBlocks.Data;
 
 using VALSANO.Web.SmartBudget.KSPrimary;
-using VALSANO.Web.SmartBudget.KSPrimary.Authorization;
-using VALSANO.Web.SmartBudget.KSPrimary.Export;
-using VALSANO.Web.SmartBudget.KSPrimary.Import;
-using VALSANO.Web.SmartBudget.KSPrimary.Reports;
 using VALSANO.Web.SmartBudget.KSPrimary.SQL;
-
-using Allabex.Reports.Table;
 
 namespace VALSANO.Web.SmartBudget.Services
 {

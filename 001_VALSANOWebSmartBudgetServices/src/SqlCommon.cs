@@ -84,18 +84,18 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 SqlHelper.ExecuteNonQuery(sc, CommandType.Text, command, Utils.ExtSqlCmdTimeout(sc.ConnectionString));
 
-                return new ServerQueryResult(null, NonQueryResult: true);
+                return new ServerQueryResult(null, true);
             }
             catch (SqlException se)
             {
                 Logger.Error(Utils.GetConnParams(sc.ConnectionString), se);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: se.Message);
+                return new ServerQueryResult(null, false, "", se.Message);
             }
             catch (Exception ex)
             {
                 Logger.Error(String.Format("Ошибка выполнения запроса. {0} {1}",
                     command, Utils.GetConnParams(sc.ConnectionString)), ex);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: ex.Message);
+                return new ServerQueryResult(null, false, "", ex.Message);
             }
         }
 
@@ -104,18 +104,18 @@ namespace VALSANO.Web.SmartBudget.Services
             try
             {
                 SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, command, Utils.ExtSqlCmdTimeout(connectionString));
-                return new ServerQueryResult(null, NonQueryResult: true);
+                return new ServerQueryResult(null, true);
             }
             catch (SqlException se)
             {
                 Logger.Error(Utils.GetConnParams(connectionString), se);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: se.Message);
+                return new ServerQueryResult(null, false, "", se.Message);
             }
             catch (Exception ex)
             {
                 Logger.Error(String.Format("Ошибка выполнения запроса. {0} {1}",
                     command, Utils.GetConnParams(connectionString)), ex);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: ex.Message);
+                return new ServerQueryResult(null, false, "", ex.Message);
             }
         }
 
@@ -131,7 +131,7 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 Logger.Error(String.Format("Ошибка выполнения запроса. {0} {1}",
                     command, Utils.GetConnParams(connectionString)), ex);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: ex.Message);
+                return new ServerQueryResult(null, false, "", ex.Message);
             }
         }
 
@@ -163,13 +163,13 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 Logger.Error(String.Format("SqlException [{0}], [{1}]", Utils.GetConnParams(connectionString),
                     commandText), se);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: se.Message);
+                return new ServerQueryResult(null, false, "", se.Message);
             }
             catch (Exception ex)
             {
                 Logger.Error(String.Format("Ошибка при упаковке выборки [{0}], [{1}]",
                     Utils.GetConnParams(connectionString), commandText), ex);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: ex.Message);
+                return new ServerQueryResult(null, false, "", ex.Message);
             }
         }
 
@@ -185,7 +185,7 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 Logger.Error(String.Format("Ошибка выполнения запроса. {0} {1}",
                     command, Utils.GetConnParams(connectionString)), ex);
-                return new ServerQueryResult(null, NonQueryResult: false, ErrorDescription: ex.Message);
+                return new ServerQueryResult(null, false, "", ex.Message);
             }
         }
 

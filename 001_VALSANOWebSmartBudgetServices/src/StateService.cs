@@ -148,7 +148,12 @@ namespace VALSANO.Web.SmartBudget.Services
                 docLink = SqlNumber(docLink);
                 period = SqlNumber(period);
                 //Создаем ислк - все всязки не кроме текущего документа
+#if DOCUMENT_SERVICE
                 string cmdString = DocumentService.PrepareTempTableSql("#temp_links", colDefinitions, new string[][] { new string[] { corr2, account, baccount } });
+#else
+                string cmdString = null;
+                throw new NotSupportedException("DocumentService");
+#endif
                 
                 cmdString += string.Format(
                     " EXECUTE dbo.DocBR_GetAcc @cObjCode = '{0}', @cCorrAcc = '{1}', @cEndDate = '{2}', @nExclLink = {3}, @nPeriod = {4} ",
@@ -166,6 +171,77 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 return new ServerQueryResult(null, false, "", ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Получить состояние счетов росписи и лимитов по таблице счетов: поля fields и строки values
+        /// кладутся во временную таблицу #temp_links, которую читает DocBR_GetAcc
+        /// </summary>
+        /// <param name="docLink">линк документа, который не учитывается</param>
+        /// <param name="docCode">код объекта документа</param>
+        /// <param name="fields">имена полей таблицы счетов</param>
+        /// <param name="values">строки таблицы счетов: числа или пусто</param>
+        /// <param name="dateStr">дата окончания</param>
+        /// <param name="period">период</param>
+        public static ServerQueryResult GetBrLboTable(
+            string connectionString,
+            string docLink,
+            string docCode, string[] fields, string[][] values, string dateStr, string period)
+        {
+            try
+            {
+                if (fields == null || fields.Length == 0)
+                    return new ServerQueryResult(null, false, "Ошибка получения состояния счетов", "Не переданы поля таблицы счетов");
+                if (values == null)
+                    values = new string[0][];
+
+                var parameters = new SqlParameter[values.Length * fields.Length + 4];
+                var cmd = new StringBuilder("create table #temp_links (");
+                for (int i = 0; i < fields.Length; ++i)
+                    cmd.AppendFormat("{0}[{1}] numeric(20) NULL", i > 0 ? ", " : "", fields[i].Replace("]", "]]"));
+                cmd.Append(")\r\n");
+
+                int p = 0;
+                for (int r = 0; r < values.Length; ++r)
+                {
+                    cmd.Append("insert #temp_links values (");
+                    for (int i = 0; i < fields.Length; ++i)
+                    {
+                        string name = string.Format("@v{0}_{1}", r, i);
+                        cmd.Append(i > 0 ? ", " + name : name);
+                        parameters[p++] = NumberParameter(name, i < values[r].Length ? values[r][i] : null);
+                    }
+                    cmd.Append(")\r\n");
+                }
+
+                if (Misc.IsStringEmpty(docLink) || docLink.StartsWith("-"))
+                    docLink = "0";
+                cmd.Append("EXECUTE dbo.DocBR_GetAcc @cObjCode = @cObjCode, @cCorrAcc = '#temp_links', @cEndDate = @cEndDate, @nExclLink = @nExclLink, @nPeriod = @nPeriod");
+                parameters[p++] = new SqlParameter("@cObjCode", SqlDbType.VarChar, 100) { Value = (object)docCode ?? DBNull.Value };
+                parameters[p++] = new SqlParameter("@cEndDate", SqlDbType.VarChar, 30) { Value = (object)dateStr ?? DBNull.Value };
+                parameters[p++] = NumberParameter("@nExclLink", docLink);
+                parameters[p] = NumberParameter("@nPeriod", period);
+
+                DataSet res = SqlHelper.ExecuteDataset(connectionString, CommandType.Text, cmd.ToString(), Utils.ExtSqlCmdTimeout(connectionString), parameters);
+
+                return new ServerQueryResult(Misc.SerializeAndCompress(res), true);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("Ошибка получения состояния счетов. " + Utils.GetConnParams(connectionString), ex);
+                return new ServerQueryResult(null, false, "", ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// числовой параметр запроса: пусто или null дают NULL
+        /// </summary>
+        private static SqlParameter NumberParameter(string name, string value)
+        {
+            var parameter = new SqlParameter(name, SqlDbType.Decimal) { Precision = 20, Scale = 0, Value = DBNull.Value };
+            if (!Misc.IsStringEmpty(value) && !value.Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase))
+                parameter.Value = decimal.Parse(value, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+            return parameter;
         }
 
         public static ServerQueryResult GetLimit(

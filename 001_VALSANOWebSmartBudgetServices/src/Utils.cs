@@ -350,7 +350,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 System.Data.DataSet ds = SqlHelper.ExecuteDataset(connectionString, System.Data.CommandType.Text, sbCmd.ToString(), Utils.ExtSqlCmdTimeout(connectionString));
                 HTMLReportData rd = HTMLReport.GetHtmlCode(ds, connectionString);
 
-                return new ServerQueryResult(rd.HTMLCode.SerializeAndCompress(), true);
+                return new ServerQueryResult(Misc.SerializeAndCompress(rd.HTMLCode), true);
             }
             catch (Exception ex)
             {

@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Starts SmartBudget's programs on this machine (every address is 127.0.0.1):
+#   ./run.sh db        PostgreSQL with the program's database (made anew) and the SQL Server stand-in
+#   ./run.sh service   the web service KSSmartService (nginx + mono-fastcgi-server4)
+#   ./run.sh stop      stops the stand-in and the web service
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+
+case "${1:-}" in
+    db)
+        001_VALSANOWebSmartBudgetServices/db/load.sh
+        stubs/SqlServer/start.sh
+        ;;
+    service)
+        001_VALSANOWebSmartBudgetServices/start.sh
+        ;;
+    stop)
+        001_VALSANOWebSmartBudgetServices/start.sh stop || true
+        stubs/SqlServer/start.sh stop
+        ;;
+    *)
+        sed -n '2,6p' "$0"
+        exit 2
+        ;;
+esac
