@@ -45,7 +45,9 @@ alter database $DB set search_path = dbo, public;
 alter database $DB set datestyle = 'ISO, DMY';
 SQL
 
-for f in schema.sql functions.sql procedures.sql seed.sql; do
+# The base, then each job's own tables, procedures and seed.
+for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql; do
+    [ -f "$f" ] || continue
     psql_admin -d $DB -f "$PWD/$f" >/dev/null
 done
 echo "Database $DB loaded (users admin/admin, operator/operator)."
