@@ -743,7 +743,7 @@ namespace VALSANO.Web.SmartBudget.Services
             string[] x = print.Split(',');
 
             DataSet ds;
-            string com = string.Format(@"SELECT_DOC_7700022 2,{0}, '', '', '','','','{1}'", SqlNumber(x[0]), doc_code);
+            string com = string.Format(@"exec SELECT_DOC_7700022 2,{0}, '', '', '','','','{1}'", SqlNumber(x[0]), doc_code);
             ds = GetDS(connectionString, com);
 
             for (int i = 0; i < ds.Tables.Count; i++)
@@ -777,7 +777,7 @@ namespace VALSANO.Web.SmartBudget.Services
             string[] x = print.Split(',');
 
             DataSet ds;
-            string com = string.Format(@"SELECT_DOC_7700022 2,{0}, '', '', '','','','{1}'", SqlNumber(x[0]), doc_code);
+            string com = string.Format(@"exec SELECT_DOC_7700022 2,{0}, '', '', '','','','{1}'", SqlNumber(x[0]), doc_code);
             ds = GetDS(connectionString, com);
 
             for (int i = 0; i < ds.Tables.Count; i++)
@@ -948,8 +948,8 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 Logger.Debug("Тип отчета - старый");
                 if ((ot1 != null) && (ot1 != ""))
-                    comand = string.Format("m_exec_query {0},'{1},{2}','','',{2}", link, nas1, ot1);
-                else comand = string.Format("m_exec_query {0},'{1}','','',0", link, nas1);
+                    comand = string.Format("exec m_exec_query {0},'{1},{2}','','',{2}", link, nas1, ot1);
+                else comand = string.Format("exec m_exec_query {0},'{1}','','',0", link, nas1);
             }
             Logger.Debug(string.Format("Завершение создания строки запроса для получения данных отчета:{0}.Получена строка {1}", code, comand));
             return comand;
