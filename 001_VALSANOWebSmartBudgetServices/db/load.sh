@@ -47,7 +47,9 @@ SQL
 
 # The base, then each job's own tables, procedures and seed.
 for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql; do
-    [ -f "$f" ] || continue
     psql_admin -d $DB -f "$PWD/$f" >/dev/null
 done
+# The seeded primary files (documents.sql) into the service's primary folder.
+mkdir -p ../web/uploads
+cp -r primary/. ../web/uploads/
 echo "Database $DB loaded (users admin/admin, operator/operator)."

@@ -168,12 +168,7 @@ namespace VALSANO.Web.SmartBudget.Services
         /// <returns></returns>
         private static DataSet CheckPrimaryList(string connectionString)
         {
-#if DOCUMENT_SERVICE
             string path = DocumentService.GetPrimaryRootPath();
-#else
-            string path = null;
-            throw new NotSupportedException("DocumentService");
-#endif
             SortedDictionary<string, string> filesInDir = GetFilesList(path);
 
             //получение списка путей к файлам
@@ -277,12 +272,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 string[] paths = Misc.UnPackData<string[]>(compressedPaths);
 
                 //определяем папку первичных файлов в БД
-#if DOCUMENT_SERVICE
                 string primRoot = DocumentService.GetPrimaryRootPath();
-#else
-                string primRoot = null;
-                throw new NotSupportedException("DocumentService");
-#endif
                 string rootFull = Path.GetFullPath(primRoot + Path.DirectorySeparatorChar);
                 if (!rootFull.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     rootFull += Path.DirectorySeparatorChar;

@@ -292,11 +292,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 sqlConnection = new SqlConnection(connectionString);
                 // The refreshed document rows are optional. If they cannot be read, the signing is
                 // still reported as a success, just without D.
-#if DOCUMENT_SERVICE
                 DataSet documentElement = DocumentService.GetDocListData(sqlConnection, documentCode, links);
-#else
-                DataSet documentElement = null;
-#endif
                 sqlConnection.Close();
                 if (documentElement != null)
                 {

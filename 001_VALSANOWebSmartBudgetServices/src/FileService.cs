@@ -102,12 +102,8 @@ namespace VALSANO.Web.SmartBudget.Services
             string filename = Path.GetFileName(filepath);
 
             // получаем новый путь, пока такого пути не существует
-#if DOCUMENT_SERVICE
             do { filepath = DocumentService.GetPrimarySavePath(connectionString, filename); }
             while (File.Exists(filepath));
-#else
-            throw new NotSupportedException("DocumentService");
-#endif
             
             FileStream fs = null;
             try

@@ -47,7 +47,6 @@ namespace VALSANO.Web.SmartBudget.Services
             return ReportService.GetHash(f, Server.MapPath("TEMP\\OUT"));
         }
 
-#if DOCUMENT_SERVICE
         [WebMethod(MessageName = "SD")]//Save Document
         public SaveDocumentResult SaveDocument(string cS, string ln, string oC, byte[] sd, bool sC, bool nS, string gS)
         {
@@ -95,7 +94,6 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return DocumentService.RemovePrimaryDocuments(cS, dcLn, lns);
         }
-#endif
 
         [WebMethod(MessageName = "GUSAs")]//Get User Squery Access
         public ServerQueryResult GetUserSqueryAccess(string cS, string cd, string uN)
@@ -182,7 +180,6 @@ namespace VALSANO.Web.SmartBudget.Services
             return DateTimeService.GetDateTime(cS);
         }
 
-#if DOCUMENT_SERVICE
         [WebMethod(MessageName = "GSh")]//Get Schema
         public ServerQueryResult GetSchema(string cS, string oC)
         {
@@ -194,7 +191,6 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return DocumentService.GetBKFields(cS);
         }
-#endif
 
         [WebMethod(MessageName = "GDTp")]//Get Doc Type
         public ServerQueryResult GetDocType(string dC, string cS)
@@ -202,7 +198,6 @@ namespace VALSANO.Web.SmartBudget.Services
             return ReportService.GetDocType(dC,cS);            
         }
 
-#if DOCUMENT_SERVICE
         [WebMethod(MessageName = "GDsLs")]//Get Documents List
         public ServerQueryResult GetDocumentsList(string cS, string gLn)
         {
@@ -214,7 +209,6 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return DocumentService.GetDocumentValues(cS, dC, dL, iM, lns);
         }
-#endif
 
         [WebMethod(MessageName = "StDT")]//Set Date Time
         public ServerQueryResult SetDateTime(string cS, string dT)
@@ -234,7 +228,6 @@ namespace VALSANO.Web.SmartBudget.Services
             return CryptoService.GetCryptoSettings(cS);
         }
 
-#if EDE_SERVICE
         [WebMethod(MessageName = "GEdFlTx")]//Get Ede File Text
         public ServerQueryResult GetEdeFileText(string cS, string dC, string sLns)
         {
@@ -252,7 +245,6 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return EDEService.EDESaveDocuments(cS, dt, oC);
         }
-#endif
 
         [WebMethod(MessageName = "GSgs")]//Get Signatures
         public ServerQueryResult GetSignatures(string cS, string dC, string[] dLns)
@@ -272,7 +264,6 @@ namespace VALSANO.Web.SmartBudget.Services
             return CryptoService.DeleteSignatures(cS, lns, oc);
         }
 
-#if DOC_SETTINGS_SERVICE
         [WebMethod(MessageName = "GDSs")]//Get Document Settings
         public ServerQueryResult GetDocumentSettings(string cS, string dC)
         {
@@ -422,9 +413,7 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return DocSettingsService.ExportFmtPrim(cS, exP);
         }
-#endif
 
-#if DOCUMENT_SERVICE
         [WebMethod(MessageName = "GDsSgs")]//Get Docs Signs
         public ServerQueryResult GetDocsSigns(string cS, string dC, string[] lns)
         {
@@ -448,7 +437,6 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return DocumentService.ResetDocsSigns(cS, lns);
         }
-#endif
 
         [WebMethod(MessageName = "CrRrRp")]//Create Reestr Report
         public ServerQueryResult CreateReestrReport(string cS, string[] lns)
@@ -474,7 +462,6 @@ namespace VALSANO.Web.SmartBudget.Services
             return Utils.GetBksVersion(cS);
         }
 
-#if DOCUMENT_SERVICE
         [WebMethod(MessageName="IUSg")]
         public ServerQueryResult IsUseSigning(string cS)
         {
@@ -492,7 +479,6 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return DocumentService.SaveExecDoc(cS, dC, qr);
         }
-#endif
 
         [WebMethod(MessageName = "GUrIn")]
         public ServerQueryResult GetUserInfo(string cS)
@@ -500,13 +486,11 @@ namespace VALSANO.Web.SmartBudget.Services
             return StateService.GetUserInfo(cS);
         }
 
-#if EDE_SERVICE
         [WebMethod(MessageName = "GRlSt")]
         public ServerQueryResult GetReplaceSetting(string cS, string nC)
         {
             return EDEService.GetReplaceSetting(cS, nC);
         }
-#endif
 
         [WebMethod(MessageName = "GRs")]
         public ServerQueryResult GetRospis(string cS, string dL, string acc, string dt, string[] bkVls)
@@ -532,7 +516,6 @@ namespace VALSANO.Web.SmartBudget.Services
             return StateService.GetBrLboTable(cS, dLn, dC, fds, vls, dSt, pd);
         }
 
-#if DOCUMENT_SERVICE
         [WebMethod(MessageName="GObNm")]
         public ServerQueryResult GetObjectName(string cS, string cd)
         {
@@ -550,7 +533,6 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             return DocumentService.GetSearchSettings(cS, cSO, cOC);
         }
-#endif
 
         [WebMethod(MessageName = "GSnLv")]
         public ServerQueryResult GetSignLevel(string cS,string oid)
@@ -624,12 +606,10 @@ namespace VALSANO.Web.SmartBudget.Services
             return Utils.ExecuteServiceMode(cS, d, m, l);
         }
 
-#if EDE_SERVICE
         [WebMethod(MessageName = "GPS")]//Get Parse Settings
         public ServerQueryResult GetParseSettings(string cS)
         {
             return EDEService.GetParseSettings(cS);
         }
-#endif
     }
 }

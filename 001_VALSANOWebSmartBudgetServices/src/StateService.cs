@@ -148,12 +148,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 docLink = SqlNumber(docLink);
                 period = SqlNumber(period);
                 //Создаем ислк - все всязки не кроме текущего документа
-#if DOCUMENT_SERVICE
                 string cmdString = DocumentService.PrepareTempTableSql("#temp_links", colDefinitions, new string[][] { new string[] { corr2, account, baccount } });
-#else
-                string cmdString = null;
-                throw new NotSupportedException("DocumentService");
-#endif
                 
                 cmdString += string.Format(
                     " EXECUTE dbo.DocBR_GetAcc @cObjCode = '{0}', @cCorrAcc = '{1}', @cEndDate = '{2}', @nExclLink = {3}, @nPeriod = {4} ",
