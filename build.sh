@@ -24,7 +24,7 @@ if [ "${1:-}" = "test" ]; then
     set +e
     # Tests that open forms need a display: Xvfb where there is none.
     x=""; [ -z "${DISPLAY:-}" ] && x="xvfb-run -a"
-    $x mono "$runner" tests/SmartBudget.Tests/bin/Debug/net48/SmartBudget.Tests.dll -noshadow -xml tests/results.xml | grep -v ' DEBUG \| INFO '
+    $x mono "$runner" tests/SmartBudget.Tests/bin/Debug/net48/SmartBudget.Tests.dll -noshadow -parallel none -xml tests/results.xml | grep -v ' DEBUG \| INFO '
     rc=${PIPESTATUS[0]}
     set -e
     total=$(grep -o 'total="[0-9]*"' tests/results.xml | head -1 | tr -dc 0-9)
