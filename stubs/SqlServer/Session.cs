@@ -126,9 +126,19 @@ namespace SqlServerStandIn
         /// <summary>sp_reset_connection: the pooled connection is handed to a new user</summary>
         public void Reset()
         {
-            if (inTran) Execute("rollback");
+            try
+            {
+                if (inTran) Execute("rollback");
+                Execute("discard temp");
+            }
+            catch (Exception) when (conn.FullState != System.Data.ConnectionState.Open)
+            {
+                // PostgreSQL ended the session (e.g. the database was made anew): a new session.
+                conn.Close();
+                conn.Open();
+                procs.Clear();
+            }
             inTran = false;
-            Execute("discard temp");
         }
 
         #region Batches
