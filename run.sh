@@ -2,6 +2,7 @@
 # Starts SmartBudget's programs on this machine (every address is 127.0.0.1):
 #   ./run.sh db        PostgreSQL with the program's database (made anew) and the SQL Server stand-in
 #   ./run.sh service   the web service KSSmartService (nginx + mono-fastcgi-server4)
+#   ./run.sh client    the client SmartBudget.exe (under Xvfb where there is no display)
 #   ./run.sh stop      stops the stand-in and the web service
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -14,6 +15,14 @@ case "${1:-}" in
         ;;
     service)
         001_VALSANOWebSmartBudgetServices/start.sh
+        ;;
+    client)
+        for p in mono-complete xvfb xauth; do
+            dpkg -s "$p" >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth >/dev/null; break; }
+        done
+        dotnet build 005_VALSANOWebSmartBudget/SmartBudget.csproj -nologo -v q
+        cd 005_VALSANOWebSmartBudget/bin/Debug/net48
+        if [ -n "${DISPLAY:-}" ]; then exec mono SmartBudget.exe; else exec xvfb-run -a mono SmartBudget.exe; fi
         ;;
     stop)
         001_VALSANOWebSmartBudgetServices/start.sh stop || true

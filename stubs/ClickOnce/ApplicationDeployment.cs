@@ -25,6 +25,16 @@ namespace System.Deployment.Application
         {
             get { return null; }
         }
+
+        public bool CheckForUpdate()
+        {
+            return false;
+        }
+
+        public bool Update()
+        {
+            return false;
+        }
     }
 
     public class InvalidDeploymentException : SystemException

@@ -45,31 +45,12 @@ namespace SmartBudget.Tests
                 form.Show();
                 Application.DoEvents();
 
-                FindItem(form, "Печать").PerformClick();
+                Ui.FindItem(form, "Печать").PerformClick();
 
                 Assert.Same(utm, clickSender);
                 Assert.Equal("print", clickedKey);
                 Assert.Equal("print", activeKey);
             }
-        }
-
-        /// <summary>
-        /// The toolbar button or menu item with this text anywhere on the form.
-        /// </summary>
-        private static ToolStripItem FindItem(Control control, string text)
-        {
-            ToolStrip strip = control as ToolStrip;
-            if (strip != null)
-                foreach (ToolStripItem item in strip.Items)
-                    if (item.Text == text)
-                        return item;
-            foreach (Control child in control.Controls)
-            {
-                ToolStripItem found = FindItem(child, text);
-                if (found != null)
-                    return found;
-            }
-            return null;
         }
     }
 }

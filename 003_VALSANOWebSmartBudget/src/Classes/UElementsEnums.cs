@@ -7,7 +7,8 @@ namespace VALSANO.Web.SmartBudget.Classes
         /// Selects whether elements go into the main menu or into a toolbar.
         /// </summary>
         MainMenu,
-        ToolBar
+        ToolBar,
+        TT_MENU = MainMenu
     }
 
     /// <summary> Тип элемент в UltraToolbar /// </summary>
@@ -20,6 +21,9 @@ namespace VALSANO.Web.SmartBudget.Classes
         /// <summary>
         /// StateButton is a button with a pressed or released state.
         /// </summary>
-        StateButton
+        StateButton,
+        TT_POPUP_MENU = MenuPopup,
+        TT_POPUP_MDI_TOOLS = MDIWindowList,
+        TT_OPTION_LIST_OPTION = StateButton
     }
 }

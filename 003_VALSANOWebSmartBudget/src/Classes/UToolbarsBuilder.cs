@@ -11,7 +11,7 @@ namespace VALSANO.Web.SmartBudget.Classes {
 		/// <summary>
 		/// метод создания базового объекта для добавления в toolbarManager (ToolsBasecollection)
 		/// </summary>
-		public static ToolBase CreateToolBase(UToolsType type, string key, string caption, Bitmap image) {
+		public static ToolBase CreateToolBase(UToolsType type, string key, string caption, Bitmap image = null) {
 			// Both key and caption are required, but the log message names only Key.
 			if(Misc.IsStringEmpty(key) || Misc.IsStringEmpty(caption)) {
 				ClientLogger.Error("Параметр Key метода UCreateToolBase задан неверно");
@@ -93,7 +93,7 @@ namespace VALSANO.Web.SmartBudget.Classes {
 		/// <param name="utm">панель тулов</param>
 		/// <param name="popupKey">ключ тула Popup-типа</param>
 		/// <param name="items">тулы которые будут добавлены в указанное popup-меню</param>
-		public static void FillPopup(UltraToolbarsManager utm, string popupKey, string[] items) {
+		public static void FillPopup(UltraToolbarsManager utm, string popupKey, params string[] items) {
 			if(utm == null || Misc.IsStringEmpty(popupKey) || items == null || items.Length == 0) {
 				ClientLogger.Error("Неудалось заполнить popup, проверьте параметры");
 				return;
@@ -113,7 +113,7 @@ namespace VALSANO.Web.SmartBudget.Classes {
 		/// <param name="utm">панель тулов</param>
 		/// <param name="toolbar">ключ тулбара</param>
 		/// <param name="items">тулы которые будут добавлены в указанный toolbar</param>
-		public static void FillToolbar(UltraToolbarsManager utm, string toolbar, string[] items) {
+		public static void FillToolbar(UltraToolbarsManager utm, string toolbar, params string[] items) {
 			// A null utm is not checked here, unlike FillPopup. Every AddTool call then throws and
 			// is logged.
 			if(Misc.IsStringEmpty(toolbar) || items == null || items.Length == 0) {
@@ -226,7 +226,7 @@ namespace VALSANO.Web.SmartBudget.Classes {
 		/// <summary>
 		/// метод создания опционаальной группы кнопок
 		/// </summary>
-		public static int AddOptionGroup(UltraToolbarsManager utm, string group, bool allowAllUp, string[] items) {
+		public static int AddOptionGroup(UltraToolbarsManager utm, string group, bool allowAllUp, params string[] items) {
 			if(utm == null) {
 				throw new ArgumentException(@"Не инициализирован тулбар.", "utm");
 			}

@@ -270,6 +270,8 @@ namespace VALSANO.Web.SmartBudget.Forms
 			ClientLogger.Debug("Выход из SmartБюджет");
 
 			SaveBounds();
+			// The static event outlives this form when the program restarts after ExitComplecs.
+			ObjectManager.StateChanged -= StateChangedHandle;
 			// TabbedMdi View Save
 			SmartClientSettings.TabbedMdiView = ultraTabbedMdiManager.Enabled;
 			SmartClientSettings.Save(true);

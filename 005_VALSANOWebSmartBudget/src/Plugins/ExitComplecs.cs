@@ -64,6 +64,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
+#if DOCUMENT_CARD
     [CallParameters("DOC_SCHEMA, DOC_LIST")]
     public class NewDocument : IPluginInterface
     {
@@ -100,6 +101,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return EditDocumentBase.Exec(callParameters[0] as String, callParameters[1] as Interfaces.IDocumentSchema, callParameters[2] as Interfaces.IDocumentList, callParameters[3] as Form);
         }
     }
+#endif
 
     /// <summary>
     /// This command takes no parameters, so the parameter check is not called.
@@ -115,6 +117,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
+#if DOCUMENT_LIST
     [CallParameters("FORM, LINK")]
     public class CopyDocuments : IPluginInterface
     {
@@ -174,7 +177,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return DeleteDocumentsBase.Exec(callParameters[0] as string, (FormDocList) callParameters[1]);
         }
     }
+#endif
 
+#if REPORTS
     [CallParameters("FORM")]
     public class PrintReport : IPluginInterface
     {
@@ -322,6 +327,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
     [CallParameters("")]
     public class PrintList : IPluginInterface
@@ -333,6 +339,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
+#if DOCUMENT_CARD
     [CallParameters("DOCUMENT")]
     public class SaveDocument : IPluginInterface
     {
@@ -391,7 +398,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
         }
     }
+#endif
 
+#if DOCUMENT_LIST
     [CallParameters("DOC_LIST")]
     public class GridSelectAll : IPluginInterface
     {
@@ -504,7 +513,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
+#if DOCUMENT_CARD
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS, DOC_LIST, FORM")]
     public class TransferToServer : IPluginInterface
     {
@@ -565,6 +576,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
 
     [CallParameters("FORM")]
@@ -578,14 +590,17 @@ namespace VALSANO.Web.SmartBudget.Plugins
             {
                 ((FormNavigator)callParameters[0]).UpdateFromServer();
             }
+#if DOCUMENT_LIST
             else
             {
                 ((FormDocList)callParameters[0]).LoadDocumentListFromServer();
             }
+#endif
             return null;
         }
     }
 
+#if DOCUMENT_LIST
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS, FORM")]
     public class ViewPrimaryDocument : ViewPrimaryDocumentBase, IPluginInterface
     {
@@ -597,7 +612,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
                                                  callParameters[2] as FormDocList);
         }
     }
+#endif
 
+#if CRYPTO
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS, DOC_LIST, FORM")]
     public class SignDocumentList : IPluginInterface
     {
@@ -657,7 +674,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
+#if EDE
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS")]
     public class GetEodFileTxt : IPluginInterface
     {
@@ -695,6 +714,8 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
+#if DOCUMENT_CARD
     [CallParameters("DOCUMENT, ARGS")]
     public class MoveCandidates : IPluginInterface
     {
@@ -717,7 +738,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
+#if EDE
     [CallParameters("DOC_LIST, FORM")]
     public class EDELoadDocument : IPluginInterface
     {
@@ -744,4 +767,5 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 }

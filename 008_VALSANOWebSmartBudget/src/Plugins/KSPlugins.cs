@@ -8,7 +8,9 @@ using VALSANO.Web.SmartBudget.KSPrimary;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.Forms;
 using VALSANO.Web.SmartBudget.Interfaces;
+#if DOCUMENT_LIST
 using VALSANO.Web.SmartBudget.DocumentClasses;
+#endif
 using VALSANO.Web.SmartBudget.Service;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.Classes;
@@ -33,6 +35,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 throw new ArgumentException("Неверное число параметров вызова плагина", "callParameters");
             }
         }
+#if DOCUMENT_LIST
 
         /// <summary>
         /// Returns one string array per list row whose close code is among links, with values in
@@ -104,8 +107,10 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 }
             }
         }
+#endif
     }
 
+#if DOCUMENT_LIST
     public class CopyDocLinkedToDraft
     {
         protected static object Exec(FormDocList form, string activeLink, DocumentSchema schema)
@@ -128,7 +133,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
+#if DOCUMENT_CARD
     public class ShowBKBase
     {
         protected static object Exec(IDocument doc, string[] arguments, IDataCoordinates coords)
@@ -179,7 +186,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
+#if DOCUMENT_LIST
     public class ViewPrimaryDocumentBase
     {
         protected static object Exec(IDocumentSchema documentSchema, string linksStr, FormDocList formDocList)
@@ -322,7 +331,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             CommonUtils.ExecServiceModule(documentSchema.ObjectCode, toolCode, links);
         }
     }
+#endif
 
+#if DOCUMENT_CARD
     public class EditInitialFormBase
     {
         protected static object Exec(string links, DocumentList docList)
@@ -358,7 +369,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
+#if ACCOUNT_STATE
     public class ExportAccStateExcelBase
     {
         protected static object Exec(UltraGrid ultraGrid, string m_code, string[] data)
@@ -394,7 +407,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             }
         }
     }
+#endif
 
+#if DOCUMENT_CARD
     public class EditDocumentBase
     {
         protected static object Exec(string links, IDocumentSchema schema, IDocumentList list, Form form)
@@ -427,7 +442,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 
+#if DOCUMENT_LIST
     public class DeleteDocumentsBase
     {
         protected static object Exec(string links, FormDocList formDocumentList)
@@ -476,7 +493,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
     
+#if ACCOUNT_STATE
     public class SetAnaliticSignsBase
     {
         protected static object Exec(string selectedLinks, FormDocList docList, string code)
@@ -612,7 +631,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
     
+#if CRYPTO
     public class ViewOfflineDocBase
     {
         protected static object Exec(string selectedLinks, DocumentList docList)
@@ -658,4 +679,5 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
+#endif
 }
