@@ -45,6 +45,9 @@ fi
 
 dotnet build VALSANO.Web.SmartBudget.Services.csproj -nologo -v q
 mkdir -p "$WEB/TEMP/OUT" "$WEB/NEW_REP/MODULES" "$WEB/temp" "$WEB/uploads" "$WEB/log" "$RUN"
+# The modules' archive is made as MODULES.zip (PrepareModules) and asked for also as modules.zip: the
+# file names of a Windows server are not case-sensitive.
+ln -sfn MODULES.zip "$WEB/TEMP/OUT/modules.zip"
 
 stop
 cat > "$RUN/nginx.conf" <<EOF
@@ -62,6 +65,9 @@ http {
     server {
         listen 127.0.0.1:$PORT;
         root $WEB;
+        # the report templates' and modules' archives (PrepareTemplate, PrepareModules) as static files
+        location /TEMP/OUT/ {
+        }
         location / {
             include /etc/nginx/fastcgi_params;
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;

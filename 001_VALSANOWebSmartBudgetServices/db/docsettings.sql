@@ -843,6 +843,8 @@ insert into s_note (object, code, name) values
     (obj_id('DICTIONARY_OPER_PROV'), '120', 'Доведение бюджетных ассигнований'),
     (obj_id('DICTIONARY_OPER_PROV'), '130', 'Изменение бюджетных ассигнований'),
     (obj_id('DICTIONARY_OPER_PROV'), '210', 'Доведение лимитов бюджетных обязательств');
+-- An operation is chosen from the dictionary by its code (the automat keeps the operation's code).
+select set_val('DICTIONARY_OPER_PROV', 'CLOSE_CODE', null, 'code');
 
 -- The tree: the document, the default personal account (a reference), the formats of payment
 -- orders (FMT_PRIM).

@@ -46,10 +46,13 @@ alter database $DB set datestyle = 'ISO, DMY';
 SQL
 
 # The base, then each job's own tables, procedures and seed.
-for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql; do
+for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql crypto.sql reports.sql doclist.sql maintenance.sql; do
     psql_admin -d $DB -f "$PWD/$f" >/dev/null
 done
 # The seeded primary files (documents.sql) into the service's primary folder.
 mkdir -p ../web/uploads
 cp -r primary/. ../web/uploads/
+# The file of the seeded autonomous document (crypto.sql) into the client's folder of such files.
+mkdir -p /tmp/smartbudget/offline
+cp -r offline/. /tmp/smartbudget/offline/
 echo "Database $DB loaded (users admin/admin, operator/operator)."

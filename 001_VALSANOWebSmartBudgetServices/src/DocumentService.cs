@@ -197,7 +197,9 @@ namespace VALSANO.Web.SmartBudget.Services
                 if (code == null || code == DBNull.Value)
                     throw new ArgumentException(string.Format("Узел навигатора {0} не найден", gateLink));
 
-                DataSet ds = SqlHelper.ExecuteDataset(connectionString, CommandType.StoredProcedure, "web_get_doc_list", timeout,
+                // узел справочника - записи справочника (GET_DOC_LIST)
+                string procedure = code.ToString().StartsWith("DICTIONARY_", StringComparison.OrdinalIgnoreCase) ? "GET_DOC_LIST" : "web_get_doc_list";
+                DataSet ds = SqlHelper.ExecuteDataset(connectionString, CommandType.StoredProcedure, procedure, timeout,
                     TextParameter("@cObjCode", code.ToString()));
                 return PackedTable(ds, "doclist");
             }

@@ -1,5 +1,8 @@
 using System;
 using VALSANO.Web.SmartBudget.Interfaces;
+using VALSANO.Web.SmartBudget.KSBase;
+using VALSANO.Web.SmartBudget.KSCommon;
+using VALSANO.Web.SmartBudget.KSPrimary;
 using KSCommon.Services;
 
 namespace VALSANO.Web.SmartBudget.Settings
@@ -58,6 +61,41 @@ namespace VALSANO.Web.SmartBudget.Settings
         public abstract void ShowEditForm();
         public abstract ServerResult ResetUserProperty();
         public abstract ServerResult ResetAll();
+
+        /// <summary>
+        /// Сбрасывает значение свойства на сервисе (пользователя или всех пользователей); описание
+        /// свойства заменяется тем, что вернул сервис
+        /// </summary>
+        /// <param name="callParams">Код настройки, код свойства, ..., UID пользователя</param>
+        /// <param name="all">Сбросить значения всех пользователей</param>
+        protected ServerResult ResetOnWebService(string[] callParams, bool all)
+        {
+            try
+            {
+                var srvRes = ServiceWrapper.GetService(SmartClientSettings.ConnectionString);
+                if (!srvRes.S)
+                    return srvRes;
+
+                var retVal = all
+                    ? srvRes.Service.ResetPropValueAll(SmartClientSettings.ConnectionString, callParams)
+                    : srvRes.Service.ResetPropertyValue(SmartClientSettings.ConnectionString, callParams);
+                if (retVal.S)
+                {
+                    PropertyDescription = Misc.UnPackData<string[]>(retVal.D as byte[]);
+                    retVal.D = PropertyDescription;
+                }
+                else
+                {
+                    ClientLogger.Error(@"Ошибка на сервисе при сбросе настройки. " + retVal.L);
+                }
+                return retVal;
+            }
+            catch (Exception ex)
+            {
+                ClientLogger.Error("Ошибка сброса настройки через Web-сервис", ex);
+                return ServiceWrapper.GetResultObject(null, ex);
+            }
+        }
         #region IGetable Members
 
         public ServerResult LoadResult { get; set;  }

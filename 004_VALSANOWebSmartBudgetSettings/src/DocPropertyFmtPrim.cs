@@ -961,5 +961,23 @@ namespace VALSANO.Web.SmartBudget.Settings
                 return ServiceWrapper.GetResultObject(null, ex);
             }
         }
+
+        /// <summary>
+        /// Сброс формата строки пользователя к формату по умолчанию
+        /// </summary>
+        public override ServerResult ResetUserProperty()
+        {
+            ClientLogger.Debug("Сбрасываем формат строки через WEB-сервис");
+            return ResetOnWebService(new[] { m_settingCode, PropertyDescription[1], m_users.CurrentUid }, false);
+        }
+
+        /// <summary>
+        /// Сброс формата строки для всех пользователей
+        /// </summary>
+        public override ServerResult ResetAll()
+        {
+            ClientLogger.Debug("Сбрасываем формат строки для всех пользователей через WEB-сервис");
+            return ResetOnWebService(new[] { m_settingCode, PropertyDescription[1], m_users.CurrentUid }, true);
+        }
     }
 }

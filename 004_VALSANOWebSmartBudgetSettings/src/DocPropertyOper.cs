@@ -1318,7 +1318,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 				if (!resultInfo.S)
 					return resultInfo;
 
-				ServerQueryResult result = resultInfo.Service.FuncUpdate(SmartClientSettings.ConnectionString, parentLink, oid, funcType);
+				ServerQueryResult result = resultInfo.Service.FuncUpdate(SmartClientSettings.ConnectionString, oid, funcType, parentLink);
 				if (!result.S)
 				{
 					ClientLogger.Error(string.Format("Ошибка на сервисе при обновлении функции {0}", result.L));
@@ -1805,6 +1805,24 @@ namespace VALSANO.Web.SmartBudget.Settings
 				m_operData = null;
 				return ServiceWrapper.GetResultObject(null, e);
 			}
+		}
+
+		/// <summary>
+		/// Сброс значения параметра пользователя к значению по умолчанию (сам автомат общий)
+		/// </summary>
+		public override ServerResult ResetUserProperty()
+		{
+			ClientLogger.Debug("Сбрасываем значение автомата через WEB-сервис");
+			return ResetOnWebService(new[] {m_settingCode, PropertyDescription[1], m_users.CurrentUid}, false);
+		}
+
+		/// <summary>
+		/// Сброс значения параметра для всех пользователей
+		/// </summary>
+		public override ServerResult ResetAll()
+		{
+			ClientLogger.Debug("Сбрасываем значение автомата для всех пользователей через WEB-сервис");
+			return ResetOnWebService(new[] {m_settingCode, PropertyDescription[1], m_users.CurrentUid}, true);
 		}
 
 		#endregion

@@ -622,6 +622,24 @@ namespace VALSANO.Web.SmartBudget.Settings
                 return ServiceWrapper.GetResultObject(null, e);
             }
         }
+
+        /// <summary>
+        /// Сброс выбора пользователя к значению по умолчанию
+        /// </summary>
+        public override ServerResult ResetUserProperty()
+        {
+            ClientLogger.Debug("Сбрасываем значение данных типа REFER через Web-сервис");
+            return ResetOnWebService(m_parametres, false);
+        }
+
+        /// <summary>
+        /// Сброс выбора для всех пользователей
+        /// </summary>
+        public override ServerResult ResetAll()
+        {
+            ClientLogger.Debug("Сбрасываем значение данных типа REFER для всех пользователей через Web-сервис");
+            return ResetOnWebService(m_parametres, true);
+        }
         #endregion
     }
 }

@@ -62,6 +62,29 @@ namespace VALSANO.Web.SmartBudget.Settings
         private static UltraTreeNode m_foundNode;
 
         /// <summary>
+        /// Индексы полей в описании свойства настройки
+        /// </summary>
+        public enum PREDEF_FIELDS
+        {
+            /// <summary>
+            /// Код свойства
+            /// </summary>
+            SETTING_PROP = 1,
+            /// <summary>
+            /// Тип свойства
+            /// </summary>
+            TYPE_CODE = 2,
+            /// <summary>
+            /// Пользователь, установивший значение
+            /// </summary>
+            WRITER = 3,
+            /// <summary>
+            /// Значение свойства; за ним варианты выбора CASE/MCASE
+            /// </summary>
+            VALUE = 5
+        }
+
+        /// <summary>
         /// Надпись 'Не определен'
         /// </summary>
         /// <returns>Строка</returns>

@@ -43,7 +43,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         private Infragistics.Win.UltraWinTree.UltraTreeNode m_currentNode;
         private bool m_nodeChanged;
         private bool m_saveResult;
-        private readonly KSCommon.StatusBarManager m_statusmanager;
+        private readonly StatusBarManager m_statusmanager;
 
         /// <summary>
         /// Освобождение ресурсов
@@ -558,7 +558,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             m_property = fmtProperty;
             DataChanged = false;
             LoadBounds();
-            m_statusmanager = new KSCommon.StatusBarManager(statusBar, IsBusy);
+            m_statusmanager = new StatusBarManager(statusBar, IsBusy);
         }
 
         /// <summary>

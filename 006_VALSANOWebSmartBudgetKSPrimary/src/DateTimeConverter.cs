@@ -24,7 +24,11 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
             /// <summary>
             /// ГГГГ.ММ.ДД
             /// </summary>
-            YMDP = 3
+            YMDP = 3,
+            /// <summary>
+            /// Краткий формат даты текущей культуры (как ToShortDateString)
+            /// </summary>
+            YAMDA = 4
         }
 
         /// <summary>
@@ -95,6 +99,9 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
 
                 return year + month + day;
             }
+
+            if (dateFormat == SmartDateFormat.YAMDA)
+                return DateTime.Parse(date).ToString("yyyyMMdd");
 
             // YMDP is not converted and gives an empty string.
             return "";

@@ -224,12 +224,12 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
                         // the naming that ZipDirectory uses.
                         if (entry.Name.EndsWith(Path.DirectorySeparatorChar.ToString()))
                         {
-                            string path = string.Format(@"{0}{1}{2}", dirPath.Trim(Path.DirectorySeparatorChar),
+                            string path = string.Format(@"{0}{1}{2}", dirPath.TrimEnd(Path.DirectorySeparatorChar),
                                                         Path.DirectorySeparatorChar,
                                                         entry.Name.Trim(Path.DirectorySeparatorChar));
                             // Entries such as "..\x" that resolve outside the target folder are
                             // rejected before anything is created.
-                            if (!IsPathInsideDirectory(dirPath.Trim(Path.DirectorySeparatorChar), path))
+                            if (!IsPathInsideDirectory(dirPath.TrimEnd(Path.DirectorySeparatorChar), path))
                                 throw new IOException(string.Format("Элемент архива {0} указывает за пределы выходного каталога", entry.Name));
                             if (!Directory.Exists(path))
                                 Directory.CreateDirectory(path);
@@ -238,10 +238,10 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
 
                         // The entry name is used without trimming, which differs from the folder
                         // branch above.
-                        currentFile = string.Format(@"{0}{1}{2}", dirPath.Trim(Path.DirectorySeparatorChar),
+                        currentFile = string.Format(@"{0}{1}{2}", dirPath.TrimEnd(Path.DirectorySeparatorChar),
                                                     Path.DirectorySeparatorChar, entry.Name);
 
-                        if (!IsPathInsideDirectory(dirPath.Trim(Path.DirectorySeparatorChar), currentFile))
+                        if (!IsPathInsideDirectory(dirPath.TrimEnd(Path.DirectorySeparatorChar), currentFile))
                             throw new IOException(string.Format("Элемент архива {0} указывает за пределы выходного каталога", entry.Name));
 
                         // Parent folders are created because the archive may hold no separate

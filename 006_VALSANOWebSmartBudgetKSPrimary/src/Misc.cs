@@ -31,7 +31,7 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
         /// <summary>
         /// Проверяет объект на пустоту
         /// </summary>
-        public static bool IsStringEmpty(object stringA)
+        public static bool IsStringEmpty(this object stringA)
         {
             // Whitespace-only values count as empty, and so does any object whose ToString gives
             // an empty or blank string.

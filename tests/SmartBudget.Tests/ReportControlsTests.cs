@@ -58,7 +58,7 @@ namespace SmartBudget.Tests
 
             Assert.True(rc.ReportType);
             Assert.Equal(new[] { 11, 12 }, otbors.Select(o => o.Link));
-            Assert.Equal("DICT_LS_CLOSE", otbors[0].DictCode);
+            Assert.Equal("DICT_LS", otbors[0].DictCode);
             Assert.Equal("501,502", otbors[0].SelectedLinks);
             Assert.Equal(1, otbors[0].Required);
             Assert.Equal("DICT_ORG", otbors[1].DictCode);

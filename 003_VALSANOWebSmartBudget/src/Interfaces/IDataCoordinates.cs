@@ -9,6 +9,10 @@ namespace VALSANO.Web.SmartBudget.Interfaces
         string Field { get; set; }
         bool IsEmpty();
         /// <summary>
+        /// Номер строки таблицы (у одиночной координаты - 0)
+        /// </summary>
+        int GetRowNum();
+        /// <summary>
         /// Создание новых коорлинат
         /// </summary>
         /// <param name="newAlias">Новый псевдоним</param>

@@ -1,9 +1,10 @@
 namespace VALSANO.Web.SmartBudget.Interfaces
 {
     /// <summary>
-    /// Объект, который ObjectManager хранит в кэше пользователя
+    /// Объект, который ObjectManager хранит в кэше пользователя (и загружает: результат загрузки -
+    /// в LoadResult)
     /// </summary>
-    public interface IManagableObject
+    public interface IManagableObject : ILoadResult
     {
         /// <summary>
         /// Имя файла кэша объекта (без расширения)

@@ -1,8 +1,5 @@
 using System;
-using KSPrimary;
 using KSCommon;
-using KSCommon.Misc;
-using KSBase;
 using System.Data;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.KSPrimary;

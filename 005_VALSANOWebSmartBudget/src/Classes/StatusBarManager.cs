@@ -104,13 +104,23 @@ namespace VALSANO.Web.SmartBudget.Classes
                 progress.ProgressBarInfo.Label = text;
             if (showProgress)
                 ShowProgress = true;
-            m_timer.Enabled = m_showProgress && m_animate;
+            // Работу формы без показа хода (isBusy) таймер проверяет, пока она не закончится
+            m_timer.Enabled = (m_showProgress && m_animate) || m_isBusy != null;
         }
 
         private void TimerTick(object sender, EventArgs e)
         {
+            if (!m_showProgress)
+            {
+                if (m_isBusy == null || !m_isBusy())
+                {
+                    m_timer.Enabled = false;
+                    SetStatusText("Готово");
+                }
+                return;
+            }
             UltraStatusPanel progress = GetPanel(PROGRESS_PANEL);
-            if (progress == null)
+            if (progress == null || !m_animate)
                 return;
             int max = progress.ProgressBarInfo.Maximum > 0 ? progress.ProgressBarInfo.Maximum : 100;
             progress.ProgressBarInfo.Value = (progress.ProgressBarInfo.Value + Math.Max(1, max / 20)) % (max + 1);

@@ -13,6 +13,8 @@ namespace VALSANO.Web.SmartBudget.Forms
     using VALSANO.Web.SmartBudget.KSCommon;
     using VALSANO.Web.SmartBudget.KSPrimary;
     using VALSANO.Web.SmartBudget.Service;
+    using ServerResult = global::KSCommon.Services.ServerResult;
+    using ServerQueryResult = global::KSCommon.Services.ServerQueryResult;
 
 
 

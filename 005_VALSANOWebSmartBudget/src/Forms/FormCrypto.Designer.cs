@@ -10,7 +10,6 @@ using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSCommon;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.BrateVik;
-using VALSANO.Web.SmartBudget.KSDocuments;
 using VALSANO.Web.SmartBudget.KSPrimary;
 
 namespace VALSANO.Web.SmartBudget.Forms
@@ -295,7 +294,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         /// </summary>
         private void FormCrypto_Load(object sender, EventArgs e)
         {
-            m_isPrimary = "DOCUMENT_MODE_PRIMARY_IMAGE".Equals(m_documentCode, StringComparison.InvariantCultureIgnoreCase);
+            m_isPrimary = PrimaryDocumentSchema.PRIMARY_OBJECT_CODE.Equals(m_documentCode, StringComparison.InvariantCultureIgnoreCase);
 
             LoadSignInfo();
         }

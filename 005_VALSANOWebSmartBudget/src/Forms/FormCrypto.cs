@@ -4,7 +4,6 @@ using VALSANO.Web.SmartBudget.DocumentClasses;
 using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.BrateVik;
-using VALSANO.Web.SmartBudget.KSDocuments;
 using VALSANO.Web.SmartBudget.KSPrimary;
 using KSCommon.Services;
 

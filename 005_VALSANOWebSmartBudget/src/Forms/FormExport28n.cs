@@ -17,6 +17,9 @@ namespace VALSANO.Web.SmartBudget.Forms
   using VALSANO.Web.SmartBudget.KSCommon;
   using VALSANO.Web.SmartBudget.KSPrimary;
   using global::KSCommon.Services;
+  using DateTimeConverter = VALSANO.Web.SmartBudget.KSPrimary.DateTimeConverter;
+  using ServerResult = global::KSCommon.Services.ServerResult;
+  using ServerQueryResult = global::KSCommon.Services.ServerQueryResult;
 
   public class FormExport28n : BoundsStorableForm
   {

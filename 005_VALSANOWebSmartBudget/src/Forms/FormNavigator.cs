@@ -93,7 +93,6 @@ namespace VALSANO.Web.SmartBudget.Forms
                 if (Misc.GetDirectorySize(commonDir) == 0)
                     return;
 
-#if MAINTENANCE
                 // Копируем
                 FormSelectTemporary.CopyDirectory(commonDir, backupDir, false);
                     
@@ -107,7 +106,6 @@ namespace VALSANO.Web.SmartBudget.Forms
                     ClientLogger.Error(string.Format("Ошибка архивации бэкапа {0}", backupPath));
                 // Удаляем каталог
                 Directory.Delete(backupDir, true);
-#endif
             }
             catch (Exception e1)
             {
@@ -251,12 +249,8 @@ namespace VALSANO.Web.SmartBudget.Forms
             // and anything else opens as a document list.
             if (docName.StartsWith("NASTR_", StringComparison.InvariantCultureIgnoreCase))
             {
-#if DOC_SETTINGS
                 var showSet = new ShowDocumentSettings();
                 showSet.Execute(new object[] { docName });
-#else
-                MessageBox.Show("Модуль настроек документа в разработке");
-#endif
                 return;
             }
 
@@ -281,15 +275,11 @@ namespace VALSANO.Web.SmartBudget.Forms
                                                  utNavigator.SelectedNodes[0].Text));
 
 
-#if REPORTS
                 var report = new FormNewReport();
                 var reportQuery = new ReportClass(report, "null", utNavigator.SelectedNodes[0].Key, docName, "excel");
                 reportQuery.getToolBar();
                 reportQuery.getReportControls();
                 reportQuery.Draw();
-#else
-                MessageBox.Show("Модуль отчетов в разработке");
-#endif
 
                 return;
             }
@@ -297,23 +287,15 @@ namespace VALSANO.Web.SmartBudget.Forms
             if (docName.Equals("PROTOCOLS_EOD_TAX_OUT", StringComparison.InvariantCultureIgnoreCase))
             {
                 ClientLogger.Debug("Открытие формы выгрузки документов 28Н");
-#if MAINTENANCE
                 var frm = new FormExport28n();
                 frm.ShowDialog();
-#else
-                MessageBox.Show("Модуль выгрузки документов 28Н в разработке");
-#endif
                 return;
             }
 
             ClientLogger.Debug(string.Format("Открытие формы редактирования документа [{0}]", docName));
 
-#if DOCUMENT_LIST
             var editForm = new FormDocList(docName, utNavigator.SelectedNodes[0].Key);
             editForm.Show();
-#else
-            MessageBox.Show("Модуль списка документов в разработке");
-#endif
         }
 
         private static object NavigatorArgResolver(string s, string key, string[] strings)
@@ -493,12 +475,8 @@ namespace VALSANO.Web.SmartBudget.Forms
                 return;
             }
             ClientLogger.Debug(string.Format("Открытие формы настроек документа [{0}]", docName));
-#if DOC_SETTINGS
             var showSet = new ShowDocumentSettings();
             showSet.Execute(new object[] { docName });
-#else
-            MessageBox.Show("Модуль настроек документа в разработке");
-#endif
         }
 
         /// <summary>

@@ -818,10 +818,10 @@ namespace VALSANO.Web.SmartBudget.Forms
 
 					DateTimePicker dateTimePicker1 = new DateTimePicker();
 					dateTimePicker1.Name = rcc.Code;
+					dateTimePicker1.Format = DateTimePickerFormat.Short;
 					dateTimePicker1.Text = rcc.Value;
                     dateTimePicker1.Top = lblNameDB.Top;
                     dateTimePicker1.Left = lblNameDB.Left + lblNameDB.Width + tab;
-					dateTimePicker1.Format = DateTimePickerFormat.Short;
                     dateTimePicker1.Width = 100;
 					fon.Controls.Add(dateTimePicker1);
                     dateTimePicker1.Enabled = rcc.Enabled;

@@ -1942,7 +1942,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     KSBase.ClientLogger.Warn("Выгрузка ДБФ");
                     Allabex.Reports.ExportDBF ep =
                         new Allabex.Reports.ExportDBF("", d, "", null, "", null,
-                        VALSANO.Web.SmartBudget.Service.Mapper.DBFPath, Service.Mapper.ReportsPath, "", 0);
+                        VALSANO.Web.SmartBudget.Service.Mapper.DBFPath, Service.Mapper.ReportsPath, "", 4);
                     int res = ep.createReport(s, "", null, "none", dsPath);
                     if (res == -1)
                     {

@@ -23,12 +23,8 @@ namespace VALSANO.Web.SmartBudget.Forms
         private bool m_accountSelected = true;
         private bool m_forceDownload;
         private DateManager m_userDate;
-#if MAINTENANCE
         private Classes.PersonalAccount m_personalAccount;  
-#endif
-#if DOCUMENT_LIST
         private FormMessage m_form;
-#endif
         public FormSettings()
         {
             InitializeComponent();
@@ -129,13 +125,9 @@ namespace VALSANO.Web.SmartBudget.Forms
             m_forceDownload = SmartClientSettings.ForceComplexSettings ? true : forceDownload;
             // Выводим расчетный период по умолчанию
             m_userDate = DateManager.GetDateManager();
-#if MAINTENANCE
             m_personalAccount = new Classes.PersonalAccount();
-#endif
             m_userDate.Saved += UserDateSavedHandler;
-#if MAINTENANCE
             m_personalAccount.Saved += AccountSavedHandler;
-#endif
             ObjectManager manager = ObjectManager.PrepareManager(m_userDate);
             if (manager != null)
             {
@@ -183,7 +175,6 @@ namespace VALSANO.Web.SmartBudget.Forms
             udteEnd.Value = m_userDate.End;
             EnableControlsEventHandling();
             
-#if MAINTENANCE
             // Читаем лицевой счёт по умолчанию
             ObjectManager manager = ObjectManager.PrepareManager(m_personalAccount);
             if (manager == null)
@@ -195,7 +186,6 @@ namespace VALSANO.Web.SmartBudget.Forms
             manager.ForceDownload = m_forceDownload;
             manager.Loaded += AccountRecieved;
             manager.LoadWithProgress();
-#endif
         }
         
         private void GetRepGenFormat()
@@ -254,9 +244,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         private void AccountRecieved(ILoadResult obj, object result)
         {
             CommonUtils.ShowErrMsg(obj, "Ошибка получения лицевого счета по умолчанию. ");
-#if MAINTENANCE
             personalAccountEdit.Text = m_personalAccount.Account;
-#endif
         }
 
         private void ShowSettings()
@@ -436,12 +424,8 @@ namespace VALSANO.Web.SmartBudget.Forms
 
         private void ubUpdateDictionary_Click(object sender, EventArgs e)
         {
-#if MAINTENANCE
             FormDictionaryUpdateNew fduForm = new FormDictionaryUpdateNew();
             fduForm.ShowDialog();
-#else
-            MessageBox.Show("Модуль обновления справочников в разработке");
-#endif
         }
 
         private void DisableControlsEventHandling()
@@ -490,9 +474,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 MessageBox.Show("Ошибка записи расчетного периода на сервер.","Ошибка", MessageBoxButtons.OK,
                                 MessageBoxIcon.Error);
             }
-#if MAINTENANCE
             m_personalAccount.SaveToServer();
-#endif
         }
 
         private static void AccountSavedHandler(object sender, OperationResult result)
@@ -565,14 +547,10 @@ namespace VALSANO.Web.SmartBudget.Forms
 
         private void ubTemporaryFiles_Click(object sender, EventArgs e)
         {
-#if MAINTENANCE
             using (FormSelectTemporary form = new FormSelectTemporary(showLocalCheckBox.Checked,allowConfigDeleteCheckBox.Checked))
             {
                 form.ShowDialog();
             }
-#else
-            MessageBox.Show("Модуль управления кэшем в разработке");
-#endif
         }
         //Определяет расположение файла лога приложения
         private static string DetermineLogPath()
@@ -637,23 +615,17 @@ namespace VALSANO.Web.SmartBudget.Forms
             // The account is resolved only if the text was typed by hand after the last selection.
             // TextChanged clears the flag, and picking from the dialog sets it again.
             if (m_accountSelected) return;
-#if MAINTENANCE
             // SetAccount returns the normalised account, which may differ from what was typed. The
             // field shows that returned value.
             personalAccountEdit.Text = m_personalAccount.SetAccount(personalAccountEdit.Text);
-#endif
             m_accountSelected = true;
         }
 
         private void selectAccountButton_Click(object sender, EventArgs e)
         {
-#if MAINTENANCE
             if (!m_personalAccount.SelectAccount()) return;
             personalAccountEdit.Text = m_personalAccount.Account;
             m_accountSelected = true;
-#else
-            MessageBox.Show("Модуль выбора лицевого счета в разработке");
-#endif
         }
 
         private void registerButton_Click(object sender, EventArgs e)
@@ -726,10 +698,8 @@ namespace VALSANO.Web.SmartBudget.Forms
             // closes that message. If the work finishes first, m_form is still null, the close is
             // skipped, and the dialog stays open.
             m_currentWorker = Utils.StartToWork(clearCacheWorkHandler, clearCacheCompleteHandler, null);
-#if DOCUMENT_LIST
             m_form = new FormMessage("Внимание", "Очистка кэша");
             m_form.ShowDialog();
-#endif
         }
 
         private static void clearCacheWorkHandler(object sender, DoWorkEventArgs e)
@@ -740,21 +710,15 @@ namespace VALSANO.Web.SmartBudget.Forms
         private void clearCacheCompleteHandler(object sender, RunWorkerCompletedEventArgs e)
         {
             m_currentWorker = null;
-#if DOCUMENT_LIST
             // This guards against completion arriving before m_form was assigned.
             if (m_form == null) return;
             m_form.Close();
             m_form = null;
-#endif
         }
 
         private void execWebService_Click(object sender, EventArgs e)
         {
-#if MAINTENANCE
             Administrative.ExecOpers(clearCacheBox.Checked,clearTempBox.Checked,checkPrimary.Checked);
-#else
-            MessageBox.Show("Модуль администрирования в разработке");
-#endif
         }
 
         private void clearCacheBox_CheckedChanged(object sender, EventArgs e)
@@ -766,12 +730,8 @@ namespace VALSANO.Web.SmartBudget.Forms
 
         private void backupButton_Click(object sender, EventArgs e)
         {
-#if MAINTENANCE
             FormRestoreCache formRestore=new FormRestoreCache();
             formRestore.ShowDialog();
-#else
-            MessageBox.Show("Модуль восстановления кэша в разработке");
-#endif
         }
     }
 }

@@ -78,6 +78,9 @@ namespace VALSANO.Web.SmartBudget.Forms {
 		private Infragistics.Win.UltraWinTabControl.UltraTabPageControl ultraTabPageControl3;
 		private Infragistics.Win.UltraWinTabControl.UltraTabPageControl ultraTabPageControl4;
 		private System.Windows.Forms.WebBrowser protocolBrowser;
+		// Без встроенного браузера (Mono) протокол показывается текстом; путь показанного протокола
+		private TextBox protocolText;
+		private string m_protocolPath;
 
 		/// <summary>
 		/// Indexes m_documents by position through m_currentDocument; that index must be below
@@ -121,7 +124,9 @@ namespace VALSANO.Web.SmartBudget.Forms {
 				Close();
 				return;
 			}
+			Directory.CreateDirectory(Mapper.ProtocolsPath);
 			protocolBrowser.Navigate(new Uri("about:blank"));
+			protocolText = HtmlText.AttachTextView(protocolBrowser);
 			tabControl.Tabs[2].Visible = false;
 
 			ultraDataSource = new UltraDataSource();
@@ -583,11 +588,7 @@ namespace VALSANO.Web.SmartBudget.Forms {
 								string cPath = GetControlProtocolPath(link);
 								// A new path is navigated to; the path already shown is refreshed,
 								// since its file may have just been rewritten.
-								if (protocolBrowser.Url == null || protocolBrowser.Url.AbsoluteUri.Equals("about:blank", StringComparison.InvariantCultureIgnoreCase) || !protocolBrowser.Url.AbsoluteUri.Equals(cPath, StringComparison.InvariantCultureIgnoreCase)) {
-									protocolBrowser.Navigate(new Uri(cPath));
-								} else {
-									protocolBrowser.Refresh();
-								}
+								ShowProtocolFile(cPath);
 							}
 							break;
 						}
@@ -596,11 +597,7 @@ namespace VALSANO.Web.SmartBudget.Forms {
 							SaveDocumentResult res = tag[0] as SaveDocumentResult;
 							if (res != null) {
 								string cPath = GetSaveProtocolPath(link);
-								if (protocolBrowser.Url == null || protocolBrowser.Url.AbsoluteUri.Equals("about:blank", StringComparison.InvariantCultureIgnoreCase) || !protocolBrowser.Url.AbsoluteUri.Equals(cPath, StringComparison.InvariantCultureIgnoreCase)) {
-									protocolBrowser.Navigate(new Uri(cPath));
-								} else {
-									protocolBrowser.Refresh();
-								}
+								ShowProtocolFile(cPath);
 							}
 							break;
 						}
@@ -610,11 +607,7 @@ namespace VALSANO.Web.SmartBudget.Forms {
 							SignDocumentResult signRes = tag.Length > 1 ? tag[1] as SignDocumentResult : null;
 							if (signRes != null) {
 								string cryptoPath = GetCryptoProtocolPath(link);
-								if (protocolBrowser.Url == null || protocolBrowser.Url.AbsoluteUri.Equals("about:blank", StringComparison.InvariantCultureIgnoreCase) || !protocolBrowser.Url.AbsoluteUri.Equals(cryptoPath, StringComparison.InvariantCultureIgnoreCase)) {
-									protocolBrowser.Navigate(new Uri(cryptoPath));
-								} else {
-									protocolBrowser.Refresh();
-								}
+								ShowProtocolFile(cryptoPath);
 							}
 						}
 						break;
@@ -625,10 +618,34 @@ namespace VALSANO.Web.SmartBudget.Forms {
 			}
 		}
 
+		/// <summary>
+		/// Показывает файл протокола path: новый путь открывается, уже показанный обновляется (файл
+		/// мог быть только что перезаписан)
+		/// </summary>
+		private void ShowProtocolFile(string path) {
+			m_protocolPath = path;
+			if (protocolText != null) {
+				protocolText.Text = HtmlText.FileToText(path);
+				return;
+			}
+			if (protocolBrowser.Url == null || protocolBrowser.Url.AbsoluteUri.Equals("about:blank", StringComparison.InvariantCultureIgnoreCase) || !protocolBrowser.Url.AbsoluteUri.Equals(path, StringComparison.InvariantCultureIgnoreCase)) {
+				protocolBrowser.Navigate(new Uri(path));
+			} else {
+				protocolBrowser.Refresh();
+			}
+		}
+
+		/// <summary>
+		/// Файл показанного протокола; null - не показан
+		/// </summary>
+		private string ProtocolFile {
+			get { return protocolBrowser.Url != null && protocolBrowser.Url.IsAbsoluteUri && protocolBrowser.Url.IsFile ? protocolBrowser.Url.LocalPath : m_protocolPath; }
+		}
+
 		private void OpenWithExcel(string fileName) {
 			// The copy is named from the browser's current file, not from the fileName argument;
 			// the caller passes that same path.
-			string excelName = Utils.GetUtcAppendedFileName(protocolBrowser.Url.LocalPath);
+			string excelName = Utils.GetUtcAppendedFileName(fileName);
 			try {
 				File.Copy(fileName, excelName);
 			} catch (Exception ex) {
@@ -674,13 +691,13 @@ namespace VALSANO.Web.SmartBudget.Forms {
 					PrintProtocol();
 					break;
 				case "btExcel":
-					if (protocolBrowser.Url != null) {
-						OpenWithExcel(protocolBrowser.Url.LocalPath);
+					if (ProtocolFile != null) {
+						OpenWithExcel(ProtocolFile);
 					}
 					break;
 				case "btWord":
-					if (protocolBrowser.Url != null && tabControl.ActiveTab.Index == 0) {
-						OpenWithWord(protocolBrowser.Url.LocalPath);
+					if (ProtocolFile != null && tabControl.ActiveTab.Index == 0) {
+						OpenWithWord(ProtocolFile);
 					}
 					break;
 				case "btExit":
@@ -690,6 +707,15 @@ namespace VALSANO.Web.SmartBudget.Forms {
 		}
 
 		private void PrintProtocol() {
+			if (protocolText != null) {
+				try {
+					HtmlText.Print(protocolText.Text, Text);
+				} catch (Exception ex) {
+					ClientLogger.Error("Ошибка печати протокола", ex);
+					MessageBox.Show("Ошибка печати.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+				return;
+			}
 			protocolBrowser.ShowPrintDialog();
 		}
 

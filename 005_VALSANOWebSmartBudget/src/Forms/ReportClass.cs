@@ -653,7 +653,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     ClientLogger.Warn(String.Format("Выгрузка ДБФ"));
 
                     #region ДБФ
-                    ExportDBF exl = new ExportDBF(string.Empty, data, string.Empty, null, string.Empty, null, Mapper.DBFPath, Mapper.ReportsPath, string.Empty, 0);
+                    ExportDBF exl = new ExportDBF(string.Empty, data, string.Empty, null, string.Empty, null, Mapper.DBFPath, Mapper.ReportsPath, string.Empty, 4);
                     int tmpTemlNameIndex = exl.createReport(templ, string.Empty, null, "none", repParam);
                     #region Ошибки в настройках
                     // -1 from createReport means the template name could not be resolved. The

@@ -64,7 +64,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
-#if DOCUMENT_CARD
     [CallParameters("DOC_SCHEMA, DOC_LIST")]
     public class NewDocument : IPluginInterface
     {
@@ -101,7 +100,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return EditDocumentBase.Exec(callParameters[0] as String, callParameters[1] as Interfaces.IDocumentSchema, callParameters[2] as Interfaces.IDocumentList, callParameters[3] as Form);
         }
     }
-#endif
 
     /// <summary>
     /// This command takes no parameters, so the parameter check is not called.
@@ -117,7 +115,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
-#if DOCUMENT_LIST
     [CallParameters("FORM, LINK")]
     public class CopyDocuments : IPluginInterface
     {
@@ -177,9 +174,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return DeleteDocumentsBase.Exec(callParameters[0] as string, (FormDocList) callParameters[1]);
         }
     }
-#endif
 
-#if REPORTS
     [CallParameters("FORM")]
     public class PrintReport : IPluginInterface
     {
@@ -327,7 +322,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
     [CallParameters("")]
     public class PrintList : IPluginInterface
@@ -339,7 +333,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
-#if DOCUMENT_CARD
     [CallParameters("DOCUMENT")]
     public class SaveDocument : IPluginInterface
     {
@@ -398,9 +391,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
         }
     }
-#endif
 
-#if DOCUMENT_LIST
     [CallParameters("DOC_LIST")]
     public class GridSelectAll : IPluginInterface
     {
@@ -513,9 +504,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
-#if DOCUMENT_CARD
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS, DOC_LIST, FORM")]
     public class TransferToServer : IPluginInterface
     {
@@ -576,7 +565,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
 
     [CallParameters("FORM")]
@@ -590,17 +578,14 @@ namespace VALSANO.Web.SmartBudget.Plugins
             {
                 ((FormNavigator)callParameters[0]).UpdateFromServer();
             }
-#if DOCUMENT_LIST
             else
             {
                 ((FormDocList)callParameters[0]).LoadDocumentListFromServer();
             }
-#endif
             return null;
         }
     }
 
-#if DOCUMENT_LIST
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS, FORM")]
     public class ViewPrimaryDocument : ViewPrimaryDocumentBase, IPluginInterface
     {
@@ -612,9 +597,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
                                                  callParameters[2] as FormDocList);
         }
     }
-#endif
 
-#if CRYPTO
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS, DOC_LIST, FORM")]
     public class SignDocumentList : IPluginInterface
     {
@@ -674,7 +657,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
 #if EDE
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS")]
@@ -715,7 +697,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 #endif
-#if DOCUMENT_CARD
     [CallParameters("DOCUMENT, ARGS")]
     public class MoveCandidates : IPluginInterface
     {
@@ -738,7 +719,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
 #if EDE
     [CallParameters("DOC_LIST, FORM")]

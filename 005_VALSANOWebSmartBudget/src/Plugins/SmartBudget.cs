@@ -10,10 +10,8 @@ using VALSANO.Web.SmartBudget.DocumentClasses;
 using VALSANO.Web.SmartBudget.Forms;
 using VALSANO.Web.SmartBudget.Service;
 using VALSANO.Web.SmartBudget.Interfaces;
-using VALSANO.Web.SmartBudget.Signatures;
 using VALSANO.Web.SmartBudget.KSPrimary;
 using VALSANO.Web.SmartBudget.Settings;
-using VALSANO.Web.SmartBudget.SignaturesUtils;
 
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinTabControl;
@@ -194,6 +192,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
+#if ACCOUNT_STATE
     /// <summary>
     /// Вызывает окно предварительного просмотра перед печатью и печать выходных форм.
     /// Вызывается с параметрами - GRID, CODE, EXPORT_DATA
@@ -217,6 +216,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
+#endif
     /// <summary>
     /// Считает сумму по строкам грида 
     /// Вызывается с параметрами - GRID
@@ -546,6 +546,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
+#if ACCOUNT_STATE
     /// <summary>
     /// Вызывает окно состояния ЛС.
     /// </summary>
@@ -582,6 +583,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
+#endif
     [CallParametersAttribute("ACTIVE_LINKS, FORM")]
     public class CopyBoToPp : CopyBoToPpBase, IPluginInterface
     {
@@ -659,6 +661,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
+#if ACCOUNT_STATE
     /// <summary>
     /// Вызывает окно состояния БО.
     /// </summary>
@@ -683,4 +686,5 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
         #endregion
     }
+#endif
 }

@@ -112,11 +112,16 @@ namespace VALSANO.Web.SmartBudget.Service
         }
 
         /// <summary>
-        /// Схемы отчетов
+        /// Схемы отчетов: шаблоны и модули, загруженные с сервера (папка создается при обращении)
         /// </summary>
         public static string ReportsPath
         {
-            get { return Path.Combine(UserCachePath, "Reps"); }
+            get
+            {
+                string path = Path.Combine(UserCachePath, "Reps");
+                Directory.CreateDirectory(path);
+                return path;
+            }
         }
 
         /// <summary>

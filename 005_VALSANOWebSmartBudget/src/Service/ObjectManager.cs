@@ -450,6 +450,9 @@ namespace VALSANO.Web.SmartBudget.Service
                 folder = Path.Combine(Mapper.UserCachePath, "PrimDoclists");
             else if (id.EndsWith("_list", StringComparison.InvariantCultureIgnoreCase))
                 folder = Path.Combine(Mapper.UserCachePath, "Doclists");
+            else if (id.IndexOf('#') > 0)
+                // Локальные документы: код#линк
+                folder = Mapper.LocalDocsPath;
             else
                 folder = Mapper.UserCachePath;
             foreach (char c in Path.GetInvalidFileNameChars())

@@ -703,10 +703,16 @@ namespace Allabex.Reports
             OdbcCommand comm1 = new OdbcCommand();
             OdbcDataAdapter dapt1 = new OdbcDataAdapter();
             dapt1.MissingSchemaAction = MissingSchemaAction.AddWithKey;
-            OleDbConnection oCon = new OleDbConnection(string.Format(@"Collating Sequence=MACHINE;User ID=;DSN=;Password=;Provider=VFPOLEDB.1;Cache Authentication=False;Data Source={0};Mask Password=False;Mode=Share Deny None;Extended Properties=;Encrypt Password=False", pathDbf));
-            oCon.Open();
-            oCon.Close();
-            oCon.ConnectionString = string.Format(@"Collating Sequence=RUSSIAN;User ID=;DSN=;Password=;Provider=VFPOLEDB.1;Cache Authentication=False;Data Source={0};Mask Password=False;Mode=Share Deny None;Extended Properties=;Encrypt Password=False", pathDbf);
+            // The COM writer (modes 4 and 5) needs no OLE DB connection; under Mono a new
+            // OleDbConnection throws, and again in its finalizer.
+            OleDbConnection oCon = null;
+            if (exportMethod < 4)
+            {
+                oCon = new OleDbConnection(string.Format(@"Collating Sequence=MACHINE;User ID=;DSN=;Password=;Provider=VFPOLEDB.1;Cache Authentication=False;Data Source={0};Mask Password=False;Mode=Share Deny None;Extended Properties=;Encrypt Password=False", pathDbf));
+                oCon.Open();
+                oCon.Close();
+                oCon.ConnectionString = string.Format(@"Collating Sequence=RUSSIAN;User ID=;DSN=;Password=;Provider=VFPOLEDB.1;Cache Authentication=False;Data Source={0};Mask Password=False;Mode=Share Deny None;Extended Properties=;Encrypt Password=False", pathDbf);
+            }
             string fields = "";
             string fields1 = "";
             DataSet nds = new DataSet("DSF");
@@ -881,7 +887,7 @@ namespace Allabex.Reports
             }
 
 
-            if (oCon.State == ConnectionState.Open)
+            if (oCon != null && oCon.State == ConnectionState.Open)
             {
                 oCon.Close();
             }

@@ -37,7 +37,9 @@ namespace Allabex.Reports
 
         /// <summary>
         /// otborRecords holds the chosen records (OBJECT_VAR_RECORDS of the filter); dictParam is
-        /// the filter's row of the DictParam table.
+        /// the filter's row of the DictParam table. Its closecode is the CLOSE_CODE of the filter's
+        /// dictionary, the list column that holds a record's key (as for every object's list), so
+        /// the choice is made in the filter's own dictionary.
         /// </summary>
         public ReportOtbor(DataRow otbor, DataRow[] otborProperties, bool squeryType, DataTable otborRecords, DataRow dictParam)
         {
@@ -67,12 +69,6 @@ namespace Allabex.Reports
                 {
                     m_required = Convert.ToInt32(dr["value"]);
                 }
-            }
-            // The dictionary that is opened for the choice is the one the server resolved by its
-            // CLOSE_CODE; without one the filter's own dictionary code stays.
-            if (dictParam != null && dictParam["closecode"].ToString().Trim() != "")
-            {
-                m_dict_code = dictParam["closecode"].ToString().Trim();
             }
             m_selected_links = JoinRecords(otborRecords);
         }

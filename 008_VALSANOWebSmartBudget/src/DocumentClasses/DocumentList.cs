@@ -12,7 +12,6 @@ using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.KSPrimary;
 using VALSANO.Web.SmartBudget.Service;
-using VALSANO.Web.SmartBudget.UIServices;
 using KSCommon.Services;
 
 namespace VALSANO.Web.SmartBudget.DocumentClasses
@@ -950,7 +949,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             catch (Exception ex)
             {
                 ClientLogger.Error(string.Format("Ошибка при записи файла {0}", fileData[0]), ex);
-                sr = ServiceWrapper.GetResultObject(null, ex);
+                sr = (ServerQueryResult)ServiceWrapper.GetResultObject(null, ex);
             }
             finally
             {

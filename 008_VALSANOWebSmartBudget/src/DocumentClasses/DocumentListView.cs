@@ -370,7 +370,9 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
 
             // The displayed text is sent rather than the typed Value, so listeners receive a
             // string.
-            OnCellChange(new MultiRowCoord("doclist_data", e.Cell.Column.Key, e.Cell.Row.ListIndex), e.Cell.Text);
+            // The check box cell reports True/False; the list keeps "1"/"0".
+            string text = e.Cell.Column.Key.Equals("checked", StringComparison.InvariantCultureIgnoreCase) ? (e.Cell.Text == "True" ? "1" : "0") : e.Cell.Text;
+            OnCellChange(new MultiRowCoord("doclist_data", e.Cell.Column.Key, e.Cell.Row.ListIndex), text);
         }
 
         /// <summary>

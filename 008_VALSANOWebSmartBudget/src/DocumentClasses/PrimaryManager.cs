@@ -47,7 +47,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses {
 				qr.D = uniqueFileName;
 			} catch(Exception ex) {
 				ClientLogger.Error(string.Format("Ошибка при записи файла {0}", fileData[0]), ex);
-				qr=ServiceWrapper.GetResultObject(null, ex);
+				qr=(ServerQueryResult)ServiceWrapper.GetResultObject(null, ex);
 			}
 			finally {
 				// fs stays null if opening failed.

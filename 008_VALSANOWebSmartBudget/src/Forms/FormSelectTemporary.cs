@@ -675,9 +675,9 @@ namespace VALSANO.Web.SmartBudget.Forms
 
             if (destDir == null || string.IsNullOrEmpty(destDir.Trim()))
                 throw new ArgumentNullException("destDir", "Не указан каталог назначения.");
-            // Separators are trimmed from both ends of the destination path before subpaths are
+            // Separators are trimmed from the end of the destination path before subpaths are
             // appended to it.
-            destDir = destDir.Trim(Path.DirectorySeparatorChar);
+            destDir = destDir.TrimEnd(Path.DirectorySeparatorChar);
 
             if (!Directory.Exists(destDir))
                 Directory.CreateDirectory(destDir);

@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Deployment.Application;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using KSCommon.Services;
+using VALSANO.Web.SmartBudget.Classes;
+using VALSANO.Web.SmartBudget.DocumentClasses;
+using VALSANO.Web.SmartBudget.Forms;
 using VALSANO.Web.SmartBudget.Interfaces;
 using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSPrimary;
@@ -21,6 +26,11 @@ namespace VALSANO.Web.SmartBudget.KSCommon
         /// Файл с номером версии кэша пользователя (счетчик CacheCounter сервиса)
         /// </summary>
         private const string CACHE_VERSION_FILE = "cache.version";
+
+        /// <summary>
+        /// Начало кода схемы черновиков (проектов) документов
+        /// </summary>
+        public const string DRAFT_PREFIX = "DOCUMENTS_T";
 
         #region Версии
 
@@ -224,6 +234,177 @@ namespace VALSANO.Web.SmartBudget.KSCommon
                 if (!Misc.IsStringEmpty(node.InnerText))
                     Utils.ExecutePlugin(node.InnerText.Trim(), null, argResolver);
             }
+        }
+
+        #endregion
+
+        #region Документы
+
+        /// <summary>
+        /// Наименование объекта по коду (с сервиса); "" - не удалось получить
+        /// </summary>
+        public static string GetObjectName(string objectCode)
+        {
+            try
+            {
+                ServerGetResult gsr = ServiceWrapper.GetService(SmartClientSettings.ConnectionString);
+                if (!gsr.S)
+                    return "";
+                ServerQueryResult res = gsr.Service.GetObjectName(SmartClientSettings.ConnectionString, objectCode);
+                if (!res.S)
+                {
+                    ClientLogger.Error(string.Format("Ошибка получения наименования объекта [{0}]. {1}", objectCode, res.L));
+                    return "";
+                }
+                return res.D == null ? "" : res.D.ToString();
+            }
+            catch (Exception ex)
+            {
+                ClientLogger.Error(string.Format("Ошибка получения наименования объекта [{0}]", objectCode), ex);
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// Номер строки координаты (у одиночной координаты - 0)
+        /// </summary>
+        public static int GetRowNum(IDataCoordinates coord)
+        {
+            return coord == null ? -1 : coord.GetRowNum();
+        }
+
+        /// <summary>
+        /// Схема черновиков (проектов) документов: код DOCUMENTS_T...
+        /// </summary>
+        public static bool IsDraftSchema(DocumentSchema schema)
+        {
+            return schema != null && schema.ObjectCode.StartsWith(DRAFT_PREFIX, StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        /// <summary>
+        /// Есть ли среди документов links локальные (сохраненные на этом компьютере)
+        /// </summary>
+        public static bool HasLocalDocuments(DocumentSchema schema, string[] links)
+        {
+            if (links == null)
+                return false;
+            foreach (string link in links)
+            {
+                if (!Misc.IsStringEmpty(link) && new Document(schema, link, (IDocumentList)null).IsCached)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Можно ли менять документ на сервере (GetObjectFlags); message - почему нельзя
+        /// </summary>
+        public static bool IsAllowServerModify(string objectCode, string link, out string message)
+        {
+            message = "";
+            try
+            {
+                ServerGetResult gsr = ServiceWrapper.GetService(SmartClientSettings.ConnectionString);
+                if (!gsr.S)
+                {
+                    message = gsr.U;
+                    return false;
+                }
+                ServerQueryResult res = gsr.Service.GetObjectFlags(SmartClientSettings.ConnectionString, objectCode, link);
+                if (!res.S)
+                {
+                    message = res.U;
+                    ClientLogger.Error(string.Format("Ошибка получения признаков документа [{0}, {1}]. {2}", objectCode, link, res.L));
+                    return false;
+                }
+                DataTable flags = Misc.UnPackData<DataTable>(res.D as byte[]);
+                if (flags == null || flags.Rows.Count == 0)
+                    return true;
+                message = flags.Rows[0]["msg"] == DBNull.Value ? "" : flags.Rows[0]["msg"].ToString();
+                return flags.Rows[0]["can_modify"].ToString() == "1";
+            }
+            catch (Exception ex)
+            {
+                ClientLogger.Error(string.Format("Ошибка получения признаков документа [{0}, {1}]", objectCode, link), ex);
+                message = ex.Message;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Выполняет сервисный режим toolCode документов links типа objectCode; протокол
+        /// показывается
+        /// </summary>
+        public static void ExecServiceModule(string objectCode, string toolCode, string[] links)
+        {
+            try
+            {
+                ServerGetResult gsr = ServiceWrapper.GetService(SmartClientSettings.ConnectionString);
+                if (ShowErrMsg(gsr, "Ошибка выполнения сервисного режима. "))
+                    return;
+                ServerQueryResult res = gsr.Service.ExecuteServiceMode(SmartClientSettings.ConnectionString, objectCode, toolCode, links);
+                if (ShowErrMsg(res, "Ошибка выполнения сервисного режима. "))
+                    return;
+                using (FormPrint form = new FormPrint(Misc.UnPackData<string>(res.D as byte[])))
+                {
+                    form.Text = "Протокол сервисного режима";
+                    form.ShowDialog();
+                }
+            }
+            catch (Exception ex)
+            {
+                ClientLogger.Error(string.Format("Ошибка выполнения сервисного режима [{0}, {1}]", objectCode, toolCode), ex);
+                MessageBox.Show("Ошибка выполнения сервисного режима.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Располагает колонки таблицы в порядке описаний columns (колонки без описания - после)
+        /// </summary>
+        public static void OrderColumns(DataTable table, IEnumerable<ColumnDescription> columns)
+        {
+            if (table == null || columns == null)
+                return;
+            int index = 0;
+            foreach (ColumnDescription column in columns)
+            {
+                if (Misc.IsStringEmpty(column.FieldData) || !table.Columns.Contains(column.FieldData))
+                    continue;
+                DataColumn dataColumn = table.Columns[column.FieldData];
+                if (dataColumn.Ordinal < index)
+                    continue;
+                dataColumn.SetOrdinal(index++);
+            }
+        }
+
+        /// <summary>
+        /// Все элементы вида T среди элементов controls (с вложенными)
+        /// </summary>
+        public static T[] GetControls<T>(Control.ControlCollection controls) where T : Control
+        {
+            List<T> result = new List<T>();
+            if (controls == null)
+                return result.ToArray();
+            foreach (Control control in controls)
+            {
+                T found = control as T;
+                if (found != null)
+                    result.Add(found);
+                result.AddRange(GetControls<T>(control.Controls));
+            }
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// Дата из строки: дд.мм.гггг, дд.мм.гг, гггг-мм-дд или в формате системы
+        /// </summary>
+        public static bool TryParseDate(string text, out DateTime date)
+        {
+            string value = (text ?? "").Trim();
+            if (DateTime.TryParseExact(value, new[] { "dd.MM.yyyy", "d.M.yyyy", "dd.MM.yy", "d.M.yy", "yyyy-MM-dd", "dd.MM.yyyy H:mm:ss" },
+                                       CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                return true;
+            return DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out date);
         }
 
         #endregion

@@ -8,9 +8,7 @@ using VALSANO.Web.SmartBudget.KSPrimary;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.Forms;
 using VALSANO.Web.SmartBudget.Interfaces;
-#if DOCUMENT_LIST
 using VALSANO.Web.SmartBudget.DocumentClasses;
-#endif
 using VALSANO.Web.SmartBudget.Service;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.Classes;
@@ -35,7 +33,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 throw new ArgumentException("Неверное число параметров вызова плагина", "callParameters");
             }
         }
-#if DOCUMENT_LIST
 
         /// <summary>
         /// Returns one string array per list row whose close code is among links, with values in
@@ -107,10 +104,8 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 }
             }
         }
-#endif
     }
 
-#if DOCUMENT_LIST
     public class CopyDocLinkedToDraft
     {
         protected static object Exec(FormDocList form, string activeLink, DocumentSchema schema)
@@ -133,9 +128,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
-#if DOCUMENT_CARD
     public class ShowBKBase
     {
         protected static object Exec(IDocument doc, string[] arguments, IDataCoordinates coords)
@@ -186,9 +179,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
-#if DOCUMENT_LIST
     public class ViewPrimaryDocumentBase
     {
         protected static object Exec(IDocumentSchema documentSchema, string linksStr, FormDocList formDocList)
@@ -331,9 +322,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             CommonUtils.ExecServiceModule(documentSchema.ObjectCode, toolCode, links);
         }
     }
-#endif
 
-#if DOCUMENT_CARD
     public class EditInitialFormBase
     {
         protected static object Exec(string links, DocumentList docList)
@@ -369,7 +358,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
 #if ACCOUNT_STATE
     public class ExportAccStateExcelBase
@@ -409,7 +397,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
     }
 #endif
 
-#if DOCUMENT_CARD
     public class EditDocumentBase
     {
         protected static object Exec(string links, IDocumentSchema schema, IDocumentList list, Form form)
@@ -442,9 +429,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 
-#if DOCUMENT_LIST
     public class DeleteDocumentsBase
     {
         protected static object Exec(string links, FormDocList formDocumentList)
@@ -493,7 +478,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
     
 #if ACCOUNT_STATE
     public class SetAnaliticSignsBase
@@ -633,7 +617,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
     }
 #endif
     
-#if CRYPTO
     public class ViewOfflineDocBase
     {
         protected static object Exec(string selectedLinks, DocumentList docList)
@@ -679,5 +662,4 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 }

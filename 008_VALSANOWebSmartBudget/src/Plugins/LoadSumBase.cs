@@ -4,10 +4,8 @@ using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.Classes;
 using VALSANO.Web.SmartBudget.Interfaces;
 using VALSANO.Web.SmartBudget.KSPrimary;
-using VALSANO.Web.SmartBudget.Core;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.DocumentClasses;
-using VALSANO.Web.SmartBudget.Forms.MDIChildren;
 using VALSANO.Web.SmartBudget.BrateVik;
 
 namespace VALSANO.Web.SmartBudget.Plugins

@@ -226,9 +226,20 @@ namespace KSCommon.Services
 
         [SoapDocumentMethod(ServiceNamespace + "GRpD", RequestElementName = "GRpD", RequestNamespace = ServiceNamespace, ResponseElementName = "GRpDResponse", ResponseNamespace = ServiceNamespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
         [return: XmlElement("SR")]
+        public VALSANO.Web.SmartBudget.KSPrimary.ServerResult GetReportDataResult(string uN, string cS, string rpC, string lns, string pT, string pD, string nr, string ors, string rpN, string tr, string crT, string crG, string gL, string vt, byte[] rcC)
+        {
+            return (VALSANO.Web.SmartBudget.KSPrimary.ServerResult)Invoke("GetReportDataResult", new object[] { uN, cS, rpC, lns, pT, pD, nr, ors, rpN, tr, crT, crG, gL, vt, rcC })[0];
+        }
+
+        /// <summary>
+        /// Get Report Data. Сервис объявляет результат как SR, а отдает его с типом ServerQueryResult
+        /// (xsi:type), поэтому он читается KSPrimary-типом и возвращается клиентским.
+        /// </summary>
         public ServerQueryResult GetReportData(string uN, string cS, string rpC, string lns, string pT, string pD, string nr, string ors, string rpN, string tr, string crT, string crG, string gL, string vt, byte[] rcC)
         {
-            return (ServerQueryResult)Invoke("GetReportData", new object[] { uN, cS, rpC, lns, pT, pD, nr, ors, rpN, tr, crT, crG, gL, vt, rcC })[0];
+            VALSANO.Web.SmartBudget.KSPrimary.ServerResult result = GetReportDataResult(uN, cS, rpC, lns, pT, pD, nr, ors, rpN, tr, crT, crG, gL, vt, rcC);
+            VALSANO.Web.SmartBudget.KSPrimary.ServerQueryResult data = result as VALSANO.Web.SmartBudget.KSPrimary.ServerQueryResult;
+            return new ServerQueryResult(data == null ? null : data.D, result.S, result.U, result.L);
         }
 
         /// <summary>

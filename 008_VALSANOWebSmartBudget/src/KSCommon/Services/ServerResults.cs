@@ -39,25 +39,11 @@ namespace KSCommon.Services
     }
 
     /// <summary>
-    /// Результат получения прокси веб-сервиса
+    /// Результат получения прокси веб-сервиса (S, L, U - как у результата вызова, которым его и
+    /// возвращают при неудаче)
     /// </summary>
-    public class ServerGetResult
+    public class ServerGetResult : ServerResult
     {
-        /// <summary>
-        /// Успех
-        /// </summary>
-        public bool S { get; set; }
-
-        /// <summary>
-        /// Log сообщение
-        /// </summary>
-        public string L { get; set; }
-
-        /// <summary>
-        /// Пользовательское сообщение
-        /// </summary>
-        public string U { get; set; }
-
         /// <summary>
         /// Прокси веб-сервиса
         /// </summary>

@@ -467,7 +467,8 @@ namespace Infragistics.Win.UltraWinToolbars
                 if (onMenu)
                     dropDown = new ToolStripMenuItem();
                 else if (popup.DropDownArrowStyle == DropDownArrowStyle.Segmented ||
-                         popup.DropDownArrowStyle == DropDownArrowStyle.SeparateDropDownButton)
+                         popup.DropDownArrowStyle == DropDownArrowStyle.SeparateDropDownButton ||
+                         popup.DropDownArrowStyle == DropDownArrowStyle.Flat)
                 {
                     // The button part is a click on the popup tool itself.
                     ToolStripSplitButton split = new ToolStripSplitButton();
