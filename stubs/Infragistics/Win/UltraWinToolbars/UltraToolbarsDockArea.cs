@@ -88,7 +88,7 @@ namespace Infragistics.Win.UltraWinToolbars
             int offset = 0;
             foreach (ToolStrip strip in m_strips)
             {
-                Size size = strip.GetPreferredSize(Size.Empty);
+                Size size = PreferredSize(strip);
                 if (IsHorizontal)
                 {
                     strip.SetBounds(0, offset, Width, size.Height);
@@ -104,6 +104,22 @@ namespace Infragistics.Win.UltraWinToolbars
                 Height = offset;
             else if (!IsHorizontal && Width != offset)
                 Width = offset;
+        }
+
+        /// <summary>
+        /// The size the strip's items need (a strip with AutoSize off reports its own size, grown by its padding).
+        /// </summary>
+        private static Size PreferredSize(ToolStrip strip)
+        {
+            int width = 0, height = 0;
+            foreach (ToolStripItem item in strip.Items)
+            {
+                if (!item.Available) continue;
+                Size s = item.GetPreferredSize(Size.Empty);
+                width = Math.Max(width, s.Width + item.Margin.Horizontal);
+                height = Math.Max(height, s.Height + item.Margin.Vertical);
+            }
+            return new Size(Math.Max(width + strip.Padding.Horizontal, 25), Math.Max(height + strip.Padding.Vertical, 25));
         }
     }
 }
