@@ -5,6 +5,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# The program works in Russian: dates dd.MM.yyyy, decimal comma (Mono takes its culture from LANG).
+export LANG=ru_RU.UTF-8
 
 # Debian packages a new machine lacks (only the .NET SDK is there).
 need() {

@@ -9,6 +9,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# The program works in Russian: dates dd.MM.yyyy, decimal comma (Mono takes its culture from LANG).
+export LANG=ru_RU.UTF-8
 
 PORT=${SMARTBUDGET_SERVICE_PORT:-8080}
 FCGI_PORT=${SMARTBUDGET_FASTCGI_PORT:-9080}
