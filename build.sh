@@ -18,7 +18,7 @@ need() {
     fi
 }
 
-need mono-complete xvfb xauth
+need mono-complete xvfb xauth gcc libc6-dev
 dotnet build SmartBudget.sln -nologo -v q
 
 if [ "${1:-}" = "test" ]; then

@@ -19,8 +19,8 @@ case "${1:-}" in
         001_VALSANOWebSmartBudgetServices/start.sh
         ;;
     client)
-        for p in mono-complete xvfb xauth arj; do
-            dpkg -s "$p" >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth arj >/dev/null; break; }
+        for p in mono-complete xvfb xauth arj gcc libc6-dev; do
+            dpkg -s "$p" >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth arj gcc libc6-dev >/dev/null; break; }
         done
         dotnet build 005_VALSANOWebSmartBudget/SmartBudget.csproj -nologo -v q
         cd 005_VALSANOWebSmartBudget/bin/Debug/net48

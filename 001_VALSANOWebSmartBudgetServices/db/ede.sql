@@ -123,6 +123,19 @@ exception when others then
 end
 $$;
 
+-- The factor of the file's amounts: the scanner's orders (FormScannerInput, files *.PPA) carry them in
+-- kopecks, every other file in rubles.
+create function simpleeod_scale() returns numeric
+language plpgsql stable as $$
+begin
+    if to_regclass('"#eod_filename"') is not null
+       and exists (select 1 from "#eod_filename" f where upper(f.filename) like '%.PPA') then
+        return 0.01;
+    end if;
+    return 1;
+end
+$$;
+
 -- Personal account of a document of the file (by its number), null when there is none.
 create function simpleeod_account(caccount varchar) returns integer
 language sql stable as $$
@@ -191,7 +204,7 @@ begin
     end if;
     return query
         select p.link, p.num_pp::varchar, dbo.simpleeod_date(p.date_pp), p.num_ls_pay::varchar, p.name_pay::varchar,
-               coalesce(p.sum_pp, (select sum(s.sum_str) from "#ppst" s where s.link_up = p.link))::numeric,
+               (coalesce(p.sum_pp, (select sum(s.sum_str) from "#ppst" s where s.link_up = p.link)) * dbo.simpleeod_scale())::numeric,
                (select count(*) from "#ppst" s where s.link_up = p.link)::integer,
                dbo.simpleeod_check(p.link, nobject)
         from "#pp" p
@@ -248,7 +261,7 @@ begin
                        (select b.baccount from dbo.acc_bacc b where b.account = h.account2 limit 1), h.corr2,
                        nullif(trim(s.glava), '')::integer, nullif(trim(s.razdel), '')::integer,
                        nullif(trim(s.statia), '')::integer, nullif(trim(s.vid), '')::integer,
-                       nullif(trim(s.e_klass), '')::integer, 0, 0, s.sum_str, 0, 0, 0, 0
+                       nullif(trim(s.e_klass), '')::integer, 0, 0, s.sum_str * dbo.simpleeod_scale(), 0, 0, 0, 0
                 from "#ppst" s, dbo.doc_head h
                 where s.link_up = nlink and h.link = nnew;
                 nsaved := nsaved + 1;
@@ -272,7 +285,7 @@ begin
     return next c0;
     open c1 for
         select r.link as "№ в файле", x.num_pp::varchar as "Номер", x.date_pp::varchar as "Дата",
-               x.num_ls_pay::varchar as "Лицевой счет", x.sum_pp as "Сумма", r.msg as "Результат"
+               x.num_ls_pay::varchar as "Лицевой счет", x.sum_pp * dbo.simpleeod_scale() as "Сумма", r.msg as "Результат"
         from unnest(alinks, amsgs) with ordinality r(link, msg, n)
         left join "#pp" x on x.link = r.link
         order by r.n;

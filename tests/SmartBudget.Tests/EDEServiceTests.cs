@@ -133,7 +133,7 @@ namespace SmartBudget.Tests
         [Fact]
         public void PreviewListsTheDocumentsOfTheFileAndSavingMakesTheChosenOnesDocumentsOfTheType()
         {
-            string script = Script("ede_test.PPA", ExchangeFile());
+            string script = Script("ede_test.PP", ExchangeFile());
 
             DataTable preview = Misc.UnPackData<DataSet>(Ok(m_service.EDEGetDocumentList(m_cs, Misc.SerializeAndCompress(script), DocCode)).D as byte[]).Tables[0];
             Assert.Equal(new[] { 1, 2 }, preview.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["link"])));
@@ -144,7 +144,7 @@ namespace SmartBudget.Tests
             Assert.Contains("03999999999", preview.Rows[1]["Замечания"].ToString());
 
             string protocol = Save(Chosen(script, 1, 2), true);
-            Assert.Contains("ede_test.PPA", protocol);
+            Assert.Contains("ede_test.PP", protocol);
             Assert.Contains("Не принят: Не найден лицевой счет: 03999999999", protocol);
             Assert.Single(m_received);
 
@@ -155,7 +155,7 @@ namespace SmartBudget.Tests
             Assert.Equal(m_num + "-1", received["num"]);
             Assert.Equal("03301000010", received["caccount"]);
             Assert.Equal(1500m, Convert.ToDecimal(received["summa"]));
-            Assert.Equal("Электронный прием: ede_test.PPA", received["note"]);
+            Assert.Equal("Электронный прием: ede_test.PP", received["note"]);
 
             // the same document again is refused, and the protocol still comes back
             protocol = Save(Chosen(script, 1), false);
@@ -172,7 +172,7 @@ namespace SmartBudget.Tests
                 + "insert #PP (link, NUM_PP, DATE_PP, SUM_PP, NAME_PAY, NUM_LS_PAY) select 1, '" + m_num + "-3', '21.02.2026', '25000', null, '03301000010'\r\n"
                 + " insert #PPST (link, link_up, GLAVA, RAZDEL, STATIA, VID, E_KLASS, SUM_STR) select 1, 1, '801', '0113', '9900001', '244', '226', '25000'\r\n"
                 + "update #PP set SUM_PP = SUM_PP / 100 update #PPST set SUM_STR = SUM_STR / 100\r\n"
-                + " insert #eod_filename ([filename]) values ('scan.PPA')";
+                + " insert #eod_filename ([filename]) values ('scan.PP')";
 
             string protocol = Save(Chosen(script, 1), true);
 

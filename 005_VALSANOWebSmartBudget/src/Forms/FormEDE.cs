@@ -17,7 +17,6 @@ using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.KSPrimary;
 using VALSANO.Web.SmartBudget.Service;
 using KSCommon.Services;
-using ServerQueryResult = KSCommon.Services.ServerQueryResult;
 
 namespace VALSANO.Web.SmartBudget.Forms
 {

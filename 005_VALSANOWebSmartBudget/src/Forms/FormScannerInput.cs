@@ -30,7 +30,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         /// </summary>
         private readonly List<EdeData> m_scannedBuffer = new List<EdeData>();
 
-        private readonly KSCommon.StatusBarManager m_statusmanager;
+        private readonly StatusBarManager m_statusmanager;
         private readonly DocumentList m_docList;
 
         #endregion
@@ -42,7 +42,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         {
             InitializeComponent();
             m_docList = list;
-            m_statusmanager = new KSCommon.StatusBarManager(statusBar, null);
+            m_statusmanager = new StatusBarManager(statusBar, null);
         }
 
         #endregion
@@ -438,9 +438,9 @@ namespace VALSANO.Web.SmartBudget.Forms
             try
             {
                 file = File.OpenWrite(filename);
-                // Encoding.Default is the system ANSI code page, so the file's bytes depend on the
-                // machine's regional settings.
-                var bytes = Encoding.Default.GetBytes(edeStr);
+                // windows-1251, as the parsers read exchange files (the system ANSI code page of a
+                // Russian Windows; under Mono Encoding.Default is UTF-8).
+                var bytes = Encoding.GetEncoding("windows-1251").GetBytes(edeStr);
                 file.Write(bytes, 0, bytes.Length);
                 file.Close();
 

@@ -658,7 +658,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
-#if EDE
     [CallParameters("DOC_SCHEMA, ACTIVE_LINKS")]
     public class GetEodFileTxt : IPluginInterface
     {
@@ -696,7 +695,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
     [CallParameters("DOCUMENT, ARGS")]
     public class MoveCandidates : IPluginInterface
     {
@@ -720,7 +718,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
-#if EDE
     [CallParameters("DOC_LIST, FORM")]
     public class EDELoadDocument : IPluginInterface
     {
@@ -747,5 +744,4 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
 }

@@ -69,11 +69,11 @@ namespace VALSANO.Web.SmartBudget.Classes
                 // returned row carries a marker, its parent marker, a create script, an insert
                 // prefix, an additional flag and translation characters.
                 ServerResult sr = CommonUtils.GetDataSet(string.Format("exec dbo.[SIMPLEEOD_GETTABLES] @FileName='{0}', @HeaderLine='{1}'", sFileName, sHeaderLine));
-                if (!sr.Success)
+                if (!sr.S)
                 {
-                    throw new Exception(sr.Message);
+                    throw new Exception(sr.U);
                 }
-                DataSet ds = (DataSet)((ServerQueryResult)sr).Data;
+                DataSet ds = (DataSet)((ServerQueryResult)sr).D;
                 sr = null;
                 Dictionary<string, string> dictMarkerAndPreviousMarker = new Dictionary<string, string>(); //словарь с названиями тегов различающихся для определенных ситуаций
                 Dictionary<string, string> dictMarkerAndColumns = new Dictionary<string, string>();
@@ -173,23 +173,23 @@ namespace VALSANO.Web.SmartBudget.Classes
                             // record. Any failure only logs, and the record's own insert has
                             // already been appended.
                             ServerGetResult ssr = ServiceWrapper.GetService(SmartClientSettings.ConnectionString);
-                            if (!ssr.Success)
+                            if (!ssr.S)
                             {
-                                ClientLogger.Error(string.Format("Не удалось получить сервис. Пропускаем разбор назначения платежа. {0}", ssr.Message));
+                                ClientLogger.Error(string.Format("Не удалось получить сервис. Пропускаем разбор назначения платежа. {0}", ssr.U));
                             }
                             else
                             {
                                 ServerQueryResult parseSettingsServerResult = ssr.Service.GetParseSettings(SmartClientSettings.ConnectionString);
-                                if (!parseSettingsServerResult.Success)
+                                if (!parseSettingsServerResult.S)
                                 {
-                                    ClientLogger.Error(string.Format("Ошибка на сервисе при получении настроек разбора назначения платежа. {0}", parseSettingsServerResult.Message));
+                                    ClientLogger.Error(string.Format("Ошибка на сервисе при получении настроек разбора назначения платежа. {0}", parseSettingsServerResult.U));
                                 }
                                 else
                                 {
                                     // settings[0] holds the KBKEnabled flag and settings[1] holds
                                     // the bit mask of templates to try. Values that do not parse
                                     // are logged, and parsing is skipped.
-                                    string[] settings = (string[])parseSettingsServerResult.Data;
+                                    string[] settings = (string[])parseSettingsServerResult.D;
                                     bool isKBKEnabled;
                                     if (!bool.TryParse(settings[0], out isKBKEnabled))
                                     {
