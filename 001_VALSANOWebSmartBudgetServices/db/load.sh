@@ -46,7 +46,7 @@ alter database $DB set datestyle = 'ISO, DMY';
 SQL
 
 # The base, then each job's own tables, procedures and seed.
-for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql crypto.sql reports.sql doclist.sql maintenance.sql; do
+for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql crypto.sql reports.sql doclist.sql maintenance.sql state.sql; do
     psql_admin -d $DB -f "$PWD/$f" >/dev/null
 done
 # The seeded primary files (documents.sql) into the service's primary folder.

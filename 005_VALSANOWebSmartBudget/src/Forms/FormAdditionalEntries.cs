@@ -233,6 +233,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             // logged but does not stop the form from closing.
             try
             {
+                Directory.CreateDirectory(Mapper.AdditionalEntriesPath);
                 ((UltraDataSource) ultraGrid.DataSource).SaveAsXml(m_cachedDataPath);
             }
             catch (Exception ex)

@@ -217,12 +217,12 @@ namespace VALSANO.Web.SmartBudget.Forms
                 return;
 
             m_basisDoc = new BasisesDocument(m_basisesSchema);
+            m_basisDoc.LoadBasisValues(m_viewTable);
             m_basisDoc.Init();
             m_basisDoc.Draw(panel, true);
             // восстанваливаем положение и размер формы
             LoadBounds(m_basisesSchema.ObjectCode);
 
-            m_basisDoc.LoadBasisValues(m_viewTable);
             m_basisDoc.FillDocument();
 
             if (!m_activeEdit || m_activeCoord==null)

@@ -81,7 +81,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 string sql = String.Format("declare @NNN int select @NNN = dbo.obj_id('{0}')" +
                                            "exec g_adm_sys_events 9, {1}, Null, @NNN", operationDict.Replace("'", "''"), numSql);
 
-                return ServiceWrapper.GetResultObject(CommonUtils.GetDataSet(sql), true);
+                return CommonUtils.GetDataSet(sql);
             }
             catch (Exception ex)
             {

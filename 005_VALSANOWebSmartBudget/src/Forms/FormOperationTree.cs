@@ -13,6 +13,7 @@ using Infragistics.Win.UltraWinToolbars;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.Forms.Properties;
 using Resources = VALSANO.Web.SmartBudget.Forms.Properties.Resources;
+using VALSANO.Web.SmartBudget.Classes;
 using VALSANO.Web.SmartBudget.KSBase;
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.Settings;
@@ -177,7 +178,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 return;
             }
 
-            ShowOperTree(((ServerQueryResult)result).D.Tables[0]);
+            ShowOperTree(((DataSet)((ServerQueryResult)result).D).Tables[0]);
         }
         #endregion
 
@@ -252,7 +253,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             }
 
             FormDocumentSettingsReferUtils form =
-                new FormDocumentSettingsReferUtils(ReferFormMode.Find, m_searchParams, null);
+                new FormDocumentSettingsReferUtils(ReferFormMode.Search, m_searchParams, null);
             form.ShowDialog();
             // The dialog writes the clicked button key into m_searchParams[0][0]; any other value
             // means the user cancelled.

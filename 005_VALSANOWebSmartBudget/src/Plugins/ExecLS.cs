@@ -13,7 +13,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         /// </summary>
         public Object Execute(Object[] callParameters)
         {
-            FormLsState l_Form = new FormLsState();
+            FormState l_Form = new FormState("-1", StateMode.LsState);
             l_Form.ShowDialog();
             return null;
         }

@@ -192,7 +192,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
-#if ACCOUNT_STATE
     /// <summary>
     /// Вызывает окно предварительного просмотра перед печатью и печать выходных форм.
     /// Вызывается с параметрами - GRID, CODE, EXPORT_DATA
@@ -216,7 +215,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
-#endif
     /// <summary>
     /// Считает сумму по строкам грида 
     /// Вызывается с параметрами - GRID
@@ -546,7 +544,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
-#if ACCOUNT_STATE
     /// <summary>
     /// Вызывает окно состояния ЛС.
     /// </summary>
@@ -583,7 +580,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
-#endif
     [CallParametersAttribute("ACTIVE_LINKS, FORM")]
     public class CopyBoToPp : CopyBoToPpBase, IPluginInterface
     {
@@ -661,7 +657,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         #endregion
     }
 
-#if ACCOUNT_STATE
     /// <summary>
     /// Вызывает окно состояния БО.
     /// </summary>
@@ -686,5 +681,4 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
         #endregion
     }
-#endif
 }

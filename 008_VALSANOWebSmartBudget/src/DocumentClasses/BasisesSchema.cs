@@ -60,6 +60,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
                 DataRow newRow = schemaObject.ObjectFields.Tables[1].NewRow();
                 newRow["OBJ_CODE"] = "GRID_BASISES";
                 newRow["CLASS_NAME"] = "GRID_CLASS";
+                newRow["ALIAS"] = m_aliasName;
                 // Width and height come from GridWidth and GridHeight, so the default grid is 500
                 // by 200.
                 newRow["ATTRIBUTES"] = @"<?xml version=""1.0"" encoding=""windows-1251"" ?><Attr><Ctrl><prop name=""width"">" + GridWidth.ToString() +
@@ -81,7 +82,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
                 if (!Relations.Contains(m_aliasName))
                 {
                     Relations.Clear();
-                    Relations.Add(new Relation(m_aliasName, 0, "", "1"));
+                    Relations.Add(new Relation(m_aliasName, 1, "", "1"));
                 }
             }
             return result;

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
 using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
+using DateTimeConverter = VALSANO.Web.SmartBudget.KSPrimary.DateTimeConverter;
 using Infragistics.Win.UltraWinTree;
 
 using VALSANO.Web.SmartBudget.KSPrimary;

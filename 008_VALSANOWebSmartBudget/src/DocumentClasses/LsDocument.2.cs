@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Xml.Serialization;
 using System.Data;
 using System.Windows.Forms;
-using VALSANO.Web.SmartBudget.Security;
 
 using VALSANO.Web.SmartBudget.KSCommon;
 using VALSANO.Web.SmartBudget.Classes;
@@ -61,6 +60,10 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
 		}
 		public override bool OnValidate(IDataCoordinates coord, object value)
 		{
+			// The date typed in its own field is kept.
+			string[][] d = Model.GetCallAliases("1.date");
+			if (coord.Alias.Equals(d[0][0], StringComparison.InvariantCultureIgnoreCase) && coord.Field.Equals(d[0][1], StringComparison.InvariantCultureIgnoreCase))
+				return base.OnValidate(coord, value);
 			SaveDate();
 			bool result = base.OnValidate(coord, value);
 			RestoreDate();

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Infragistics.Excel;
 using Infragistics.Win.UltraWinGrid;
 using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
+using DateTimeConverter = VALSANO.Web.SmartBudget.KSPrimary.DateTimeConverter;
 using Infragistics.Win.UltraWinGrid.ExcelExport;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.Classes;
@@ -248,6 +249,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
 
             try
             {
+                Directory.CreateDirectory(Mapper.ProtocolsPath);
                 Workbook wb = new Workbook();
                 Worksheet ws = wb.Worksheets.Add("Лист");
 

@@ -359,7 +359,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
 
-#if ACCOUNT_STATE
     public class ExportAccStateExcelBase
     {
         protected static object Exec(UltraGrid ultraGrid, string m_code, string[] data)
@@ -384,7 +383,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
                 // Returns the name of the created file to the caller; null means nothing was
                 // exported.
-                string fileName = LsDocument.ExportExcel(ultraGrid, m_code, "Состояние лицевого счета", data);
+                string fileName = LsDocument.ExportExcel(ultraGrid, m_code, "Состояние лицевого счета", data) as string;
                 return fileName;
             }
             catch (Exception ex)
@@ -395,7 +394,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             }
         }
     }
-#endif
 
     public class EditDocumentBase
     {
@@ -479,7 +477,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
         }
     }
     
-#if ACCOUNT_STATE
     public class SetAnaliticSignsBase
     {
         protected static object Exec(string selectedLinks, FormDocList docList, string code)
@@ -615,7 +612,6 @@ namespace VALSANO.Web.SmartBudget.Plugins
             return null;
         }
     }
-#endif
     
     public class ViewOfflineDocBase
     {
