@@ -48,9 +48,25 @@ create table doc_head (
     note        varchar(1000),
     link_class  integer,
     users       integer,
-    changed     timestamp not null default localtimestamp
+    changed     timestamp not null default localtimestamp,
+    baccount    varchar(50),
+    bcorr       integer
 );
 create index doc_head_object on doc_head (object);
+
+-- The operation of a line (oper with its debit and credit accounts; FormOperationTree).
+alter table doc_br add column oper varchar(100), add column cdebit varchar(50), add column ccredit varchar(50);
+
+-- Bases of a document (the table "basis"): the documents a budget schedule is made on.
+create table doc_basis (
+    link   integer not null references doc_head (link) on delete cascade,
+    line   integer not null,
+    num    varchar(50),
+    date   timestamp,
+    name   varchar(254),
+    summa  numeric(19,2),
+    primary key (link, line)
+);
 
 -- Descriptions of primary documents (link = the rem1_app row of the file).
 create table doc_primary (
@@ -225,7 +241,7 @@ declare
     nobj integer := dbo.obj_id(cobjcode);
     links integer[] := dbo.link_list(clinks);
     nmissing integer := dbo.doc_missing_link(cobjcode, clinks);
-    c0 refcursor; c1 refcursor; c2 refcursor; c3 refcursor;
+    c0 refcursor; c1 refcursor; c2 refcursor; c3 refcursor; c4 refcursor;
 begin
     if nobj is null then
         raise exception 'Объект % не найден', cobjcode;
@@ -261,7 +277,7 @@ begin
     open c2 for
         select h.link, h.num, h.date, h.account2, a.account as caccount, h.corr2, c.name as corr_n,
                coalesce((select sum(d.summa) from dbo.doc_br d where d.link = h.link), 0)::numeric(19,2) as summa,
-               h.note, h.link_class
+               h.note, h.link_class, h.baccount, h.bcorr
         from dbo.doc_head h
         left join dbo.s_account a on a.link = h.account2
         left join dbo.s_corr c on c.link = h.corr2
@@ -269,9 +285,15 @@ begin
     return next c2;
     open c3 for
         select d.link, d.line, d.dep, d.div, d.tgt, d.exp, d.item, d.add_bk, d.lcl, d.summa,
-               d.kv_1, d.kv_2, d.kv_3, d.kv_4
+               d.kv_1, d.kv_2, d.kv_3, d.kv_4, d.oper, d.cdebit, d.ccredit
         from dbo.doc_br d where d.link = any(links) order by d.link, d.line;
     return next c3;
+    if exists (select 1 from dbo.doc_tables t where t.object = nobj and t.table_name = 'basis') then
+        open c4 for
+            select b.link, b.line, b.num, b.date, b.name, b.summa
+            from dbo.doc_basis b where b.link = any(links) order by b.link, b.line;
+        return next c4;
+    end if;
 end
 $$;
 
@@ -416,7 +438,8 @@ begin
 
     select * into h from xmltable('/*/hdr' passing x columns num varchar path 'num', date timestamp path 'date',
         account2 integer path 'account2', caccount varchar path 'caccount', corr2 integer path 'corr2',
-        note varchar path 'note', link_class integer path 'link_class');
+        note varchar path 'note', link_class integer path 'link_class', baccount varchar path 'baccount',
+        bcorr integer path 'bcorr');
     if h.date is null then
         raise exception 'Не заполнена дата документа';
     end if;
@@ -428,30 +451,45 @@ begin
         end if;
     end if;
     h.corr2 := coalesce(h.corr2, (select a.corr from dbo.s_account a where a.link = h.account2));
+    h.baccount := nullif(trim(h.baccount), '');
+    if h.baccount is not null and not exists (select 1 from dbo.s_account b
+                                              where b.account = h.baccount and b.object = dbo.obj_id('DICTIONARY_BACCOUNT')) then
+        raise exception 'Счет бюджета % не найден', h.baccount;
+    end if;
     if bnew then
-        insert into dbo.doc_head (object, num, date, account2, corr2, note, link_class, users)
-        values (nobj, h.num, h.date, h.account2, h.corr2, h.note, coalesce(h.link_class, nrelated), dbo.user_id())
+        insert into dbo.doc_head (object, num, date, account2, corr2, note, link_class, users, baccount, bcorr)
+        values (nobj, h.num, h.date, h.account2, h.corr2, h.note, coalesce(h.link_class, nrelated), dbo.user_id(),
+                h.baccount, h.bcorr)
         returning doc_head.link into nsaved;
     else
         update dbo.doc_head d set num = h.num, date = h.date, account2 = h.account2, corr2 = h.corr2, note = h.note,
-               users = dbo.user_id(), changed = localtimestamp
+               baccount = h.baccount, bcorr = h.bcorr, users = dbo.user_id(), changed = localtimestamp
         where d.link = nlink and d.object = nobj;
         if not found then
             raise exception 'Документ % не найден', nlink;
         end if;
         nsaved := nlink;
         delete from dbo.doc_br d where d.link = nsaved;
+        delete from dbo.doc_basis b where b.link = nsaved;
     end if;
     insert into dbo.doc_br (link, line, object, num, date, account2, baccount, corr2, dep, div, tgt, exp, item,
-                            add_bk, lcl, summa, kv_1, kv_2, kv_3, kv_4)
+                            add_bk, lcl, summa, kv_1, kv_2, kv_3, kv_4, oper, cdebit, ccredit)
     select nsaved, t.n, nobj, h.num, h.date, h.account2,
-           (select b.baccount from dbo.acc_bacc b where b.account = h.account2 limit 1), h.corr2,
+           coalesce((select b.link from dbo.s_account b where b.account = h.baccount and b.object = dbo.obj_id('DICTIONARY_BACCOUNT')),
+                    (select b.baccount from dbo.acc_bacc b where b.account = h.account2 limit 1)), h.corr2,
            t.dep, t.div, t.tgt, t.exp, t.item, t.add_bk, t.lcl, coalesce(t.summa, 0),
-           coalesce(t.kv_1, 0), coalesce(t.kv_2, 0), coalesce(t.kv_3, 0), coalesce(t.kv_4, 0)
+           coalesce(t.kv_1, 0), coalesce(t.kv_2, 0), coalesce(t.kv_3, 0), coalesce(t.kv_4, 0),
+           nullif(trim(t.oper), ''), nullif(trim(t.cdebit), ''), nullif(trim(t.ccredit), '')
     from xmltable('/*/lines' passing x columns n for ordinality, dep integer path 'dep', div integer path 'div',
                   tgt integer path 'tgt', exp integer path 'exp', item integer path 'item', add_bk integer path 'add_bk',
                   lcl integer path 'lcl', summa numeric path 'summa', kv_1 numeric path 'kv_1', kv_2 numeric path 'kv_2',
-                  kv_3 numeric path 'kv_3', kv_4 numeric path 'kv_4') t;
+                  kv_3 numeric path 'kv_3', kv_4 numeric path 'kv_4', oper varchar path 'oper',
+                  cdebit varchar path 'cdebit', ccredit varchar path 'ccredit') t;
+    insert into dbo.doc_basis (link, line, num, date, name, summa)
+    select nsaved, row_number() over (order by t.n), t.num, t.date, t.name, t.summa
+    from xmltable('/*/basis' passing x columns n for ordinality, num varchar path 'num', date timestamp path 'date',
+                  name varchar path 'name', summa numeric path 'summa') t
+    where coalesce(trim(t.num), '') <> '' or t.date is not null or coalesce(trim(t.name), '') <> '' or t.summa is not null;
     return query select nsaved, h.num::varchar,
         (case when bnew then 'Документ создан' else 'Документ сохранен' end)::varchar;
 end
