@@ -133,13 +133,13 @@ end
 $$;
 
 -- ---------------------------------------------------------------------------------------------
--- Procedures of CryptoService (the plain ones of procedures.sql, extended)
+-- Procedures of CryptoService that read the primary documents
 -- ---------------------------------------------------------------------------------------------
 
 -- SIGNGETTEXT @ObjCode, @RID, @Mode: the text to sign of each document of the request; a primary
 -- document (its rem1_app row) is named by its file and the document it belongs to (its file itself
 -- is signed by the client).
-create or replace function signgettext(objcode varchar, rid varchar, mode varchar default 'SIGN')
+create function signgettext(objcode varchar, rid varchar, mode varchar default 'SIGN')
 returns table (link integer, text varchar)
 language sql stable as $$
     select d.link,
@@ -164,7 +164,7 @@ $$;
 -- document's number or file, the number of the signature and its signer's certificate; a document
 -- without signatures has one row without them), and in @cTextOut the table name and the captions of
 -- the columns after link, joined with '&'.
-create or replace function web_temp_collection(cobjcode varchar, nmode integer default 4,
+create function web_temp_collection(cobjcode varchar, nmode integer default 4,
                                                ctable varchar default '#linksTable',
                                                inout ctextout varchar default null, out sign_list refcursor)
 language plpgsql as $$

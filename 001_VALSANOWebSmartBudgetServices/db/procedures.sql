@@ -764,34 +764,7 @@ language sql as $$
     delete from dbo.sys_link s where s.rid = $1::uuid
 $$;
 
--- SIGNGETTEXT @ObjCode, @RID, @Mode: the text to sign of each document of the request.
-create function signgettext(objcode varchar, rid varchar, mode varchar default 'SIGN')
-returns table (link integer, text varchar)
-language sql stable as $$
-    select d.link,
-           (o.name || ' № ' || coalesce(max(d.num), '') || ' от ' || to_char(max(d.date), 'DD.MM.YYYY')
-            || ', сумма ' || to_char(sum(d.summa), 'FM999999999990.00'))::varchar
-    from dbo.doc_br d join dbo.s_objects o on o.link = d.object
-    where d.link in (select s.link from dbo.sys_link s where s.rid = $2::uuid)
-    group by d.link, o.name
-    order by d.link
-$$;
-
--- web_temp_collection @cObjCode, @nMode = 4, @cTable = '#linksTable', @cTextOut OUTPUT: the
--- signatures of the documents listed in the caller's table (result set sign_list), and in
--- @cTextOut the table name and the column captions joined with '&'.
--- (OUTPUT parameter and result set together: see the note at the end of this file.)
-create function web_temp_collection(cobjcode varchar, nmode integer default 4, ctable varchar default '#linksTable',
-                                    inout ctextout varchar default null, out sign_list refcursor)
-language plpgsql as $$
-begin
-    open sign_list for execute format(
-        'select t.link, r.orders as sign_number, r.value as certificate
-         from %I t join dbo.rem1_app r on r.link_up = t.link and r.object = dbo.obj_id(''DIGITAL_SIGNATURE'')
-         order by t.link, r.orders', lower(ctable));
-    ctextout := 'Signs&Документ&Номер подписи&Сертификат';
-end
-$$;
+-- SIGNGETTEXT and web_temp_collection: in crypto.sql (they read the primary documents of documents.sql).
 
 -- web_sign_DocsSign @cDocCode, @xmlLinks, @out OUTPUT: stores the signatures given as
 -- <Links><Link Link=".." Signature=".."/></Links> and returns the protocol (result set
