@@ -1,7 +1,9 @@
 #!/usr/bin/env bash
 # Builds SmartBudget and, with "test", runs the tests under Mono.
 #   ./build.sh          build everything
-#   ./build.sh test     build, then run the tests; ends with "N passed, N failed"
+#   ./build.sh test     build, start the database, its SQL Server stand-in and the web service where they
+#                       don't run and make the test certificate where it is missing, then run the tests;
+#                       ends with "N passed, N failed"
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -18,10 +20,19 @@ need() {
     fi
 }
 
-need mono-complete xvfb xauth gcc libc6-dev
+need mono-complete xvfb xauth gcc libc6-dev locales
+# The locale ru_RU.UTF-8 that Mono and Gtk run in (typing Cyrillic crashes Mono's X11 keyboard without it).
+if ! locale -a | grep -qi '^ru_RU\.utf-\?8$'; then
+    sed -i 's/^# *\(ru_RU.UTF-8 UTF-8\)/\1/' /etc/locale.gen
+    grep -q '^ru_RU.UTF-8 UTF-8' /etc/locale.gen || echo 'ru_RU.UTF-8 UTF-8' >> /etc/locale.gen
+    locale-gen >/dev/null
+fi
 dotnet build SmartBudget.sln -nologo -v q
 
 if [ "${1:-}" = "test" ]; then
+    (exec 3<>/dev/tcp/127.0.0.1/${SMARTBUDGET_SQL_PORT:-14330}) 2>/dev/null || ./run.sh db
+    curl -sf "http://127.0.0.1:${SMARTBUDGET_SERVICE_PORT:-8080}/KSSmartService.asmx?wsdl" >/dev/null 2>&1 || ./run.sh service
+    stubs/KSCrypto/make-test-cert.sh >/dev/null
     runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
     set +e
     # Tests that open forms need a display: Xvfb where there is none.

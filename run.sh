@@ -19,10 +19,12 @@ case "${1:-}" in
         001_VALSANOWebSmartBudgetServices/start.sh
         ;;
     client)
-        for p in mono-complete xvfb xauth arj gcc libc6-dev; do
-            dpkg -s "$p" >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth arj gcc libc6-dev >/dev/null; break; }
+        # arj for the tax export 28n; xdg-utils, with which Mono hands a document to the desktop's program.
+        for p in arj xdg-utils; do
+            dpkg -s "$p" >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq arj xdg-utils >/dev/null; break; }
         done
-        dotnet build 005_VALSANOWebSmartBudget/SmartBudget.csproj -nologo -v q
+        # Builds, installing Mono, Xvfb and gcc and making the locale ru_RU.UTF-8 where they are missing.
+        ./build.sh
         cd 005_VALSANOWebSmartBudget/bin/Debug/net48
         if [ -n "${DISPLAY:-}" ]; then exec mono SmartBudget.exe; else exec xvfb-run -a mono SmartBudget.exe; fi
         ;;

@@ -4,7 +4,7 @@
 -- budget classification of a line), the service mode those tools run, the drafts (projects) of the
 -- budget schedule (DOCUMENTS_T7700022) and of payment orders (DOCUMENTS_T0401002) that the copies
 -- make, and the list columns of the dictionaries that the navigator and the dictionary picker show.
--- Loaded by load.sh after the other jobs' files.
+-- Loaded by load.sh after the document types, settings, signatures and reports.
 
 set search_path = dbo, public;
 

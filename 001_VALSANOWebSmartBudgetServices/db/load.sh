@@ -45,7 +45,8 @@ alter database $DB set search_path = dbo, public;
 alter database $DB set datestyle = 'ISO, DMY';
 SQL
 
-# The base, then each job's own tables, procedures and seed.
+# The base, then the tables, procedures and seed of each part of the program: documents, document
+# settings, electronic reception, signatures, reports, the list's tools, maintenance, account state.
 for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql crypto.sql reports.sql doclist.sql maintenance.sql state.sql; do
     psql_admin -d $DB -f "$PWD/$f" >/dev/null
 done

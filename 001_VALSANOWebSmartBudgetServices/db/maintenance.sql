@@ -1,7 +1,7 @@
 -- Settings, cache and maintenance: the tax export by order 28n (FormExport28n, V_EOD_FO2FNS) and its
 -- place in the navigator, and the records of the dictionaries its filters are chosen from (GDicV:
--- 28n_baccount, 28n_ate, 28n_imns, DICTIONARY_KBK_ALL). Loaded by load.sh after the files of the
--- other jobs.
+-- 28n_baccount, 28n_ate, 28n_imns, DICTIONARY_KBK_ALL). Loaded by load.sh after the document types
+-- and the list's tools.
 
 set search_path = dbo, public;
 

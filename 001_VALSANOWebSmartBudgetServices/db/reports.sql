@@ -3,7 +3,7 @@
 -- (DOCUMENTS_7700022, printed by the service as DOCUMENTS_0520713). Their templates ACCOUNTS_LIST
 -- and BR_PRINT are Excel books in the service's NEW_REP folder: cells with tags [параметр],
 -- [таблица.поле], [sum(таблица.поле)], [first(таблица.поле)] that the report generator fills.
--- Loaded by load.sh after the other jobs' files.
+-- Loaded by load.sh after the document types, settings and signatures.
 
 set search_path = dbo, public;
 

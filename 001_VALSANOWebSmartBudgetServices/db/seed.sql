@@ -1,4 +1,4 @@
--- A small seed the jobs run on: one organisation, two users (admin: administrator of the complex;
+-- A small seed the program runs on: one organisation, two users (admin: administrator of the complex;
 -- operator: an ordinary user), the metadata the code looks up by code, settings, a navigator tree,
 -- toolbar menus, one document type with two documents, one report (SQUERY).
 -- Loaded by load.sh after schema.sql, functions.sql and procedures.sql; the PostgreSQL roles

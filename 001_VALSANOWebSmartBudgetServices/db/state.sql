@@ -7,7 +7,7 @@
 -- of budget obligations (bo_exec_state), the tree of operations with their accounts and journal, and
 -- the tools of the budget schedule's list and card and of the form of budget obligations.
 -- Those columns and doc_basis are made in documents.sql, whose web_get_doc_values and
--- web_save_document carry them. Loaded by load.sh after the other jobs' files.
+-- web_save_document carry them. Loaded by load.sh last.
 
 set search_path = dbo, public;
 

@@ -48,8 +48,9 @@ namespace SmartBudget.Tests
                 "exec DocBR_GetAcc 'DOCUMENTS_7700022', '#temp_links' " +
                 "drop table #temp_links");
 
+            // The seeded documents 5001 and 5002 of the account: 120000 + 60000 + 480000.
             Assert.Single(ds.Tables[0].Rows);
-            Assert.True(Convert.ToDecimal(ds.Tables[0].Rows[0]["summa"]) > 0);
+            Assert.Equal(660000m, Convert.ToDecimal(ds.Tables[0].Rows[0]["summa"]));
         }
     }
 }

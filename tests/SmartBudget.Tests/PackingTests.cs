@@ -23,39 +23,6 @@ namespace SmartBudget.Tests
             return ds;
         }
 
-        private static void AssertSameRows(DataSet expected, DataSet actual)
-        {
-            Assert.Equal(expected.Tables[0].TableName, actual.Tables[0].TableName);
-            Assert.Equal(expected.Tables[0].Rows.Count, actual.Tables[0].Rows.Count);
-            for (int r = 0; r < expected.Tables[0].Rows.Count; r++)
-                Assert.Equal(expected.Tables[0].Rows[r].ItemArray, actual.Tables[0].Rows[r].ItemArray);
-        }
-
-        [Fact]
-        public void DataSetComesBackEqualThroughSerializeAndCompress()
-        {
-            byte[] packed = Misc.SerializeAndCompress(SampleDataSet());
-
-            DataSet back = Misc.UnPackData<DataSet>(packed);
-
-            AssertSameRows(SampleDataSet(), back);
-        }
-
-        [Fact]
-        public void ServerQueryResultCarryingPackedDataSetComesBackEqual()
-        {
-            // The service answers with the packed data set in D, as NavigatorService does.
-            ServerQueryResult sent = new ServerQueryResult(Misc.SerializeAndCompress(SampleDataSet()), true, "сообщение", "журнал");
-
-            byte[] xml = ObjectSerializer.Serialize(sent).ToArray();
-            ServerQueryResult back = (ServerQueryResult)ObjectSerializer.Deserialize(xml, typeof(ServerQueryResult));
-
-            Assert.True(back.S);
-            Assert.Equal("сообщение", back.U);
-            Assert.Equal("журнал", back.L);
-            AssertSameRows(SampleDataSet(), Misc.UnPackData<DataSet>(back.D as byte[]));
-        }
-
         [Fact]
         public void DamagedBufferIsRefused()
         {

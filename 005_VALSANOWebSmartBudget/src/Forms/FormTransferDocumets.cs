@@ -643,8 +643,8 @@ namespace VALSANO.Web.SmartBudget.Forms {
 		}
 
 		private void OpenWithExcel(string fileName) {
-			// The copy is named from the browser's current file, not from the fileName argument;
-			// the caller passes that same path.
+			// The copy is named from the fileName argument, the browser's current file that the
+			// caller passes.
 			string excelName = Utils.GetUtcAppendedFileName(fileName);
 			try {
 				File.Copy(fileName, excelName);
