@@ -85,8 +85,10 @@ namespace Microsoft.Office.Interop.Excel
                 throw new FileNotFoundException("Файл книги не найден", Filename);
             if (m_application.Visible)
             {
-                ProcessStartInfo info = new ProcessStartInfo(Path.GetFullPath(Filename));
-                info.UseShellExecute = true;
+                // xdg-open, the desktop's file handler, started itself: Mono's shell execution of a
+                // document finds it but does not run it.
+                ProcessStartInfo info = new ProcessStartInfo("xdg-open", "\"" + Path.GetFullPath(Filename) + "\"");
+                info.UseShellExecute = false;
                 using (Process.Start(info))
                 {
                 }

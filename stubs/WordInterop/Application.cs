@@ -87,8 +87,10 @@ namespace Microsoft.Office.Interop.Word
                 throw new FileNotFoundException("Файл документа не найден", fileName);
             if (m_application.Visible)
             {
-                ProcessStartInfo info = new ProcessStartInfo(Path.GetFullPath(fileName));
-                info.UseShellExecute = true;
+                // xdg-open, the desktop's file handler, started itself: Mono's shell execution of a
+                // document finds it but does not run it.
+                ProcessStartInfo info = new ProcessStartInfo("xdg-open", "\"" + Path.GetFullPath(fileName) + "\"");
+                info.UseShellExecute = false;
                 using (Process.Start(info))
                 {
                 }
