@@ -3,13 +3,16 @@
  * ([DllImport("kernel32")] LoadLibrary, GetProcAddress) to late-bind the payment scanner's DLL.
  * Built as libkernel32.so beside SmartBudget.exe, where Mono looks for "kernel32".
  *
- * LoadLibrary loads the library with dlopen. GetProcAddress is declared in the client as returning
+ * LoadLibrary loads the library with dlopen; a bare name (no folder) is looked for first in the
+ * program's folder, where this library lies beside SmartBudget.exe, as Windows' DLL search order
+ * does, then where dlopen looks. GetProcAddress is declared in the client as returning
  * an int, as a 32-bit process has it; an address above 2 GB would not survive that, so for such an
  * export it hands out the address of a small jump to the export, placed below 2 GB (x86-64).
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <string.h>
 #include <sys/mman.h>
 #include <unistd.h>
@@ -26,8 +29,19 @@ static struct page current;
 
 void *LoadLibrary(const char *fileName)
 {
+    Dl_info self;
+    const char *slash;
+    char path[4096];
+    void *module;
+
     if (fileName == NULL || *fileName == '\0')
         return NULL;
+    if (strpbrk(fileName, "/\\") == NULL && dladdr((void *)LoadLibrary, &self) != 0
+        && (slash = strrchr(self.dli_fname, '/')) != NULL) {
+        snprintf(path, sizeof(path), "%.*s/%s", (int)(slash - self.dli_fname), self.dli_fname, fileName);
+        if ((module = dlopen(path, RTLD_NOW | RTLD_LOCAL)) != NULL)
+            return module;
+    }
     return dlopen(fileName, RTLD_NOW | RTLD_LOCAL);
 }
 

@@ -694,11 +694,10 @@ namespace VALSANO.Web.SmartBudget.Forms
 
         private void clearCacheButton_Click(object sender, EventArgs e)
         {
-            // The worker is started before the modal message is shown. The completion handler
-            // closes that message. If the work finishes first, m_form is still null, the close is
-            // skipped, and the dialog stays open.
-            m_currentWorker = Utils.StartToWork(clearCacheWorkHandler, clearCacheCompleteHandler, null);
+            // The modal message is made before the worker starts, so the completion handler always
+            // finds it to close, however soon the work finishes.
             m_form = new FormMessage("Внимание", "Очистка кэша");
+            m_currentWorker = Utils.StartToWork(clearCacheWorkHandler, clearCacheCompleteHandler, null);
             m_form.ShowDialog();
         }
 

@@ -214,7 +214,8 @@ namespace VALSANO.Web.SmartBudget.Service
                                                          ClientLogger.Error(string.Format("Ошибка загрузки [{0}]", GetObjectName(m_object)), e.Error);
                                                          m_object.LoadResult = ServiceWrapper.GetResultObject(null, e.Error);
                                                      }
-                                                     progressForm.Close();
+                                                     // Close is ignored while another modal window is active; DialogResult ends the box anyway.
+                                                     progressForm.DialogResult = DialogResult.OK;
                                                  };
                 progressForm.Shown += delegate { worker.RunWorkerAsync(); };
                 progressForm.ShowDialog();

@@ -48,7 +48,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
         private string[] m_preselectedLinks;
         private DocumentSchema m_schema;
         private DataSet m_viewData;
-        private string[] m_values = new string[0];
+        private string[] m_values;
         private string[][] m_multiValues = new string[0][];
         private string[] m_selectedLinks;
         private string m_displayString = "";

@@ -904,11 +904,11 @@ namespace VALSANO.Web.SmartBudget.Forms
                         destItem = string.Format("{0}{1}{2}", commonDir, Path.DirectorySeparatorChar, destItem);
 
                         string parentDir = Path.GetDirectoryName(destItem);
-                        if (Directory.Exists(parentDir))
+                        if (!Directory.Exists(parentDir))
                             Directory.CreateDirectory(parentDir);
                         
                         if (Directory.Exists(cacheItem))
-                            CopyDirectory(cacheItem, parentDir, false);
+                            CopyDirectory(cacheItem, destItem, false);
                         else
                             File.Copy(cacheItem, destItem, true);
                     }
@@ -1301,6 +1301,11 @@ namespace VALSANO.Web.SmartBudget.Forms
                     // or no configuration exists yet.
                     if (File.Exists(hostCnf) && (m_replaceFiles || !File.Exists(destCnf)))
                         File.Copy(hostCnf, destCnf, true);
+
+                    // Локальные данные go back to the folder they were packed from.
+                    string localData = string.Format("{0}\\{1}", commonTempDir, Path.GetFileName(Mapper.CommonDataPath));
+                    if (Directory.Exists(localData))
+                        CopyDirectory(localData, Mapper.CommonDataPath, m_replaceFiles);
                 }
 
                 // User files overwrite existing ones only when the user chose to replace files.

@@ -32,7 +32,7 @@ namespace Infragistics.Win.UltraWinTabbedMdi
             TabGroupSettings = new MdiTabGroupSettings();
             m_strip.Dock = DockStyle.Top;
             m_strip.Visible = false;
-            m_strip.HeaderClicked += delegate(int index) { m_children[index].Activate(); };
+            m_strip.HeaderClicked += delegate(int index) { m_children[index].Activate(); SetTabbed(m_children[index], true); };
             m_strip.HeaderRightClicked += Strip_HeaderRightClicked;
         }
 

@@ -574,16 +574,22 @@ namespace Infragistics.Win.UltraWinToolbars
                 dropDown.DropDownItems[0].Dispose();
             Form form = MdiForm;
             Form[] children = form == null ? new Form[0] : form.MdiChildren;
+            // While the tabbed MDI manager's row of tabs is on the form, its windows stay tabs: they
+            // are not arranged or minimised.
+            bool arrange = children.Length > 0;
+            if (arrange)
+                foreach (Control control in form.Controls)
+                    arrange &= !(control is UltraWinTabs.TabStrip && control.Visible);
             ResourceCustomizer strings = Resources.Customizer;
-            AddCommand(dropDown, strings.GetString("MdiCommandCascade", "&Каскадом"), children.Length > 0,
+            AddCommand(dropDown, strings.GetString("MdiCommandCascade", "&Каскадом"), arrange,
                 delegate { form.LayoutMdi(MdiLayout.Cascade); });
-            AddCommand(dropDown, strings.GetString("MdiCommandTileHorizontal", "По &горизонтали"), children.Length > 0,
+            AddCommand(dropDown, strings.GetString("MdiCommandTileHorizontal", "По &горизонтали"), arrange,
                 delegate { form.LayoutMdi(MdiLayout.TileHorizontal); });
-            AddCommand(dropDown, strings.GetString("MdiCommandTileVertical", "По &вертикали"), children.Length > 0,
+            AddCommand(dropDown, strings.GetString("MdiCommandTileVertical", "По &вертикали"), arrange,
                 delegate { form.LayoutMdi(MdiLayout.TileVertical); });
-            AddCommand(dropDown, strings.GetString("MdiCommandArrangeIcons", "&Упорядочить значки"), children.Length > 0,
+            AddCommand(dropDown, strings.GetString("MdiCommandArrangeIcons", "&Упорядочить значки"), arrange,
                 delegate { form.LayoutMdi(MdiLayout.ArrangeIcons); });
-            AddCommand(dropDown, strings.GetString("MdiCommandMinimizeWindows", "&Свернуть все"), children.Length > 0,
+            AddCommand(dropDown, strings.GetString("MdiCommandMinimizeWindows", "&Свернуть все"), arrange,
                 delegate
                 {
                     foreach (Form child in form.MdiChildren)
