@@ -185,9 +185,9 @@ $$;
 -- Autonomous documents: their list (web_get_doc_list gives it for DOCUMENTS_AUTONOM)
 -- ---------------------------------------------------------------------------------------------
 
--- web_get_autonom_list @cLinks: autonomous documents (all, or those of @cLinks): link, number, date,
--- when unloaded, name, budget recipient, the report (squery_object), signatures (sig_count,
--- sig_names), status, the file.
+-- web_get_autonom_list @cLinks: autonomous documents (of the user's period, or those of @cLinks):
+-- link, number, date, when unloaded, name, budget recipient, the report (squery_object), signatures
+-- (sig_count, sig_names), status, the file.
 create function web_get_autonom_list(clinks varchar default null)
 returns refcursor
 language plpgsql as $$
@@ -208,6 +208,8 @@ begin
                            order by r.link desc limit 1) st on true
         where h.object = dbo.obj_id('DOCUMENTS_AUTONOM')
           and (clinks is null or h.link = any(dbo.link_list(clinks)))
+          and (clinks is not null or h.date::date between dbo.get_val('NASTR_BEGIN_DATE', 'DATE_VALUE', 0)::date
+                                                      and dbo.get_val('NASTR_END_DATE', 'DATE_VALUE', 0)::date)
         order by h.date, h.num, h.link;
     return c0;
 end

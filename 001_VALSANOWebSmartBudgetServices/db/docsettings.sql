@@ -872,7 +872,11 @@ insert into doc_setting_params (setting, property, name, type_code, def_value, s
      'DICTIONARY_PERSONAL_ACCOUNT', 'caccount=Лицевой счет,name=Наименование,corr_name=Организация', 1),
     ('NASTR_FMT_PRIM_PP', 'FMT_PRIM_SENDER', 'Отправитель', 'FMT_PRIM', null, null, null, 1),
     ('NASTR_FMT_PRIM_PP', 'FMT_PRIM_RECEIVER', 'Получатель', 'FMT_PRIM', null, null, null, 2),
-    ('NASTR_FMT_PRIM_PP', 'FMT_PRIM_PURPOSE', 'Назначение платежа', 'FMT_PRIM', null, null, null, 3);
+    ('NASTR_FMT_PRIM_PP', 'FMT_PRIM_PURPOSE', 'Назначение платежа', 'FMT_PRIM', null, null, null, 3),
+    -- the navigator's settings leaves (seed.sql), read by GDt, FormSettings and FormReport, GRSs
+    ('NASTR_RASH_DATE', 'DATE_VALUE', 'Расчетная дата', 'DATETIME', null, null, null, 1),
+    ('NASTR_SERVER_REPORT_MODE', 'CASE_VALUE', 'Формат генерируемых отчетов', 'CASE', '4#Excel#OpenOffice#HTML#На клиенте', null, null, 1),
+    ('NASTR_REPORT_EDIT_VARIANT', 'BIT_VALUE', 'Редактирование общих вариантов отчетов', 'BIT', '0', null, null, 1);
 
 -- A common value of the document's print level.
 select set_val('DOCUMENTS_7700022', 'NASTR_PRINT_LEVEL_BUDGET', null, 'Бюджет муниципального образования');

@@ -845,22 +845,42 @@ language sql stable as $$
     order by m.orders, m.link
 $$;
 
--- V_EOD_FO2FNS kind, 'begin', 'end', ...: the tax-office export files of the given kind (1, 5) for
--- the documents dated in the range: one file per document type, cNameFile and cText.
+-- V_EOD_FO2FNS kind, 'begin', 'end', 'l2', 'l3', 'l4', 'l1', 'today', flag: the tax-office export
+-- files of the given kind, cNameFile and cText. l1..l4 are the user's filters (object_var links whose
+-- object_var_records are the chosen records; '0' or none chosen: all): l1 budget accounts, l2 tax
+-- offices, l3 territories, l4 income codes (the lines carry none). Kind 1: the lines of the documents
+-- dated in the range on the chosen budget accounts; kind 5: the chosen territories. One file per chosen
+-- tax office, named T0<kind><its 4-digit code, 0000 without one><last digit of today's year>.<day of
+-- the year> as FormExport28n names it (T01MMMML.nnn, T05MMMML.nnn); an empty file only without the flag.
 create function v_eod_fo2fns(ndoctype integer, cbegin varchar, cend varchar, cl2 varchar default '',
                              cl3 varchar default '', cl4 varchar default '', cl1 varchar default '',
                              ctoday varchar default '', nflag integer default 0)
 returns table (cnamefile varchar, ctext text)
 language sql stable as $$
-    select ('FO2FNS' || $1 || '_' || o.code || '_'
-            || to_char(coalesce(nullif(trim($8), '')::date, current_date), 'YYYYMMDD') || '.txt')::varchar,
-           string_agg(concat_ws('|', d.num, to_char(d.date, 'DD.MM.YYYY'), a.account, d.summa::text), E'\r\n'
-                      order by d.date, d.num, d.line)
-    from dbo.doc_br d
-    join dbo.s_objects o on o.link = d.object
-    left join dbo.s_account a on a.link = d.account2
-    where d.date >= $2::timestamp and d.date <= $3::timestamp
-    group by o.code
+    select ('T0' || $1 || f.sono || to_char(t.today, 'Y.DDD'))::varchar, coalesce(x.ctext, '')
+    from (select coalesce(nullif(trim($8), '')::date, current_date) as today) t
+    cross join (select distinct coalesce((select left(trim(v.value), 4) from dbo.s_corr_app v
+                                          where v.link_up = c.link and v.object = dbo.obj_id('COLUMN_DICT_IMNS_SONO')
+                                          order by v.link limit 1), '0000') as sono
+                from dbo.s_corr c
+                where c.object = dbo.obj_id('DICTIONARY_CORR') and c.corr_type = 'IMNS'
+                  and (not exists (select 1 from dbo.object_var_records r where r.link_up = any(dbo.link_list($4)))
+                       or c.link in (select r.record from dbo.object_var_records r where r.link_up = any(dbo.link_list($4))))) f
+    cross join (select case $1
+        when 1 then (select string_agg(concat_ws('|', d.num, to_char(d.date, 'DD.MM.YYYY'), a.account, d.summa::text),
+                                       E'\r\n' order by d.date, d.num, d.line)
+                     from dbo.doc_br d
+                     left join dbo.s_account a on a.link = d.account2
+                     where d.date >= $2::timestamp and d.date <= $3::timestamp
+                       and (not exists (select 1 from dbo.object_var_records r where r.link_up = any(dbo.link_list($7)))
+                            or d.baccount in (select r.record from dbo.object_var_records r where r.link_up = any(dbo.link_list($7)))))
+        when 5 then (select string_agg(concat_ws('|', n.code, n.name), E'\r\n' order by n.code)
+                     from dbo.s_note n
+                     where n.object = dbo.obj_id('DICTIONARY_ATE')
+                       and (not exists (select 1 from dbo.object_var_records r where r.link_up = any(dbo.link_list($5)))
+                            or n.link in (select r.record from dbo.object_var_records r where r.link_up = any(dbo.link_list($5)))))
+        end as ctext) x
+    where x.ctext is not null or $9 = 0
 $$;
 
 -- Note on procedures that give both OUTPUT parameters and result sets (web_temp_collection,

@@ -187,9 +187,9 @@ from (values
 select set_val(v.obj, v.prop, v.uid, v.value)
 from (values
     ('PROJECT', 'RELEASE_NUMBER', null::integer, '1.0.0'),
-    ('NASTR_RASH_DATE', 'DATE_VALUE', null, '2026-12-01'),
-    ('NASTR_BEGIN_DATE', 'DATE_VALUE', null, '2026-01-01'),
-    ('NASTR_END_DATE', 'DATE_VALUE', null, '2026-12-31'),
+    ('NASTR_RASH_DATE', 'DATE_VALUE', null, '20261201'),
+    ('NASTR_BEGIN_DATE', 'DATE_VALUE', null, '20260101'),
+    ('NASTR_END_DATE', 'DATE_VALUE', null, '20261231'),
     ('NASTR_RASH_CHANGE_DATE', 'BIT_VALUE', null, '0'),
     ('NASTR_SHOW_DOC_SPISOK', 'CASE_VALUE', null, '1'),
     ('NASTR_SERVER_REPORT_MODE', 'CASE_VALUE', null, '4#Excel#OpenOffice#HTML#На клиенте'),

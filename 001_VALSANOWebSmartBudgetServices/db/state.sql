@@ -172,7 +172,7 @@ from (values
     ('column_doc_bo_exec_item', 'gc_textbox', 'item', null, 'КОСГУ', null, null, 1, 0, 15),
     ('column_doc_bo_exec_bo_summa', 'gc_textbox', 'bo_summa', null, 'Обязательства', null, null, 1, 0, 16),
     ('column_doc_bo_exec_draft_summa', 'gc_textbox', 'draft_summa', null, 'В проектах', null, null, 1, 0, 17),
-    ('column_doc_bo_exec_total_summa', 'gc_textbox', 'total_summa', null, 'Всего', null, null, 1, 0, 18)
+    ('column_doc_bo_exec_total_summa', 'gc_textbox', 'summa', null, 'Всего', null, null, 1, 0, 18)
 ) v(code, asp, fdata, fkey, title, attr, method, ro, req, orders);
 
 select set_val('BO_EXEC', 'SELECT_RECORDS_METHOD_SQL', null,
@@ -182,7 +182,7 @@ select set_val('BO_EXEC', 'SELECT_RECORDS_METHOD_SQL', null,
 -- by budget classification: of documents (v_docbr, the obligations), of drafts (v_tdoc) and both.
 create function bo_exec_state(naccount integer, cenddate varchar default null)
 returns table (dep integer, div integer, tgt integer, exp integer, item integer, add_bk integer,
-               bo_summa numeric, draft_summa numeric, total_summa numeric)
+               bo_summa numeric, draft_summa numeric, summa numeric)
 language sql stable as $$
     select x.dep, x.div, x.tgt, x.exp, x.item, x.add_bk, sum(x.bo)::numeric(19,2), sum(x.draft)::numeric(19,2),
            sum(x.bo + x.draft)::numeric(19,2)

@@ -61,7 +61,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 return res;
             }
 
-            res.HTMLCode = "<html>\r\n<head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"/></head>\r\n<body>\r\n"
+            res.HTMLCode = "<html>\r\n<head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=windows-1251\"/></head>\r\n<body>\r\n"
                 + body + "</body>\r\n</html>";
             return res;
         }

@@ -103,7 +103,8 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             try
             {
-                SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, command, Utils.ExtSqlCmdTimeout(connectionString));
+                if (!Misc.IsStringEmpty(command))
+                    SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, command, Utils.ExtSqlCmdTimeout(connectionString));
                 return new ServerQueryResult(null, true);
             }
             catch (SqlException se)

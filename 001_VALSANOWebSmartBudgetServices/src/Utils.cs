@@ -260,8 +260,10 @@ namespace VALSANO.Web.SmartBudget.Services
         {
             var config = new XmlDocument();
             config.XmlResolver = null;
-            string path = HttpContext.Current.Server.MapPath("") + Path.DirectorySeparatorChar + "web.config";
-            config.Load(path);
+            // the values live in the file that appSettings of Web.config names (file=): the host reads it when
+            // it starts, and a change of it, unlike one of Web.config, does not restart the host mid-request
+            string path = HttpContext.Current.Server.MapPath("") + Path.DirectorySeparatorChar + "CacheCounter.config";
+            config.LoadXml("<configuration>" + (File.Exists(path) ? File.ReadAllText(path) : "<appSettings />") + "</configuration>");
             XmlNode founded = null;
             // find node
             bool isFound = false;
@@ -317,7 +319,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 cacheNode.Attributes.Append(attr);
             }
 
-            config.Save(path);
+            File.WriteAllText(path, founded.OuterXml);
             return;
         }
 

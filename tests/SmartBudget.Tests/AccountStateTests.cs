@@ -10,6 +10,7 @@ using VALSANO.Web.SmartBudget.Controls;
 using VALSANO.Web.SmartBudget.DocumentClasses;
 using VALSANO.Web.SmartBudget.Forms;
 using VALSANO.Web.SmartBudget.KSCommon;
+using VALSANO.Web.SmartBudget.Settings;
 using Xunit;
 
 namespace SmartBudget.Tests
@@ -64,6 +65,35 @@ namespace SmartBudget.Tests
                         Assert.Contains("1", movingGrid.Rows.Cast<UltraGridRow>().Select(r => r.Cells["num"].Value.ToString()));
                     }
                 }
+            }
+        }
+
+        [Fact]
+        public void ObligationsByCodesTotalTheirSums()
+        {
+            using (new ClientSession("operator", "operator"))
+            using (Dialogs dialogs = new Dialogs())
+            using (FormBo form = new FormBo())
+            {
+                SmartClientSettings.Authorized = true;
+                form.Show();
+                DocumentUi.WaitFor(() => Field(form, "m_document") != null && DocumentUi.Tools(form).Tools.IndexOf("MENU_BAR_COUNT_TOTAL") >= 0);
+                // the operator's default account is filled in
+                ((BoDocument)Field(form, "m_document")).SetValue(new DataCoordinates("st", "DATE"), "31.12.2026");
+                Ui.FindControl<ControlButton>(form).PerformClick();
+                UltraGrid grid = (UltraGrid)Field(form, "ultraGrid");
+                DocumentUi.WaitFor(() => grid.DataSource != null && grid.Rows.Count > 0);
+
+                // "Итого" adds up the column "Всего"
+                object total = null;
+                dialogs.CloseWhen<FormDocumentSettingsReferUtils>(f =>
+                {
+                    UltraGrid totals = (UltraGrid)Field(f, "sortTotalGrid");
+                    total = totals.Rows[totals.Rows.Count - 1].Cells["summa"].Value;
+                    return true;
+                });
+                DocumentUi.Click(form, "Итого");
+                Assert.Equal(grid.Rows.Cast<UltraGridRow>().Sum(r => Convert.ToDecimal(r.Cells["summa"].Value)), Convert.ToDecimal(total));
             }
         }
 

@@ -109,6 +109,23 @@ namespace SmartBudget.Tests
         }
 
         [Fact]
+        public void ListHoldsTheDocumentsOfTheUsersPeriod()
+        {
+            string before = Encoding.Unicode.GetString(KSZipHandler.Decompress((byte[])Service.GetDateTime(ConnectionString).D));
+            Assert.True(Service.SetDateTime(ConnectionString, "begin_20260301$end_20260331").S);
+            try
+            {
+                // 5002 is of 10.03.2026, 5001 of 15.01.2026
+                Assert.Contains("5002", ListLinks());
+                Assert.DoesNotContain("5001", ListLinks());
+            }
+            finally
+            {
+                Service.SetDateTime(ConnectionString, before);
+            }
+        }
+
+        [Fact]
         public void SignIsSetAndReset()
         {
             var set = Service.SetDocsSigns(ConnectionString, DOCUMENT_CODE, new[] { "5002" }, new[] { new[] { "CHECKED", "1" } });

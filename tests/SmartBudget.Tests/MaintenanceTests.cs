@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
 using System.IO;
@@ -22,7 +23,8 @@ namespace SmartBudget.Tests
     /// <summary>
     /// Settings and the cache manager against the running web service with the seeded user: the
     /// period saved from FormSettings, the default account saved through PersonalAccount, a cache
-    /// package made and unpacked by FormSelectTemporary. Forms need a display (xvfb-run).
+    /// package made and unpacked by FormSelectTemporary, the tax export 28n (FormExport28n) and the
+    /// administrator's cache counter. Forms need a display (xvfb-run).
     /// </summary>
     [Collection("Client")]
     public class MaintenanceTests
@@ -52,7 +54,7 @@ namespace SmartBudget.Tests
                         WaitFor(() => saved != null);
 
                         Assert.Equal(OperationResult.None, saved);
-                        Assert.StartsWith(string.Format("current_2026-03-15$begin_{0:yyyy-MM-dd}$end_{1:yyyy-MM-dd}$", begin, end), GetPeriod(service));
+                        Assert.StartsWith(string.Format("current_20260315$begin_{0:yyyyMMdd}$end_{1:yyyyMMdd}$", begin, end), GetPeriod(service));
                         form.Close();
                     }
                 }
@@ -132,6 +134,53 @@ namespace SmartBudget.Tests
                         Directory.Delete(unpacked, true);
                     File.Delete(package);
                 }
+            }
+        }
+
+        [Fact]
+        public void TaxExportGivesEachTypeItsFileNamedAsTheFormNamesIt()
+        {
+            using (new ClientSession("operator", "operator"))
+            using (FormExport28n form = new FormExport28n())
+            {
+                SmartClientSettings.Authorized = true;
+                // No filter chosen ("Отобраны все элементы"), January 2026, both types
+                ExportParameters parameters = new ExportParameters
+                {
+                    beginDate = "20260101", endDate = "20260131", notCreateEmptyFiles = "1",
+                    documentTypes = new StringCollection { "1", "5" },
+                    links = new[] { "", "", "", "" }, rowFilters = new[] { "orders = 1", "orders = 2", "orders = 3", "orders = 4" },
+                    selectionNames = new[] { "счета бюджета", "ИМНС", "ОКАТО", "доходов" }
+                };
+                DoWorkEventArgs work = new DoWorkEventArgs(parameters);
+                typeof(FormExport28n).GetMethod("bwExport_DoWork", Private).Invoke(form, new object[] { null, work });
+
+                KSCommon.Services.ServerQueryResult result = (KSCommon.Services.ServerQueryResult)work.Result;
+                Assert.True(result.S, result.L);
+                DataTable benefits = ((DataSet)result.D).Tables["1"], territories = ((DataSet)result.D).Tables["5"];
+                string name = string.Format("7710{0}.{1:000}", DateTime.Now.Year % 10, DateTime.Now.DayOfYear);
+                Assert.Equal("T01" + name, benefits.Rows[0]["cNameFile"]);
+                Assert.Contains("1|15.01.2026|03301000010|120000.00\r\n1|15.01.2026|03301000010|60000.00", benefits.Rows[0]["cText"].ToString());
+                Assert.DoesNotContain("10.03.2026", benefits.Rows[0]["cText"].ToString());
+                Assert.Equal("T05" + name, territories.Rows[0]["cNameFile"]);
+                Assert.Equal("45000000000|г. Москва\r\n45286560000|Тверской район", territories.Rows[0]["cText"]);
+            }
+        }
+
+        [Fact]
+        public void CacheCounterRaisedByTheAdministratorIsAnsweredAndKept()
+        {
+            using (new ClientSession("admin", "admin"))
+            using (Dialogs dialogs = new Dialogs())
+            {
+                SmartClientSettings.Authorized = true;
+                KSSmartService service = ServiceWrapper.GetService(SmartClientSettings.ConnectionString).Service;
+                int before = Convert.ToInt32(service.CheckCacheVersion(0).D);
+
+                Administrative.ExecOpers(true, false, false);
+
+                Assert.Equal(new[] { "Операции выполнены." }, dialogs.Texts);
+                Assert.Equal(before + 1, Convert.ToInt32(service.CheckCacheVersion(0).D));
             }
         }
 

@@ -135,6 +135,31 @@ namespace SmartBudget.Tests
         }
 
         [Fact]
+        public void PrintedDocumentsComeEachUnderItsOwnNumberAndDate()
+        {
+            using (new ClientSession("operator", "operator"))
+            {
+                SmartClientSettings.Authorized = true;
+                // The data FormReport asks for when "Печать" prints the checked documents
+                ReportManager manager = ReportManager.GetReportManager("report_data_DOCUMENTS_7700022", new[] { SmartClientSettings.UserName,
+                    SmartClientSettings.ConnectionString, "DOCUMENTS_7700022", "5001,5002", Mapper.ReportsPath, "", "", "", "", null, null, null, "", "null" });
+                DataSet data = (DataSet)ObjectManager.PrepareManager(manager).Load();
+                Assert.True(manager.LoadResult.S, manager.LoadResult.L);
+                string folder = Path.Combine(Path.GetTempPath(), "smartbudget-print-" + Guid.NewGuid().ToString("N"));
+                Repmaker html = new Repmaker();
+                html.reportType = ExportTo.create_html;
+                string page = File.ReadAllText(html.ReportGenerate(new CellConvert().ConvertToDataSet(Path.Combine(NewRep, "BR_PRINT.xls")),
+                                                                   data, data.Tables["c_nastr"], folder, folder, "BR_PRINT").Single()).Replace('\u00a0', ' ');
+                Directory.Delete(folder, true);
+
+                // 5001: lines of 120 000 and 60 000; 5002: a line of 480 000
+                int first = page.IndexOf("№ 1 от 15.01.2026"), second = page.IndexOf("№ 2 от 10.03.2026");
+                Assert.True(first >= 0 && first < page.IndexOf("120 000,00") && page.IndexOf("60 000,00") < second, page);
+                Assert.True(second < page.IndexOf("480 000,00"), page);
+            }
+        }
+
+        [Fact]
         public void TemplateWhoseHashDiffersFromTheServersIsDownloadedAgain()
         {
             using (new ClientSession("operator", "operator"))

@@ -35,7 +35,7 @@ namespace VALSANO.Web.SmartBudget.KSCommon
 
         #region Поля
 
-        private const string DATE_FORMAT = "yyyy-MM-dd";
+        private const string DATE_FORMAT = "yyyyMMdd";
 
         private static readonly DateManager m_current = new DateManager();
 
@@ -287,7 +287,7 @@ namespace VALSANO.Web.SmartBudget.KSCommon
 
         private static bool TryParseDate(string text, out DateTime date)
         {
-            if (DateTime.TryParseExact(text.Trim(), new[] { DATE_FORMAT, "yyyy-MM-dd HH:mm:ss", "yyyyMMdd", "dd.MM.yyyy" },
+            if (DateTime.TryParseExact(text.Trim(), new[] { DATE_FORMAT, "yyyy-MM-dd", "yyyy-MM-dd HH:mm:ss", "dd.MM.yyyy" },
                                        CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                 return true;
             return DateTime.TryParse(text.Trim(), CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
