@@ -49,15 +49,7 @@ select obj_id('DOCUMENTS_T7700022'), replace(f.code, '7700022', 'T7700022'), f.c
        replace(f.parent, '7700022', 'T7700022'), f.orders
 from doc_fields f where f.object = obj_id('DOCUMENTS_7700022');
 
--- the draft of the payment order: its number, date, account, sum and note
-insert into doc_fields (object, code, class_name, asp_type, alias, field_data, field_key, title, attributes, dictionary,
-                        control_dict_method, control_source_edit, readonly, required, parent, orders)
-select obj_id('DOCUMENTS_T0401002'), f.code, f.class_name, f.asp_type, f.alias, f.field_data, f.field_key, f.title,
-       f.attributes, f.dictionary, f.control_dict_method, f.control_source_edit, f.readonly, 0, null, f.orders
-from (select replace(f.code, '7700022', 'T0401002') as code, f.class_name, f.asp_type, f.alias, f.field_data, f.field_key,
-             f.title, f.attributes, f.dictionary, f.control_dict_method, f.control_source_edit, f.readonly, f.orders
-      from doc_fields f
-      where f.object = obj_id('DOCUMENTS_7700022') and f.parent is null and f.class_name in ('FIELD_CLASS', 'LIST_CLASS')) f;
+-- the draft of the payment order: its card and list are those of the obligations it is made from (bo.sql)
 
 -- the navigator: the drafts under "Документы"
 insert into gate (link_self, object, name, orders)
@@ -126,9 +118,7 @@ from (values
     ('MENU_POP_COPY', 'MENU_SER', '-', 'MENU_SER_COPY', 3),
     ('MENU_POP_COPY', 'MENU_BAR', 'В проекты', 'MENU_BAR_COPY_DRAFT', 4),
     ('MENU_POP_COPY', 'MENU_BAR', 'В проект в связи', 'MENU_BAR_COPY_DRAFT_LINKED', 5),
-    ('MENU_POP_COPY', 'MENU_BAR', 'В платежные поручения', 'MENU_BAR_COPY_BO_PP', 6),
     ('MENU_POP_PRIMARY', 'MENU_BAR', 'Просмотр', 'MENU_BAR_PRIMARY_VIEW', 1),
-    ('MENU_POP_PRIMARY', 'MENU_BAR', 'Добавить файлы', 'MENU_BAR_PRIMARY_ADD', 2),
     ('MENU_POP_PRIMARY', 'MENU_BAR', 'Перенос файлов', 'MENU_BAR_PRIMARY_MOVE', 3),
     ('MENU_POP_LIST', 'MENU_BAR', 'Реестр документов', 'MENU_BAR_REESTR', 1),
     ('MENU_POP_LIST', 'MENU_BAR', 'Выгрузить в Excel', 'MENU_BAR_EXCEL', 2),
@@ -161,9 +151,7 @@ from (values
     ('MENU_BAR_COPY_LINKED', 'MENU_PLUGIN', 'SmartBudget.CopyDocumentLinked()'),
     ('MENU_BAR_COPY_DRAFT', 'MENU_PLUGIN', 'SmartBudget.CopyToDraft()'),
     ('MENU_BAR_COPY_DRAFT_LINKED', 'MENU_PLUGIN', 'SmartBudget.CopyDocumentLinkedToDraft()'),
-    ('MENU_BAR_COPY_BO_PP', 'MENU_PLUGIN', 'SmartBudget.CopyBoToPp()'),
     ('MENU_BAR_PRIMARY_VIEW', 'MENU_PLUGIN', 'SmartBudget.ViewPrimaryDocument()'),
-    ('MENU_BAR_PRIMARY_ADD', 'MENU_PLUGIN', 'SmartBudget.AddMultiPrimary()'),
     ('MENU_BAR_PRIMARY_MOVE', 'MENU_PLUGIN', 'SmartBudget.MoveDS(''MOVE'')'),
     ('MENU_BAR_REESTR', 'MENU_PLUGIN', 'SmartBudget.PrintReestr()'),
     ('MENU_BAR_EXCEL', 'MENU_PLUGIN', 'SmartBudget.ExportListToExcell()'),
@@ -174,6 +162,33 @@ from (values
 ) v(code, prop, value)
 join object_var t on t.code = v.code
     and (t.link_self = 4100 or t.link_self in (select p.link from object_var p where p.link_self = 4100));
+
+-- the tools of the list of a document's primary documents (menu DOCUMENTS_PRIMARY of crypto.sql):
+-- its files added (of the list's document), opened, deleted, refreshed and sent to the server
+insert into object_var (object, name, code, orders, link_self)
+select obj_id('MENU_BAR'), v.name, v.code, v.orders, m.link
+from (values
+    ('Добавить файлы', 'MENU_BAR_PRIMARY_ADD', 1),
+    ('Просмотр', 'MENU_BAR_PRIMARY_VIEW', 2),
+    ('Удалить', 'MENU_BAR_DELETE', 3),
+    ('Обновить', 'MENU_BAR_REFRESH', 4),
+    ('На сервер', 'MENU_BAR_TRANSFER', 5)
+) v(name, code, orders)
+cross join object_var m
+where m.object = obj_id('MAIN_MENU') and m.code = 'DOCUMENTS_PRIMARY';
+
+insert into object_var_values (link_up, property, value)
+select t.link, prop_id(v.prop), v.value
+from (values
+    ('MENU_BAR_PRIMARY_ADD', 'SmartBudget.AddMultiPrimary()', 'doc'),
+    ('MENU_BAR_PRIMARY_VIEW', 'SmartBudget.ViewPrimaryDocument()', 'document'),
+    ('MENU_BAR_DELETE', 'SmartBudget.DeleteDocuments()', 'doc_del'),
+    ('MENU_BAR_REFRESH', 'SmartBudget.GetServerDocumentsList()', 'doc_update.gif'),
+    ('MENU_BAR_TRANSFER', 'SmartBudget.TransferToServer()', 'doc_unload')
+) d(code, plugin, image)
+cross join lateral (values ('MENU_PLUGIN', d.plugin), ('MENU_IMAGE', d.image), ('MENU_VISIBILITY1', '0')) v(prop, value)
+join object_var t on t.code = d.code
+join object_var m on m.link = t.link_self and m.object = obj_id('MAIN_MENU') and m.code = 'DOCUMENTS_PRIMARY';
 
 -- the drafts' menus: the list's and the card's buttons of the budget schedule
 insert into object_var (object, name, code, orders)

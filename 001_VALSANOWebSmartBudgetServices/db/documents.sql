@@ -274,6 +274,14 @@ begin
         select h.link, cobjcode::varchar as obj_code
         from dbo.doc_head h where h.link = any(links) order by h.link;
     return next c1;
+    if cobjcode in ('DOCUMENTS_BO', 'DOCUMENTS_T0401002') then
+        -- obligations and payment orders (bo.sql)
+        open c2 for select * from dbo.v_doc_bo v where v.link = any(links) order by v.link;
+        return next c2;
+        open c3 for select * from dbo.v_doc_bo_br l where l.link = any(links) order by l.link, l.line;
+        return next c3;
+        return;
+    end if;
     open c2 for
         select h.link, h.num, h.date, h.account2, a.account as caccount, h.corr2, c.name as corr_n,
                coalesce((select sum(d.summa) from dbo.doc_br d where d.link = h.link), 0)::numeric(19,2) as summa,
@@ -297,7 +305,7 @@ begin
 end
 $$;
 
--- web_get_doc_list @cObjCode[, @cLinks][, @cOwners]: the document list of a type (all documents, or
+-- web_get_doc_list @cObjCode[, @cLinks][, @cOwners]: the document list of a type (the user's period, or
 -- those of @cLinks; primary documents: those attached to @cOwners). Columns: link (the CLOSE_CODE
 -- column), the list columns, LINK_CLASS (the related document: the base of a copy, or the document a
 -- primary file is attached to), canalitic (the analytic signs); primary documents add linkdoc,
@@ -329,6 +337,19 @@ begin
         return next c0;
         return;
     end if;
+    if cobjcode in ('DOCUMENTS_BO', 'DOCUMENTS_T0401002') then
+        -- obligations and payment orders (bo.sql), of the user's period
+        open c0 for
+            select v.link, v.num, v.date, v.caccount1, v.corr1_n, v.caccount2, v.corr2_n, v.summa, v.note, v.link_bo,
+                   v.xcaccount2, v.bic2, v.bank_n2, v.link_class as "LINK_CLASS"
+            from dbo.v_doc_bo v
+            where v.object = nobj and (clinks is null or v.link = any(dbo.link_list(clinks)))
+              and (clinks is not null or v.date::date between dbo.get_val('NASTR_BEGIN_DATE', 'DATE_VALUE', 0)::date
+                                                          and dbo.get_val('NASTR_END_DATE', 'DATE_VALUE', 0)::date)
+            order by v.date, v.num, v.link;
+        return next c0;
+        return;
+    end if;
     open c0 for
         select h.link, h.num, h.date, a.account as caccount,
                coalesce((select sum(d.summa) from dbo.doc_br d where d.link = h.link), 0)::numeric(19,2) as summa,
@@ -336,6 +357,9 @@ begin
         from dbo.doc_head h
         left join dbo.s_account a on a.link = h.account2
         where h.object = nobj and (clinks is null or h.link = any(dbo.link_list(clinks)))
+          -- the user's period, as GDt gives it (NASTR_BEGIN_DATE, NASTR_END_DATE)
+          and (clinks is not null or h.date::date between dbo.get_val('NASTR_BEGIN_DATE', 'DATE_VALUE', 0)::date
+                                                      and dbo.get_val('NASTR_END_DATE', 'DATE_VALUE', 0)::date)
         order by h.date, h.num, h.link;
     return next c0;
 end

@@ -47,7 +47,7 @@ SQL
 
 # The base, then the tables, procedures and seed of each part of the program: documents, document
 # settings, electronic reception, signatures, reports, the list's tools, maintenance, account state.
-for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql crypto.sql reports.sql doclist.sql maintenance.sql state.sql; do
+for f in schema.sql functions.sql procedures.sql seed.sql documents.sql docsettings.sql ede.sql crypto.sql reports.sql doclist.sql maintenance.sql state.sql bo.sql; do
     psql_admin -d $DB -f "$PWD/$f" >/dev/null
 done
 # The seeded primary files (documents.sql) into the service's primary folder.

@@ -37,10 +37,7 @@ namespace SmartBudget.Tests
                 Assert.Equal("1", documents.GetText(DocumentList.LOCAL_DOC_COLUMN, row));
                 Assert.Equal("Т-12", documents.GetText("num", row));
 
-                DateTime started = DateTime.Now;
-                dialogs.CloseWhen<FormTransferDocumets>(f => f.HasSavedDocuments || DateTime.Now > started.AddSeconds(40));
-                DocumentUi.TickRow(list, localLink);
-                DocumentUi.Click(list, "На сервер");
+                DocumentUi.SendToServer(list, localLink, dialogs);
 
                 Assert.Empty(dialogs.Texts);
                 Assert.False(new Document(documents.Schema, localLink, documents).IsCached);

@@ -116,6 +116,101 @@ namespace SmartBudget.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ObligationCopiedIntoAPaymentOrderKeepsItsFieldsAndLink()
+        {
+            using (new ClientSession("operator", "operator"))
+            {
+                SmartClientSettings.Authorized = true;
+                DataSet gate = (DataSet)((KSCommon.Services.ServerQueryResult)CommonUtils.GetDataSet("select link from gate where object = dbo.obj_id('DOCUMENTS_BO')")).D;
+                using (FormDocList form = DocumentUi.OpenList("DOCUMENTS_BO", gate.Tables[0].Rows[0][0].ToString()))
+                using (Dialogs dialogs = new Dialogs())
+                {
+                    string[] before = Directory.Exists(Mapper.LocalDocsPath) ? Directory.GetFiles(Mapper.LocalDocsPath, "DOCUMENTS_T0401002#*") : new string[0];
+                    DocumentUi.TickRow(form, "5301");
+                    DocumentUi.Click(form, "В платежные поручения");
+                    DocumentUi.WaitFor(() => dialogs.Texts.Count > 0);
+
+                    string file = Directory.GetFiles(Mapper.LocalDocsPath, "DOCUMENTS_T0401002#*").Except(before).Single();
+                    Document order = new Document(SchemaBuilder.CreateSchema("DOCUMENTS_T0401002"), Path.GetFileNameWithoutExtension(file).Split('#')[1], (IDocumentList)null);
+                    ObjectManager.PrepareManager((ILoadResult)order.Schema).Load();
+                    ObjectManager.LoadCached(order);
+                    order.FillDocument();
+                    Document obligation = new Document(DocumentUi.List(form).Schema, "5301", (IDocumentList)null);
+                    ObjectManager.PrepareManager(obligation).Load();
+                    obligation.FillDocument();
+                    try
+                    {
+                        foreach (string field in new[] { "hdr.caccount1", "hdr.corr1_n", "hdr.baccount", "hdr.caccount2", "hdr.corr2", "lines.num_bo", "lines.ctgt", "lines.item" })
+                        {
+                            for (int i = 0; i < 2; i++)
+                            {
+                                var coord = new VALSANO.Web.SmartBudget.Classes.MultiRowCoord(field.Split('.')[0], field.Split('.')[1], field.StartsWith("hdr") ? 0 : i);
+                                Assert.Equal(obligation.GetText(coord), order.GetText(coord));
+                            }
+                        }
+                        Assert.Equal("5301", order.GetText(new VALSANO.Web.SmartBudget.Classes.DataCoordinates("hdr", "link_bo")));
+                        // the recipient's (05301000010) bank details
+                        Assert.Equal("03232643450000007300", order.GetText(new VALSANO.Web.SmartBudget.Classes.DataCoordinates("hdr", "xcaccount2")));
+                    }
+                    finally
+                    {
+                        ObjectManager.DeleteFromCache(order);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void PrimaryFileAddedThroughTheListIsSentAndReadBack()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "schet_16.txt");
+            File.WriteAllText(file, "Счет на оплату № 16");
+            using (new ClientSession("operator", "operator"))
+            using (FormDocList form = DocumentUi.OpenList(CODE, "2"))
+            using (Dialogs dialogs = new Dialogs())
+            {
+                // "Первичные документы → Просмотр" of two documents: their files' list with its toolbar
+                DocumentUi.TickRow(form, "5001");
+                DocumentUi.TickRow(form, "5002");
+                DocumentUi.Click(form, "Просмотр");
+                FormDocList primary = Application.OpenForms.OfType<FormDocList>().Single(f => f != form);
+                DocumentUi.WaitFor(() => DocumentUi.List(primary) != null && DocumentUi.List(primary).LoadResult != null &&
+                                         DocumentUi.Tools(primary).Tools.IndexOf("MENU_BAR_TRANSFER") >= 0);
+                DocumentList files = DocumentUi.List(primary);
+                dialogs.CloseWhen<FormMultiPrimary>(f =>
+                {
+                    Ui.FindControl<ListBox>(f).Items.Add(file);
+                    f.AcceptButton.PerformClick();
+                    return false;
+                });
+                DocumentUi.Click(primary, "Добавить файлы");
+                string local = files.GetRowLink(files.GetDocumentsCount() - 1);
+                Assert.Equal(file, files.GetText("filename", files.GetDocumentsCount() - 1));
+
+                DocumentUi.SendToServer(primary, local, dialogs);
+                Assert.Empty(dialogs.Texts);
+                Assert.False(new Document(files.Schema, local, files).IsCached);
+
+                // The file comes back from the server among the first document's files
+                DocumentList served = new DocumentList(files.Schema, new[] { "5001" });
+                Assert.NotNull(ObjectManager.PrepareManager(served).Load());
+                int row = Enumerable.Range(0, served.GetDocumentsCount()).Single(i => served.GetText("filename", i) == "schet_16.txt");
+                try
+                {
+                    Assert.Equal("5001", served.GetText("linkdoc", row));
+                    string fetched = (string)((VALSANO.Web.SmartBudget.KSPrimary.ServerQueryResult)DocumentList.LoadPrimaryDocument(
+                        new[] { served.GetText("path", row), "schet_16.txt" })).D;
+                    Assert.Equal("Счет на оплату № 16", File.ReadAllText(fetched));
+                }
+                finally
+                {
+                    Assert.True(served.DeleteDocumentsFromServer(new[] { served.GetRowLink(row) }).S);
+                    primary.Close();
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -215,6 +310,17 @@ namespace SmartBudget.Tests
             MethodInfo click = typeof(DataGridView).GetMethod("OnCellMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
             click.Invoke(view, new object[] { new DataGridViewCellMouseEventArgs(column, row, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
             Application.DoEvents();
+        }
+
+        /// <summary>
+        /// "На сервер" for the ticked local document; the transfer window closes once it has saved
+        /// </summary>
+        public static void SendToServer(FormDocList form, string link, Dialogs dialogs)
+        {
+            DateTime started = DateTime.Now;
+            dialogs.CloseWhen<FormTransferDocumets>(f => f.HasSavedDocuments || DateTime.Now > started.AddSeconds(40));
+            TickRow(form, link);
+            Click(form, "На сервер");
         }
 
         public static int RowOf(DocumentList list, string link)

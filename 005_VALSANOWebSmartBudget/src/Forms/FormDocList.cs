@@ -107,7 +107,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             m_docList.AfterRefresh += docList_AfterRefresh;
             m_docList.AfterAddRow += docList_AfterAddRow;
 
-            ToolBarManager toolManager = ToolBarManager.PrepareToolBarManager(m_objectCode, false, m_navNodeKey);
+            ToolBarManager toolManager = ToolBarManager.PrepareToolBarManager(m_objectCode, false, m_primaryLinks == null ? m_navNodeKey : null);
             ObjectManager toolbarLoader = ObjectManager.PrepareManager(toolManager);
             if (toolbarLoader != null)
             {
@@ -293,11 +293,12 @@ namespace VALSANO.Web.SmartBudget.Forms
         }
 
         /// <summary>
-        /// Сохраняет список (с изменениями) в кэше. false - не сохранен.
+        /// Сохраняет список (с изменениями) в кэше. false - не сохранен (список, который не
+        /// хранится в кэше, например первичных документов, загружается с сервера заново).
         /// </summary>
         public bool SaveDocumentListToCache()
         {
-            return m_docList != null && m_docList.SaveDocumentListToCache();
+            return m_docList != null && m_docList.IsCacheable && m_docList.SaveDocumentListToCache();
         }
 
         /// <summary>

@@ -63,6 +63,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 dc.Field = "date";
                 // All documents share one comment, but each gets its own current time.
                 doc.SetValue( dc, DateTime.Now );
+                // The document the files belong to: the (first) document of the primary list
+                dc.Field = "linkdoc";
+                doc.SetValue( dc, docList.Link );
                 // Saved locally first, then added to the list that is shown.
                 doc.SaveToLocal();
 

@@ -216,7 +216,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
         /// Добавление локально сохраненного документа в список документов
         /// </summary>
         /// <param name="doc"></param>
-        public void AddLocalDocument(IDocument doc)
+        public virtual void AddLocalDocument(IDocument doc)
         {
 
             if (doc == null)

@@ -1,3 +1,5 @@
+using System;
+using VALSANO.Web.SmartBudget.Classes;
 using VALSANO.Web.SmartBudget.Interfaces;
 
 namespace VALSANO.Web.SmartBudget.DocumentClasses
@@ -31,6 +33,16 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             // with the same object code and link. For example, code BASISES and link 7 give
             // "BASISES#7_primlist".
             return string.Format("{0}#{1}_primlist", Schema.ObjectCode, Link);
+        }
+
+        /// <summary>
+        /// Локальный первичный документ входит в список только своего документа (поле linkdoc).
+        /// </summary>
+        public override void AddLocalDocument(IDocument doc)
+        {
+            if (doc != null && Array.IndexOf(Links, doc.GetText(new DataCoordinates(Schema.ResolveAlias("1"), "linkdoc"))) < 0)
+                return;
+            base.AddLocalDocument(doc);
         }
         #endregion
     }
