@@ -6,17 +6,33 @@
 set search_path = dbo, public;
 
 -- ---------------------------------------------------------------------------------------------
--- Objects: the export (its navigator leaf opens FormExport28n), the dictionary of income codes,
+-- Objects: the export (its navigator leaf opens FormExport28n), the dictionaries of its filters,
 -- the reference of account sorts and the tax office code of an organisation
 -- ---------------------------------------------------------------------------------------------
 insert into s_objects (code, name, link_class, orders)
 select v.code, v.name, (select c.link from s_objects c where c.code = v.class), v.orders
 from (values
     ('PROTOCOLS_EOD_TAX_OUT', 'Выгрузка информации в ИФНС (28н)', 'SYSTEM_CLASS', 20),
+    ('28n_baccount', 'Счета бюджета', 'DICTIONARY_CLASS', 22),
+    ('28n_ate', 'ОКАТО', 'DICTIONARY_CLASS', 23),
+    ('28n_imns', 'ИФНС', 'DICTIONARY_CLASS', 24),
     ('DICTIONARY_KBK_ALL', 'Коды бюджетной классификации доходов', 'DICTIONARY_CLASS', 20),
     ('REFERENCE_ACC_SORT', 'Виды счетов бюджета', 'DICTIONARY_CLASS', 21),
     ('COLUMN_DICT_IMNS_SONO', 'Код налогового органа', 'PROPERTY_CLASS', 90)
 ) v(code, name, class, orders);
+
+-- the list columns of the filters' dictionaries (the service gives their rows by its own queries)
+insert into doc_fields (object, code, class_name, asp_type, alias, field_data, title, orders)
+select obj_id(v.obj), v.code, 'LIST_CLASS', 'textbox', null, v.field, v.title, v.orders
+from (values
+    ('28n_baccount', 'LIST_28N_BACCOUNT', 'account', 'Счет', 1),
+    ('28n_baccount', 'LIST_28N_BACCOUNT_NAME', 'name', 'Наименование', 2),
+    ('28n_ate', 'LIST_28N_ATE_CODE', 'code', 'Код ОКАТО', 1),
+    ('28n_ate', 'LIST_28N_ATE_NAME', 'name', 'Наименование', 2),
+    ('28n_imns', 'LIST_28N_IMNS_CODE', 'code', 'Код', 1),
+    ('28n_imns', 'LIST_28N_IMNS_NAME', 'name', 'Наименование', 2),
+    ('28n_imns', 'LIST_28N_IMNS_SONO', 'csono', 'Код налогового органа', 3)
+) v(obj, code, field, title, orders);
 
 -- The leaf under "Документы", for every user.
 insert into gate (link_self, object, name, orders)

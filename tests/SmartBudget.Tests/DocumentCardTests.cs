@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinGrid;
 using VALSANO.Web.SmartBudget.Classes;
 using VALSANO.Web.SmartBudget.DocumentClasses;
 using VALSANO.Web.SmartBudget.Forms;
@@ -78,6 +80,33 @@ namespace SmartBudget.Tests
                 Assert.Equal(new[] { "Не заполнены обязательные поля:\r\n«Номер»", "Ошибка сохранения документа." }, dialogs.Texts);
                 Assert.True(card.Document.IsNewDocument);
                 Assert.False(card.Document.IsCached);
+                card.Close();
+            }
+        }
+
+        [Fact]
+        public void DeleteInTheBasesRemovesTheSelectedBasis()
+        {
+            using (new ClientSession("operator", "operator"))
+            using (FormDocList list = DocumentUi.OpenList(DocumentListTests.CODE, "2"))
+            {
+                FormDocument card = new FormDocument(DocumentUi.List(list).Schema, "5001", DocumentUi.List(list));
+                card.Show();
+                DocumentUi.WaitFor(() => DocumentUi.Tools(card).Tools.IndexOf("MENU_BAR_SAVE") >= 0);
+                // as ViewBasis opens it, without the modal loop
+                using (FormBasis bases = new FormBasis(card.Document, 3))
+                {
+                    bases.Show();
+                    UltraGrid grid = null;
+                    DocumentUi.WaitFor(() => (grid = Ui.FindControl<UltraGrid>(bases)) != null && grid.Rows.Count == 2);
+                    // the user clicks the second basis
+                    typeof(Control).GetMethod("OnEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { EventArgs.Empty });
+                    grid.ActiveRow = grid.Rows[1];
+                    DocumentUi.Click(bases, "Удалить");
+
+                    Assert.Equal(1, grid.Rows.Count);
+                    Assert.Equal("12-р", grid.Rows[0].Cells["num"].Text);
+                }
                 card.Close();
             }
         }

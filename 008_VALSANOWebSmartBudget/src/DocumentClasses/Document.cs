@@ -534,10 +534,14 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
         }
 
         /// <summary>
-        /// Удаляет строку координаты
+        /// Удаляет строку координаты; координата таблицы без строки (DataCoordinates) - текущую
+        /// строку этой таблицы в карточке
         /// </summary>
         public bool DeleteRow(IDataCoordinates coords)
         {
+            IDataCoordinates active = GetActiveCoord();
+            if (coords != null && !(coords is MultiRowCoord) && active is MultiRowCoord && GetTable(active.Alias) == GetTable(coords.Alias))
+                coords = active;
             DataTable table;
             DataRow row = GetRow(coords, out table);
             if (row == null)

@@ -209,7 +209,7 @@ namespace Infragistics.Win.UltraWinGrid
             m_rebuildPosted = false;
             if (IsDisposed || IsUpdating)
                 return;
-            if (m_mainView.IsCurrentCellInEditMode || m_childView.IsCurrentCellInEditMode)
+            if (!m_mainView.EndUntouchedEdit() || !m_childView.EndUntouchedEdit())
             {
                 // An edit in progress is finished first; the grid is built again when it ends.
                 return;

@@ -139,6 +139,7 @@ namespace Infragistics.Win.UltraWinTabbedMdi
             if (child == null || !m_children.Remove(child))
                 return;
             child.TextChanged -= Child_TextChanged;
+            child.Resize -= Child_Resize;
             m_borderStyles.Remove(child);
             UpdateTabs();
         }
@@ -149,8 +150,20 @@ namespace Infragistics.Win.UltraWinTabbedMdi
                 return;
             m_children.Add(child);
             child.TextChanged += Child_TextChanged;
+            child.Resize += Child_Resize;
             if (m_enabled)
                 SetTabbed(child, true);
+        }
+
+        /// <summary>
+        /// The active tab's window, and one not yet shown, stays maximised whatever state it sets
+        /// itself (restoring its saved size).
+        /// </summary>
+        private void Child_Resize(object sender, EventArgs e)
+        {
+            Form child = (Form)sender;
+            if (m_enabled && (child == m_mdiParent.ActiveMdiChild || !child.Visible) && child.WindowState != FormWindowState.Maximized)
+                child.WindowState = FormWindowState.Maximized;
         }
 
         private void Child_TextChanged(object sender, EventArgs e)

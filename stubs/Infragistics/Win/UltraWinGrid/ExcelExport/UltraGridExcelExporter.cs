@@ -61,10 +61,8 @@ namespace Infragistics.Win.UltraWinGrid.ExcelExport
         {
             WorksheetRow sheetRow = worksheet.Rows[row];
             sheetRow.CellFormat.Font.Bold = ExcelDefaultableBoolean.True;
-            foreach (UltraGridColumn gridColumn in band.Columns)
+            foreach (UltraGridColumn gridColumn in GridView.VisibleColumns(band))
             {
-                if (gridColumn.Hidden)
-                    continue;
                 sheetRow.Cells[column].Value = gridColumn.Header.Caption;
                 WorksheetColumn sheetColumn = worksheet.Columns[column];
                 // Excel measures widths in 1/256 of a character, about 7 pixels.
@@ -89,12 +87,8 @@ namespace Infragistics.Win.UltraWinGrid.ExcelExport
                     continue;
                 WorksheetRow sheetRow = worksheet.Rows[row++];
                 int cell = column;
-                foreach (UltraGridColumn gridColumn in gridRow.Band.Columns)
-                {
-                    if (gridColumn.Hidden)
-                        continue;
+                foreach (UltraGridColumn gridColumn in GridView.VisibleColumns(gridRow.Band))
                     sheetRow.Cells[cell++].Value = CellValue(gridRow.Cells[gridColumn]);
-                }
                 if (gridRow.Band.ChildBands.Count > 0)
                 {
                     foreach (UltraGridChildBand child in gridRow.ChildBands.Items)
