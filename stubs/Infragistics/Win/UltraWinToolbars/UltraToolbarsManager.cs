@@ -281,6 +281,10 @@ namespace Infragistics.Win.UltraWinToolbars
                 else if (root.OptionSet.AllowAllUp)
                     stateButton.Checked = false;
             }
+            // The overflow stays open under Mono when the tool of one of its menus shows a dialog.
+            foreach (ToolStrip strip in m_strips.Values)
+                if (strip.OverflowButton.DropDown.Visible)
+                    strip.OverflowButton.HideDropDown();
             ActiveTool = tool;
             try
             {
