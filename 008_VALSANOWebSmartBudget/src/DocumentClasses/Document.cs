@@ -534,8 +534,8 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
         }
 
         /// <summary>
-        /// Удаляет строку координаты; координата таблицы без строки (DataCoordinates) - текущую
-        /// строку этой таблицы в карточке
+        /// Удаляет строку многострочной таблицы; координата таблицы без строки (DataCoordinates) -
+        /// текущую строку этой таблицы в карточке
         /// </summary>
         public bool DeleteRow(IDataCoordinates coords)
         {
@@ -544,7 +544,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
                 coords = active;
             DataTable table;
             DataRow row = GetRow(coords, out table);
-            if (row == null)
+            if (row == null || !IsMultiRowTable(table.TableName))
                 return false;
             table.Rows.Remove(row);
             table.AcceptChanges();

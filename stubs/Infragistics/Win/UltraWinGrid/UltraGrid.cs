@@ -209,11 +209,19 @@ namespace Infragistics.Win.UltraWinGrid
             m_rebuildPosted = false;
             if (IsDisposed || IsUpdating)
                 return;
-            if (!m_mainView.EndUntouchedEdit() || !m_childView.EndUntouchedEdit())
+            if (m_mainView.IsCurrentCellInEditMode || m_childView.IsCurrentCellInEditMode)
             {
                 // An edit in progress is finished first; the grid is built again when it ends.
-                return;
+                // Values set meanwhile are shown at once; rows added or removed end the edit.
+                if (!m_rowsChanged)
+                {
+                    m_mainView.RefreshTexts();
+                    m_childView.RefreshTexts();
+                    return;
+                }
+                CommitEdit();
             }
+            m_rowsChanged = false;
             m_viewDirty = false;
             bool multiBand = DisplayLayout.Bands.Items.Count > 1 && DisplayLayout.ViewStyle != ViewStyle.SingleBand;
             if (multiBand != m_split.Visible)

@@ -25,6 +25,10 @@ namespace Infragistics.Win.UltraWinGrid
         private IList m_list;
         private RowsCollection m_rows;
         private RowsCollection m_groupRows;
+        /// <summary>
+        /// Rows were added or removed since the display was last built.
+        /// </summary>
+        protected bool m_rowsChanged;
         private UltraGridRow m_activeRow;
         private UltraGridCell m_activeCell;
         private bool m_bindPending;
@@ -249,6 +253,7 @@ namespace Infragistics.Win.UltraWinGrid
         internal void RowsChanged(RowsCollection rows)
         {
             m_groupRows = null;
+            m_rowsChanged = true;
             InvalidateView();
         }
 
