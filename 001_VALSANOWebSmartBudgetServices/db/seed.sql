@@ -219,7 +219,8 @@ from s_account a where a.account = '03301000010';
 
 -- ---------------------------------------------------------------------------------------------
 -- The report "Лицевые счета организации" (SQUERY): the report row, a date setting and a filter
--- by personal accounts. Its query lists the accounts (those chosen in the user's filter, if any).
+-- by personal accounts. Its query lists the accounts (those chosen in the user's filter, if any)
+-- with the sum of their budget schedules up to the report's date ('yyyyMMdd' first in $1).
 -- ---------------------------------------------------------------------------------------------
 insert into object_var (link, object, name, code, orders, users, link_self, link_state) values
     (3000, obj_id('SQUERY_ACCOUNTS'), 'Лицевые счета организации', 'SQUERY_ACCOUNTS_LIST', 0, null, null, null),
@@ -233,7 +234,8 @@ from (values
     (3000, 'SQUERY_REPORT', 'ACCOUNTS_LIST', 2),
     (3000, 'SQUERY_SQL',
      'select a.account as caccount, a.name, c.name as corr_name, c.inn,
-             coalesce((select sum(d.summa) from dbo.doc_br d where d.account2 = a.link), 0) as summa
+             coalesce((select sum(d.summa) from dbo.doc_br d where d.account2 = a.link
+                       and d.date <= coalesce(to_date(substring($1 from ''^'' || chr(39) || ''(\d{8})''), ''YYYYMMDD''), ''infinity'')), 0) as summa
       from dbo.s_account a join dbo.s_corr c on c.link = a.corr
       where a.object = dbo.obj_id(''DICTIONARY_PERSONAL_ACCOUNT'')
         and (not exists (select 1 from dbo.object_var_records r where r.link_up = any(dbo.link_list($2)))

@@ -61,9 +61,10 @@ namespace SmartBudget.Tests
                 Assert.Equal("REP_DATE", rc.CommonControls().Cast<ReportCommonControl>().Single().Code);
                 Assert.Equal("Порядок строк", rc.Groups().Cast<ReportsGroup>().Single().Name);
 
-                // What the form keeps from its controls: a date and one chosen account
-                string account = AccountLink("05301000010");
-                rc.CommonControls().Cast<ReportCommonControl>().Single().Value = new DateTime(2026, 12, 1).ToShortDateString();
+                // What the form keeps from its controls: a date and one chosen account; the sum is
+                // of the schedules up to that date (5001 of 15.01.2026, not 5002 of 10.03.2026)
+                string account = AccountLink("03301000010");
+                rc.CommonControls().Cast<ReportCommonControl>().Single().Value = new DateTime(2026, 2, 1).ToShortDateString();
                 accounts.SelectedLinks = account;
                 form.rc = rc;
                 ArrayList param = (ArrayList)typeof(ReportClass).GetMethod("createParams", Private).Invoke(report, new object[] { rc });
@@ -71,7 +72,8 @@ namespace SmartBudget.Tests
                 DataSet data = (DataSet)ObjectManager.PrepareManager(manager).Load();
 
                 Assert.True(manager.LoadResult.S, manager.LoadResult.L);
-                Assert.Equal(new[] { "05301000010" }, data.Tables["data"].Rows.Cast<DataRow>().Select(r => r["caccount"].ToString()));
+                Assert.Equal(new[] { "03301000010" }, data.Tables["data"].Rows.Cast<DataRow>().Select(r => r["caccount"].ToString()));
+                Assert.Equal(180000m, data.Tables["data"].Rows[0]["summa"]);
                 Assert.Contains(data.Tables["c_nastr"].Rows.Cast<DataRow>(),
                                 r => r["nastr"].ToString() == "templName" && r["value"].ToString() == "ACCOUNTS_LIST");
 

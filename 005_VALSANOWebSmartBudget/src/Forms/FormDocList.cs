@@ -220,6 +220,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                     return args;
                 case "FORM":
                     return this;
+                case "":
+                    // плагин без параметров (CallParameters(""))
+                    return null;
             }
             ClientLogger.Error(string.Format("Неизвестный аргумент плагина списка документов [{0}]", arg));
             return null;

@@ -1268,6 +1268,8 @@ namespace VALSANO.Web.SmartBudget.Forms
                 object[] callParams = new object[plugArgs.Length];
 
                 callParams[0] = this;//первый параметр - ссылка на родительскую форму
+                if (attr.MethodParams.Trim() == "CODE")
+                    callParams[0] = rc.Code;
 
                 VALSANO.Web.SmartBudget.KSBase.ClientLogger.Debug(String.Format("Вызов плагина [{0}]", pluginCode));
                 plugin.Execute(callParams);
