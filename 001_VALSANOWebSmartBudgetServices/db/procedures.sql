@@ -721,11 +721,14 @@ begin
             order by ov.orders, ov.link;
     else
         open c0 for
-            select d.dep, d.div, d.tgt, d.exp, d.item, d.add_bk, d.lcl, sum(d.summa) as summa,
+            -- an empty code is 0, as the movements (StateService.GetSumMoving) compare it
+            select coalesce(d.dep, 0) as dep, coalesce(d.div, 0) as div, coalesce(d.tgt, 0) as tgt,
+                   coalesce(d.exp, 0) as exp, coalesce(d.item, 0) as item, coalesce(d.add_bk, 0) as add_bk,
+                   coalesce(d.lcl, 0) as lcl, sum(d.summa) as summa,
                    sum(d.kv_1) as kv_1, sum(d.kv_2) as kv_2, sum(d.kv_3) as kv_3, sum(d.kv_4) as kv_4
             from dbo.acc_state_lines(accstateshow.rid, cenddate) d
-            group by d.dep, d.div, d.tgt, d.exp, d.item, d.add_bk, d.lcl
-            order by d.dep, d.div, d.tgt, d.exp, d.item, d.add_bk, d.lcl;
+            group by 1, 2, 3, 4, 5, 6, 7
+            order by 1, 2, 3, 4, 5, 6, 7;
     end if;
     return next c0;
 end

@@ -24,6 +24,14 @@ if running; then
     exit 0
 fi
 
+# Mono runs the stand-in; a new machine has only the .NET SDK (apt may be busy for a while).
+if ! dpkg -s mono-complete >/dev/null 2>&1; then
+    for i in $(seq 1 30); do
+        { apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null; } && break
+        sleep 10
+    done
+fi
+
 if [ ! -f "$EXE" ] || [ -n "$(find . -maxdepth 1 \( -name '*.cs' -o -name '*.csproj' -o -name 'App.config' \) -newer "$EXE")" ]; then
     dotnet build SqlServer.csproj -nologo -v q >/dev/null
 fi

@@ -30,40 +30,64 @@ namespace SmartBudget.Tests
         {
             using (new ClientSession("operator", "operator"))
             using (FormDocList list = DocumentUi.OpenList(DocumentListTests.CODE, "2"))
-            using (new Dialogs())
+            using (Dialogs dialogs = new Dialogs())
             {
-                // The server's documents of the account in the list: their sums
-                decimal expected = DocumentUi.List(list).GetDataTableCopy().Rows.Cast<DataRow>()
-                    .Where(r => r[DocumentList.LOCAL_DOC_COLUMN].ToString() != "1" && r["caccount"].ToString() == ACCOUNT)
-                    .Sum(r => Convert.ToDecimal(r["summa"]));
-
-                using (FormState form = new FormState("5001", StateMode.LsState))
+                // A document of 5001's first classification sent from this computer: its add_bk and lcl are empty
+                DocumentList documents = DocumentUi.List(list);
+                Document added = new Document(documents.Schema, Document.NEW_LINK, documents);
+                added.Init();
+                DocumentUi.Fill(added, "Т-31");
+                MultiRowCoord line = new MultiRowCoord("lines", "", 0);
+                foreach (string[] value in new[] { new[] { "div", "113" }, new[] { "tgt", "9900001" }, new[] { "exp", "244" }, new[] { "item", "226" } })
                 {
-                    form.Show();
-                    DocumentUi.WaitFor(() => Field(form, "m_document") != null);
-                    LsDocument state = (LsDocument)Field(form, "m_document");
-                    DataCoordinates account = new DataCoordinates("data", "CACCOUNT");
-                    state.SetValue(account, ACCOUNT);
-                    state.OnValidate(account, ACCOUNT);
-                    state.SetValue(new DataCoordinates("data", "DATE"), "31.12.2026");
-                    Ui.FindControl<ControlButton>(form).PerformClick();
+                    line.Field = value[0];
+                    added.SetValue(line, value[1]);
+                }
+                Assert.True(added.SaveToLocal());
+                added.AddToList();
+                int row = DocumentUi.RowOf(documents, added.Link);
+                DocumentUi.SendToServer(list, added.Link, dialogs);
+                string sent = documents.GetRowLink(row);
+                try
+                {
+                    // The server's documents of the account in the list: their sums
+                    decimal expected = DocumentUi.List(list).GetDataTableCopy().Rows.Cast<DataRow>()
+                        .Where(r => r[DocumentList.LOCAL_DOC_COLUMN].ToString() != "1" && r["caccount"].ToString() == ACCOUNT)
+                        .Sum(r => Convert.ToDecimal(r["summa"]));
 
-                    UltraGrid grid = (UltraGrid)Field(form, "ultraGrid");
-                    DocumentUi.WaitFor(() => grid.DataSource != null && grid.Rows.Count > 0);
-                    Assert.Equal(expected, grid.Rows.Cast<UltraGridRow>().Sum(r => Convert.ToDecimal(r.Cells["summa"].Value)));
-
-                    // The movements of a row of the state are the documents that make its sum
-                    UltraGridRow row = grid.Rows.Cast<UltraGridRow>().First(r => r.Cells["item"].Value.ToString() == "226");
-                    grid.ActiveRow = row;
-                    using (FormSumMoving moving = new FormSumMoving(state, "5001"))
+                    using (FormState form = new FormState("5001", StateMode.LsState))
                     {
-                        moving.Show();
-                        UltraGrid movingGrid = (UltraGrid)Field(moving, "ultraGrid");
-                        DocumentUi.WaitFor(() => movingGrid.DataSource != null);
-                        Assert.Equal(Convert.ToDecimal(row.Cells["summa"].Value),
-                                     movingGrid.Rows.Cast<UltraGridRow>().Sum(r => Convert.ToDecimal(r.Cells["summa"].Value)));
-                        Assert.Contains("1", movingGrid.Rows.Cast<UltraGridRow>().Select(r => r.Cells["num"].Value.ToString()));
+                        form.Show();
+                        DocumentUi.WaitFor(() => Field(form, "m_document") != null);
+                        LsDocument state = (LsDocument)Field(form, "m_document");
+                        DataCoordinates account = new DataCoordinates("data", "CACCOUNT");
+                        state.SetValue(account, ACCOUNT);
+                        state.OnValidate(account, ACCOUNT);
+                        state.SetValue(new DataCoordinates("data", "DATE"), "31.12.2026");
+                        Ui.FindControl<ControlButton>(form).PerformClick();
+
+                        UltraGrid grid = (UltraGrid)Field(form, "ultraGrid");
+                        DocumentUi.WaitFor(() => grid.DataSource != null && grid.Rows.Count > 0);
+                        Assert.Equal(expected, grid.Rows.Cast<UltraGridRow>().Sum(r => Convert.ToDecimal(r.Cells["summa"].Value)));
+
+                        // One row of the classification; its movements are the documents that make its sum
+                        UltraGridRow classification = grid.Rows.Cast<UltraGridRow>().Single(r => r.Cells["item"].Value.ToString() == "226");
+                        Assert.Equal(120100m, Convert.ToDecimal(classification.Cells["summa"].Value));
+                        grid.ActiveRow = classification;
+                        using (FormSumMoving moving = new FormSumMoving(state, "5001"))
+                        {
+                            moving.Show();
+                            UltraGrid movingGrid = (UltraGrid)Field(moving, "ultraGrid");
+                            DocumentUi.WaitFor(() => movingGrid.DataSource != null);
+                            Assert.Equal(Convert.ToDecimal(classification.Cells["summa"].Value),
+                                         movingGrid.Rows.Cast<UltraGridRow>().Sum(r => Convert.ToDecimal(r.Cells["summa"].Value)));
+                            Assert.Equal(new[] { "1", "Т-31" }, movingGrid.Rows.Cast<UltraGridRow>().Select(r => r.Cells["num"].Value.ToString()));
+                        }
                     }
+                }
+                finally
+                {
+                    Assert.True(documents.DeleteDocumentsFromServer(new[] { sent }).S);
                 }
             }
         }
