@@ -34,17 +34,8 @@ namespace SmartBudget.Tests
             {
                 // A document of 5001's first classification sent from this computer: its add_bk and lcl are empty
                 DocumentList documents = DocumentUi.List(list);
-                Document added = new Document(documents.Schema, Document.NEW_LINK, documents);
-                added.Init();
-                DocumentUi.Fill(added, "Т-31");
-                MultiRowCoord line = new MultiRowCoord("lines", "", 0);
-                foreach (string[] value in new[] { new[] { "div", "113" }, new[] { "tgt", "9900001" }, new[] { "exp", "244" }, new[] { "item", "226" } })
-                {
-                    line.Field = value[0];
-                    added.SetValue(line, value[1]);
-                }
-                Assert.True(added.SaveToLocal());
-                added.AddToList();
+                Document added = DocumentUi.NewLocalDocument(documents, "Т-31",
+                    new[] { "div", "113" }, new[] { "tgt", "9900001" }, new[] { "exp", "244" }, new[] { "item", "226" });
                 int row = DocumentUi.RowOf(documents, added.Link);
                 DocumentUi.SendToServer(list, added.Link, dialogs);
                 string sent = documents.GetRowLink(row);

@@ -336,20 +336,21 @@ namespace SmartBudget.Tests
         /// <summary>
         /// A budget schedule of one line saved on this computer and put in the list
         /// </summary>
-        public static Document NewLocalDocument(DocumentList list, string number)
+        public static Document NewLocalDocument(DocumentList list, string number, params string[][] lineValues)
         {
             Document document = new Document(list.Schema, Document.NEW_LINK, list);
             document.Init();
-            Fill(document, number);
+            Fill(document, number, lineValues);
             Assert.True(document.SaveToLocal());
             document.AddToList();
             return document;
         }
 
         /// <summary>
-        /// The header and one line of a budget schedule; the account through its dictionary
+        /// The header and one line of a budget schedule, with the line's further values given; the
+        /// account through its dictionary
         /// </summary>
-        public static void Fill(Document document, string number)
+        public static void Fill(Document document, string number, params string[][] lineValues)
         {
             var header = new VALSANO.Web.SmartBudget.Classes.DataCoordinates("hdr", "num");
             document.SetValue(header, number);
@@ -362,7 +363,7 @@ namespace SmartBudget.Tests
             document.SetValue(header, "Тест списка документов");
             var line = new VALSANO.Web.SmartBudget.Classes.MultiRowCoord("lines", "", 0);
             document.AddRow(line);
-            foreach (var value in new[] { new[] { "dep", "801" }, new[] { "summa", "100" }, new[] { "kv_1", "25" }, new[] { "kv_2", "25" }, new[] { "kv_3", "25" }, new[] { "kv_4", "25" } })
+            foreach (var value in new[] { new[] { "dep", "801" }, new[] { "summa", "100" }, new[] { "kv_1", "25" }, new[] { "kv_2", "25" }, new[] { "kv_3", "25" }, new[] { "kv_4", "25" } }.Concat(lineValues))
             {
                 line.Field = value[0];
                 document.SetValue(line, value[1]);
