@@ -17,8 +17,15 @@ fi
 
 tmp=$(mktemp -d)
 trap 'rm -rf "$tmp"' EXIT
-openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=$CN/O=SmartBudget" \
-    -keyout "$tmp/key.pem" -out "$tmp/cert.pem" 2>/dev/null
+# Mono's store hands the key to BoringSSL with each number padded to its full length, and BoringSSL refuses
+# a padded one: a key whose d, dP, dQ or qInv is a byte short (OpenSSL makes one now and then) is lost, the
+# certificate is left without it. Such a key is made anew.
+while :; do
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=$CN/O=SmartBudget" \
+        -keyout "$tmp/key.pem" -out "$tmp/cert.pem" 2>/dev/null
+    openssl rsa -in "$tmp/key.pem" -traditional 2>/dev/null | openssl asn1parse \
+        | awk -F: '/INTEGER/ { printf "%d ", length($NF) }' | grep -qx '2 512 6 512 256 256 256 256 256 ' && break
+done
 openssl x509 -in "$tmp/cert.pem" -outform der -out "$tmp/cert.cer"
 # Mono reads PKCS#12 with the older algorithms only (3DES, SHA-1 MAC).
 openssl pkcs12 -export -in "$tmp/cert.pem" -inkey "$tmp/key.pem" -name "$CN" -passout pass:test \
