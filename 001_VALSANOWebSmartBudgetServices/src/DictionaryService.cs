@@ -153,11 +153,11 @@ namespace VALSANO.Web.SmartBudget.Services
                 default:
                     retVal = string.Format("GET_DOC_LIST @cObjCode = '{0}'", dictionaryCode == null ? null : dictionaryCode.Replace("'", "''"));
                     if(!Misc.IsStringEmpty(sFields))
-                        retVal += string.Format(", @cFields='{0}'", sFields);
+                        retVal += string.Format(", @cFields='{0}'", sFields.Replace("'", "''"));
                     if (!Misc.IsStringEmpty(sFrom))
-                        retVal += string.Format(", @cFrom='{0}'", sFrom);
+                        retVal += string.Format(", @cFrom='{0}'", sFrom.Replace("'", "''"));
                     if (!Misc.IsStringEmpty(sWhere))
-                        retVal += string.Format(", @cWhere='{0}'", sWhere);
+                        retVal += string.Format(", @cWhere='{0}'", sWhere.Replace("'", "''"));
                     if (!Misc.IsStringEmpty(refDocCode))
                         retVal += string.Format(", @cDocRefCode='{0}'", refDocCode.Replace("'", "''"));
 
