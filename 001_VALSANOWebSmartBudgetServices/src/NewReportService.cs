@@ -444,7 +444,7 @@ namespace VALSANO.Web.SmartBudget.Services
                     if (OtborVarVals[i] != "")
                     {
                         itemVals = OtborVarVals[i].Split('|');
-                        if (OtborVarNames[i] != "")
+                        if (OtborVarNames[i] != "" && itemVals.Length > 1)
                         {
                             otborIds = otborIds + itemVals[1] + ",";
                         }
@@ -639,7 +639,7 @@ namespace VALSANO.Web.SmartBudget.Services
                     {
                         SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format(
                                                                                           "insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='QUERY_OTBOR_CHECK'),'{1}',{2}",
-                                                                                          link, val, FormatSqlNumber(user)),
+                                                                                          link, stringIsActive, FormatSqlNumber(user)),
                                                   connectionTimeOut);
                     }
                 }
@@ -680,7 +680,7 @@ namespace VALSANO.Web.SmartBudget.Services
                     {
                         SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format(
                                                                                           "insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='SQUERY_OTBOR_CHECK'),'{1}',{2}",
-                                                                                          link, val, FormatSqlNumber(user)),
+                                                                                          link, stringIsActive, FormatSqlNumber(user)),
                                                   connectionTimeOut);
                     }
                 }
