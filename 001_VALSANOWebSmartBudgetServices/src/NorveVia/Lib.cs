@@ -296,7 +296,10 @@ namespace NorveVia
                         lcTarget = lcTarget.Substring(0, lcTarget.Length - 2);
                         if (Convert.ToInt32(lcTmp) < 21)
                         {
-                            lcResult = aMas0[i, Convert.ToInt32(lcTmp)] + lcResult;
+                            if (Convert.ToInt32(lcTmp) > 0 | i == 0 | (lcTarget.Length > 0 && lcTarget[lcTarget.Length - 1] != '0'))
+                            {
+                                lcResult = aMas0[i, Convert.ToInt32(lcTmp)] + lcResult;
+                            }
                         }
                         else
                         {
@@ -681,7 +684,7 @@ namespace NorveVia
                         break;
                     case 8: //"МАКС"
                         ArrayList arr = new ArrayList();
-                        for (int y = 0; y < occurs(parameters, ";") + 1; y++)
+                        for (int y = 1; y <= occurs(parameters, ";") + 1; y++)
                         {
                             t1 = a_get_param(parameters + ";", y, ";");
                             arr.Add(t1);
@@ -733,11 +736,11 @@ namespace NorveVia
                     }
                     returnString = tmp1 + tmp3;
                 }
-                if (tmp3.IndexOf("+") > -1)
+                if (tmp3 == returnString & tmp3.IndexOf("+") > -1 && arifmetic(tmp3) != tmp3.Replace(" ", ""))
                 {
                     returnString = arifmetic(tmp3);
                 }
-                if (tmp3.IndexOf("-") > -1)
+                if (tmp3 == returnString & tmp3.IndexOf("-") > -1 && arifmetic(tmp3) != tmp3.Replace(" ", ""))
                 {
                     returnString = arifmetic(tmp3);
                 }
@@ -1074,7 +1077,7 @@ namespace NorveVia
                     s1 = s1.Substring(4, s1.Length - 5);
                     s2 = a_get_param(s1, 1, ";");
                     s3 = a_get_param(s1 + ";", 2, ";");
-                    res = res.Replace(s1, INN(s2, s3));
+                    res = res.Replace(grabFunc(res, "ИНН", '(', ')', ""), INN(s2, s3));
                 }
                 return res;
             }
@@ -1643,7 +1646,7 @@ namespace NorveVia
                         flag = true;
                         while ((a3 < result.Length - 1) & (flag))
                         {
-                            if ((result[a3] == '+') | (result[a3] == '-') | (result[a2] == '*') | (result[a2] == '/'))
+                            if ((result[a3] == '+') | (result[a3] == '-') | (result[a3] == '*') | (result[a3] == '/'))
                             {
                                 flag = false;
                             }
