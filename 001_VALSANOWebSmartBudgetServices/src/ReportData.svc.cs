@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml.Serialization;
 using Allabex.Reports;
@@ -17,7 +18,9 @@ namespace VALSANO.Web.SmartBudget.Services
 {
     public sealed class reportData
     {
+        [ThreadStatic]
         private static DataTable group;
+        [ThreadStatic]
         private static string link;
 
         private reportData()
@@ -44,11 +47,12 @@ namespace VALSANO.Web.SmartBudget.Services
             rc = VALSANO.Web.SmartBudget.KSPrimary.ObjectSerializer.Deserialize(
                 VALSANO.Web.SmartBudget.KSPrimary.KSZipHandler.Decompress(rcCompr), rc.GetType()) as ReportControls;
 
-            SqlConnection gateSql = new SqlConnection(connectionString);
-
-            foreach (ReportCommonControl rcc in rc.CommonControls())
+            using (SqlConnection gateSql = new SqlConnection(connectionString))
             {
-                SaveControl(rcc.SelectedLink, rcc.Value, gateSql);
+                foreach (ReportCommonControl rcc in rc.CommonControls())
+                {
+                    SaveControl(rcc.SelectedLink, rcc.Value, gateSql);
+                }
             }
 
             foreach (ReportOtbor rep in rc.Otbors())
@@ -203,13 +207,14 @@ namespace VALSANO.Web.SmartBudget.Services
                     rc = VALSANO.Web.SmartBudget.KSPrimary.ObjectSerializer.Deserialize(
                         VALSANO.Web.SmartBudget.KSPrimary.KSZipHandler.Decompress(rcCompr), rc.GetType()) as ReportControls;
 
-                    SqlConnection gateSql = new SqlConnection(connectionString);
-
-                    foreach (string dd in controls)
+                    using (SqlConnection gateSql = new SqlConnection(connectionString))
                     {
-                        string vname = dd.Split('=')[0];
-                        string vvalue = dd.Split('=')[1].Trim('\'');
-                        SaveValue2Control(rc, vname, vvalue, gateSql, ref ds1);
+                        foreach (string dd in controls)
+                        {
+                            string vname = dd.Split('=')[0];
+                            string vvalue = dd.Split('=')[1].Trim('\'');
+                            SaveValue2Control(rc, vname, vvalue, gateSql, ref ds1);
+                        }
                     }
                 }
 
@@ -254,6 +259,7 @@ namespace VALSANO.Web.SmartBudget.Services
 
                 if (currGroup != null)
                 {
+                    group = null;
                     SaveGroup(connectionString, currGroup);
                 }
 
@@ -292,7 +298,7 @@ namespace VALSANO.Web.SmartBudget.Services
                     Logger.Debug("Окончание получения данных отчета, данные не получены.  " + Utils.GetConnParams(connectionString));
                     return q;
                 }
-                if (currGroup != null)
+                if (currGroup != null && group != null)
                 {
                     (q.D as DataSet).Tables.Add(group);
                     (q.D as DataSet).Tables[group.TableName].TableName = "data" + ((q.D as DataSet).Tables.Count - 1); //меняем имя таблицы в соотв.с ее позицией в наборе данных 
@@ -1142,6 +1148,7 @@ namespace VALSANO.Web.SmartBudget.Services
                         {
                             t1 = false;
                             if (!tem && cn1 > 1) tb.TableName = "data";
+                            tem = true;
                         }
                     }
                     if (t1) return ds;
@@ -1372,7 +1379,7 @@ namespace VALSANO.Web.SmartBudget.Services
             DataSet ds = new DataSet();
             try
             {
-                using (SqlConnection cn1 = new SqlConnection(connectionString.ToLower().Replace("connect timeout=1", "connect timeout=1000000")))
+                using (SqlConnection cn1 = new SqlConnection(Regex.Replace(connectionString, "connect timeout=1", "connect timeout=1000000", RegexOptions.IgnoreCase)))
                 {
                     cn1.Open();
 
