@@ -577,7 +577,7 @@ namespace VALSANO.Web.SmartBudget.Services
             ds.Tables["TreeCaption"].Rows.Add(new object[] { });
             ds.Tables["TreeCaption"].Rows[0]["Value"] = caption;
             ds.Tables["TreeCaption"].Rows[0]["CurrTreeLink"] = currTreeLink;
-            if (ds.Tables["TreePossibleItems"] != null && ds.Tables["TreePossibleItems"].Rows[0]["Record"] != DBNull.Value)
+            if (ds.Tables["TreePossibleItems"] != null && ds.Tables["TreePossibleItems"].Rows.Count > 0 && ds.Tables["TreePossibleItems"].Rows[0]["Record"] != DBNull.Value)
               ds.Tables["TreeCaption"].Rows[0]["Record"] = ds.Tables["TreePossibleItems"].Rows[0]["Record"];
             else
               ds.Tables["TreeCaption"].Rows[0]["Record"] = 0;
