@@ -30,14 +30,14 @@ namespace VALSANO.Web.SmartBudget.Services
                     if (!Misc.IsStringEmpty(bkValues[i]))
                         bkValues[i] = SqlNumber(bkValues[i]);
 
-                string whiteCalc = "declare @sum int SELECT @sum = SUM(SUMMA) FROM v_DocBR (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_7700248, DOCUMENTS_0520714, DOCUMENTS_7700022, DOCUMENTS_7700023, DOCUMENTS_0520713'')) and ACCOUNT2="
+                string whiteCalc = "declare @sum money SELECT @sum = SUM(SUMMA) FROM v_DocBR (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_7700248, DOCUMENTS_0520714, DOCUMENTS_7700022, DOCUMENTS_7700023, DOCUMENTS_0520713'')) and ACCOUNT2="
                     + account
                     +" and date <= CONVERT(DATETIME,''"
                     +date
                     +"'', 120) AND link<>"
                     +docLink; // Документы
 
-                string yellowCalc = "declare @sum_draft int SELECT @sum_draft = SUM(SUMMA) FROM v_TDoc (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_T7700248, DOCUMENTS_T0520714, DOCUMENTS_T7700022, DOCUMENTS_T7700023, DOCUMENTS_T0520713'')) and ACCOUNT2="
+                string yellowCalc = "declare @sum_draft money SELECT @sum_draft = SUM(SUMMA) FROM v_TDoc (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_T7700248, DOCUMENTS_T0520714, DOCUMENTS_T7700022, DOCUMENTS_T7700023, DOCUMENTS_T0520713'')) and ACCOUNT2="
                     + account
                     + " and date <= CONVERT(DATETIME,''"
                     +date
@@ -47,7 +47,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 string[] bkNames = new string[] { "dep", "div", "tgt", "exp", "item", "add_bk" };
                 for (int i = 0; i < bkValues.Length; ++i)
                 {
-                    string bkAdd = Misc.IsStringEmpty(bkValues[i])
+                    string bkAdd = Misc.IsStringEmpty(bkValues[i]) || bkValues[i].Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase)
                         ? string.Format(" AND {0} IS NULL", bkNames[i])
                         : string.Format(" AND {0} = {1}", bkNames[i], bkValues[i]);
                     whiteCalc += bkAdd;
@@ -266,18 +266,18 @@ namespace VALSANO.Web.SmartBudget.Services
                     || objCode.Equals("DOCUMENTS_T7703075", StringComparison.InvariantCultureIgnoreCase)
                     || objCode.Equals("DOCUMENTS_T7703076", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    whiteCalc = "declare @sum int SELECT @sum = SUM(SUMMA) FROM v_Doclim (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_7703075, DOCUMENTS_7703076'')) and ACCOUNT2="
+                    whiteCalc = "declare @sum money SELECT @sum = SUM(SUMMA) FROM v_Doclim (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_7703075, DOCUMENTS_7703076'')) and ACCOUNT2="
                     + account +
-                    " and baccount=" + baccount +
-                    " and corr2=" + corr2 +
+                    SqlEquals("baccount", baccount) +
+                    SqlEquals("corr2", corr2) +
                     " and date <= CONVERT(DATETIME,''" +
                     date + "'', 120) AND link<>" +
                     docLink; // Документы
 
-                    yellowCalc = "declare @sum_draft int SELECT @sum_draft = SUM(SUMMA) FROM v_TDoc (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_T7703075, DOCUMENTS_T7703076'')) and ACCOUNT2="
+                    yellowCalc = "declare @sum_draft money SELECT @sum_draft = SUM(SUMMA) FROM v_TDoc (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_T7703075, DOCUMENTS_T7703076'')) and ACCOUNT2="
                         + account +
-                        " and baccount=" + baccount +
-                        " and corr2=" + corr2 +
+                        SqlEquals("baccount", baccount) +
+                        SqlEquals("corr2", corr2) +
                         " and date <= CONVERT(DATETIME,''"
                         + date +
                         "'', 120) AND link<>"
@@ -285,18 +285,18 @@ namespace VALSANO.Web.SmartBudget.Services
                 }
                 else
                 {
-                    whiteCalc = "declare @sum int SELECT @sum = SUM(SUMMA) FROM v_Doclim (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_7703077, DOCUMENTS_7703078'')) and ACCOUNT2="
+                    whiteCalc = "declare @sum money SELECT @sum = SUM(SUMMA) FROM v_Doclim (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_7703077, DOCUMENTS_7703078'')) and ACCOUNT2="
                     + account +
-                    " and baccount=" + baccount +
-                    " and corr2=" + corr2 +
+                    SqlEquals("baccount", baccount) +
+                    SqlEquals("corr2", corr2) +
                     " and date <= CONVERT(DATETIME,''" +
                     date + "'', 120) AND link<>" +
                     docLink; // Документы
 
-                    yellowCalc = "declare @sum_draft int SELECT @sum_draft = SUM(SUMMA) FROM v_TDoc (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_T7703077, DOCUMENTS_T7703078'')) and ACCOUNT2="
+                    yellowCalc = "declare @sum_draft money SELECT @sum_draft = SUM(SUMMA) FROM v_TDoc (noexpand) WHERE OBJECT IN (select link from obj_id_m(''DOCUMENTS_T7703077, DOCUMENTS_T7703078'')) and ACCOUNT2="
                         + account +
-                        " and baccount=" + baccount +
-                        " and corr2=" + corr2 +
+                        SqlEquals("baccount", baccount) +
+                        SqlEquals("corr2", corr2) +
                         " and date <= CONVERT(DATETIME,''"
                         + date +
                         "'', 120) AND link<>"
@@ -306,7 +306,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 string[] bkNames = new string[] { "dep", "div", "tgt", "exp", "item", "add_bk" };
                 for (int i = 0; i < bkValues.Length; ++i)
                 {
-                    string bkAdd = Misc.IsStringEmpty(bkValues[i])
+                    string bkAdd = Misc.IsStringEmpty(bkValues[i]) || bkValues[i].Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase)
                         ? string.Format(" AND {0} IS NULL", bkNames[i])
                         : string.Format(" AND {0} = {1}", bkNames[i], bkValues[i]);
                     whiteCalc += bkAdd;
@@ -389,6 +389,13 @@ namespace VALSANO.Web.SmartBudget.Services
                     || decimal.TryParse(value, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out number)))
                 return value;
             throw new FormatException("Неверное числовое значение параметра запроса");
+        }
+
+        private static string SqlEquals(string column, string value)
+        {
+            return value.Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase)
+                ? " and " + column + " IS NULL"
+                : " and " + column + "=" + value;
         }
 
         public static ServerQueryResult GetAdditionalInfoData(string connectionString, string mode, string par)
