@@ -17,7 +17,7 @@ namespace VALSANO.Web.SmartBudget.Services
             string query = string.Format("GET_DOC_MENU '{0}' , {1}, {2}", code == null ? null : code.Replace("'", "''"), visibility1, visibility2);
             if (!Misc.IsStringEmpty(nLink))
             {
-                query = string.Format("DECLARE @nLinkObjVar varchar SELECT @nLinkObjVar = object_var  FROM gate WHERE link = {0} exec {1}, @nLinkObjVar", nLink, query);
+                query = string.Format("DECLARE @nLinkObjVar varchar(max) SELECT @nLinkObjVar = object_var  FROM gate WHERE link = {0} exec {1}, @nLinkObjVar", nLink, query);
             }
             
             Logger.Debug(string.Format("Запрос тулбара [{0}]  {1}", query, Utils.GetConnParams(connectionString)));
