@@ -15,6 +15,11 @@ namespace VALSANO.Web.SmartBudget.Classes
         /// </summary>
         private static bool m_delegatesInitialized;
 
+        /// <summary>
+        /// Result of the last ApiInit call, returned by later load calls.
+        /// </summary>
+        private static long m_initResult;
+
         #region Делегаты
 
         //- инициализация библиотеки
@@ -136,11 +141,12 @@ namespace VALSANO.Web.SmartBudget.Classes
                     ClientLogger.Error(String.Format("Ошибка инициализации считывателя платежек. {0}", GetErrorStrS((int)result)));
                     HardwareBeep(3);
                 }
+                m_initResult = result;
                 m_delegatesInitialized = true;
                 return result;
             }
-            // Later calls report success without checking the result of the first initialization.
-            return 0;
+            // Later calls report the result of the first initialization.
+            return m_initResult;
         }
 
         private static T GetDelegate<T>(IntPtr hLib, string functionName)
@@ -203,7 +209,8 @@ namespace VALSANO.Web.SmartBudget.Classes
                 // Code 9 means the buffer was too short, so the call is repeated with more room.
                 if (result == 9)
                 {
-                    buffer.Length = buffer.Length * 2;
+                    bufSize *= 2;
+                    buffer = new StringBuilder(bufSize);
                 }
             } while (result == 9);
             if (result == 0)
