@@ -242,8 +242,9 @@ namespace VALSANO.Web.SmartBudget.KSBase
             for (int index = 2; index < 4; index ++)
             {
                 StackFrame frame = new StackFrame(index, true);
-                // Throws if the stack is shallower than the index, because GetMethod then returns
+                // Stops if the stack is shallower than the index, because GetMethod then returns
                 // null.
+                if (frame.GetMethod() == null) break;
                 methodInfo = frame.GetMethod().ToString();
                 fileInfo = Path.GetFileName(frame.GetFileName());
                 if (!Misc.IsStringEmpty(fileInfo)) break;
