@@ -88,7 +88,16 @@ namespace VALSANO.Web.SmartBudget.KSBase
                 // InvalidCastException.
                 SqlDbType type = (SqlDbType)row["ProviderType"];
                 int size = (int)row["ColumnSize"];
-                m_columnTypes.Add(colname, new TypeContainer(type, size));
+                int precision = -1;
+                int scale = -1;
+                if (type == SqlDbType.Decimal
+                    && schemaTable.Columns.Contains("NumericPrecision") && schemaTable.Columns.Contains("NumericScale")
+                    && !(row["NumericPrecision"] is DBNull) && !(row["NumericScale"] is DBNull))
+                {
+                    precision = Convert.ToInt32(row["NumericPrecision"]);
+                    scale = Convert.ToInt32(row["NumericScale"]);
+                }
+                m_columnTypes.Add(colname, new TypeContainer(type, size, precision, scale));
             }
         }
 
@@ -145,15 +154,32 @@ namespace VALSANO.Web.SmartBudget.KSBase
         /// </summary>
         public int ColumnSize { get { return m_columnSize; } }
 
+        readonly int m_precision;
+
+        readonly int m_scale;
+
         /// <summary>
         /// Конустрктор класса.
         /// </summary>
         /// <param name="type">Тип данных</param>
         /// <param name="size">Размер данных.</param>
-        public TypeContainer(SqlDbType type, int size)
+        public TypeContainer(SqlDbType type, int size) : this(type, size, -1, -1)
+        {
+        }
+
+        /// <summary>
+        /// Конустрктор класса.
+        /// </summary>
+        /// <param name="type">Тип данных</param>
+        /// <param name="size">Размер данных.</param>
+        /// <param name="precision">Точность (-1, если неизвестна).</param>
+        /// <param name="scale">Масштаб (-1, если неизвестен).</param>
+        public TypeContainer(SqlDbType type, int size, int precision, int scale)
         {
             m_type = type;
             m_columnSize = size;
+            m_precision = precision;
+            m_scale = scale;
             m_resultString = MakeString();
         }
 
@@ -163,19 +189,28 @@ namespace VALSANO.Web.SmartBudget.KSBase
         /// <returns>Sql запрос.</returns>
         private string MakeString()
         {
-            if (Type == SqlDbType.VarChar || Type == SqlDbType.Char)
+            if (Type == SqlDbType.VarChar || Type == SqlDbType.Char
+                || Type == SqlDbType.NVarChar || Type == SqlDbType.NChar
+                || Type == SqlDbType.VarBinary || Type == SqlDbType.Binary)
             {
                 // Example: VarChar with size 50 gives "VarChar(50)".
+                if (ColumnSize == int.MaxValue)
+                {
+                    return String.Format("{0}(max)", Type);
+                }
                 return String.Format("{0}({1})", Type, ColumnSize);
             }
             if (Type == SqlDbType.Decimal)
             {
-                // The scale is always 2 and ColumnSize serves as the precision; Decimal with size
+                if (m_precision > 0 && m_scale >= 0)
+                {
+                    return String.Format("{0}({1},{2})", Type, m_precision, m_scale);
+                }
+                // Without known precision the scale is 2 and ColumnSize serves as the precision; Decimal with size
                 // 18 gives "Decimal(18,2)".
                 return String.Format("{0}({1},2)", Type, ColumnSize);
             }
-            // Every other type is written without a length, so for example NVarChar loses its
-            // size.
+            // Every other type is written without a length.
             return Type.ToString();
         }
 
