@@ -274,11 +274,11 @@ namespace VALSANO.Web.SmartBudget.KSBase {
 				return;
 			}
 			foreach(Control ctrl in control.Controls) {
-				// A control that fails these checks is skipped together with its whole subtree.
+				// A control that fails these checks is skipped, but its children are still examined.
 				if(ctrl.CanSelect && ctrl.Visible && ctrl.Width != 0 && ctrl.Height != 0) {
 					allControls.Add(ctrl);
-					GetAllTabableControls(ctrl, allControls);
 				}
+				GetAllTabableControls(ctrl, allControls);
 			}
 		}
 
@@ -325,10 +325,9 @@ namespace VALSANO.Web.SmartBudget.KSBase {
 					return null;
 				}
 				try {
-					object[] attributes = pluginObj.GetType().GetCustomAttributes(false);
-					// Only the first custom attribute is read. If some other attribute comes
-					// first, the plugin is rejected as if it had no parameters.
-					CallParametersAttribute attr = attributes[0] as CallParametersAttribute;
+					object[] attributes = pluginObj.GetType().GetCustomAttributes(typeof(CallParametersAttribute), false);
+					// Only CallParametersAttribute is read, whatever other attributes the class carries.
+					CallParametersAttribute attr = attributes.Length > 0 ? attributes[0] as CallParametersAttribute : null;
 
 					if(attr == null) {
 						MessageBox.Show("Ошибка получения параметров модуля.", "", MessageBoxButtons.OK, MessageBoxIcon.Error);

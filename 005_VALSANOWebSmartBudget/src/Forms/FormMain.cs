@@ -223,10 +223,9 @@ namespace VALSANO.Web.SmartBudget.Forms
 			try
 			{
 				//Получаем информацию о параметрах плагина (CallParametersAttribute)
-				var methodAttributes = pluginInterface.GetType().GetCustomAttributes(false);
-				// The plug-in type must carry CallParametersAttribute as its first custom
-				// attribute.
-				var callAttributes = methodAttributes[0] as CallParametersAttribute;
+				var methodAttributes = pluginInterface.GetType().GetCustomAttributes(typeof(CallParametersAttribute), false);
+				// Only CallParametersAttribute is read, whatever other attributes the class carries.
+				var callAttributes = methodAttributes.Length > 0 ? methodAttributes[0] as CallParametersAttribute : null;
 				if (callAttributes == null)
 				{
 					MessageBox.Show("Ошибка получения параметров модуля.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -391,10 +391,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                 // Для этого есть соглашение, что навигатор есть парент всех визуалных форм открываемых из него
 
                 //1) Получаем атрибут
-                object[] attributes = pluginInterface.GetType().GetCustomAttributes(false);
-                // Only the first custom attribute is inspected; if CallParametersAttribute is not
-                // first, this is treated as a missing attribute.
-                var info = attributes[0] as CallParametersAttribute;
+                object[] attributes = pluginInterface.GetType().GetCustomAttributes(typeof(CallParametersAttribute), false);
+                // Only CallParametersAttribute is read, whatever other attributes the class carries.
+                var info = attributes.Length > 0 ? attributes[0] as CallParametersAttribute : null;
                 if (info == null)
                 {
                     //значит нарушили кодинг конвенешн
