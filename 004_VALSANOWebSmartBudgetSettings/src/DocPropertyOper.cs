@@ -588,10 +588,10 @@ namespace VALSANO.Web.SmartBudget.Settings
 			try
 			{
 				string[] arr = node.Tag as string[];
-				// Only nodes with an empty state are queued for deletion on the server. These are
+				// Only nodes not marked "insert" are queued for deletion on the server. These are
 				// nodes that were loaded from the server or saved earlier. Nodes marked "insert"
 				// were never stored, so removing them from the tree is enough.
-				if (arr != null && String.IsNullOrEmpty(arr[6])) m_removedItems.Add(node); //откладываем удаление до момента сохранения
+				if (arr != null && arr[6] != "insert") m_removedItems.Add(node); //откладываем удаление до момента сохранения
 				node.Remove();
 			}
 			catch (Exception e)
@@ -648,16 +648,18 @@ namespace VALSANO.Web.SmartBudget.Settings
 					if (arr[2] != "OPERATION")
 						nn = node.Parent;
 
-					curNode = nn.Nodes.Insert(node.Index, (new Random()).Next().ToString(), "НЕ");
+					curNode = nn.Nodes.Insert(nn == node ? 0 : node.Index, (new Random()).Next().ToString(), "НЕ");
 					propArr[1] = "НЕ";
 					propArr[2] = "AUTO_OPERATOR_NOT";
 
 					//переносим в функцию 'Не' старых потомков
 					if (arr[2] != "AUTO_EXPR")
 					{
-						// Removing nodes while enumerating nn.Nodes changes the collection being
-						// walked.
+						// The nodes are copied first, because removing them changes nn.Nodes.
+						List<UltraTreeNode> siblings = new List<UltraTreeNode>();
 						foreach (UltraTreeNode tmpNode in nn.Nodes)
+							siblings.Add(tmpNode);
+						foreach (UltraTreeNode tmpNode in siblings)
 						{
 							if (curNode != tmpNode)
 							{
@@ -754,9 +756,10 @@ namespace VALSANO.Web.SmartBudget.Settings
 				string[] arr = m_bufferNode.Tag as string[];
 				if (arr != null)
 				{
-					// A cut node is moved rather than recreated. It keeps its server OID and is
-					// marked "update" so that it is saved under its new parent.
-					arr[6] = "update";
+					// A cut node is moved rather than recreated. It keeps its server OID and, unless
+					// it is still unsaved, is marked "update" so that it is saved under its new parent.
+					if (arr[6] != "insert")
+						arr[6] = "update";
 					return true;
 				}
 				ClientLogger.Error("Ошибка вырезания элемента. Tag == null");
@@ -1029,12 +1032,12 @@ namespace VALSANO.Web.SmartBudget.Settings
 			else
 			{
 				ServerResult result = GetConditionChecked(arr[0]);
-				if (!CommonUtils.ShowErrMsg(result, "Ошибка получения списка выделенных элементов. "))
-					oldChecks = ((ServerQueryResult)result).D as string[];
+				if (CommonUtils.ShowErrMsg(result, "Ошибка получения списка выделенных элементов. "))
+					return false;
+				oldChecks = ((ServerQueryResult)result).D as string[];
 				m_conditionChecks[arr[0]] = oldChecks;
 			}
-			// If the request for checked values failed, oldChecks is null, and a null array is
-			// passed to string.Join.
+			// oldChecks holds the values checked so far for this condition.
 			Dictionary dict = Dictionary.PrepareDictionary(arr[5], string.Join(",", oldChecks));
 			if (!dict.GetDictionaryWithProgress())
 				return false;
@@ -1493,14 +1496,16 @@ namespace VALSANO.Web.SmartBudget.Settings
 						condParams[0] = arr[4];
 						condParams[1] = nodeInfo[1];
 						condParams[2] = arr[5];
-						if ("Список значений".Equals(arr[4], StringComparison.InvariantCultureIgnoreCase))
+						if ("Список значений".Equals(arr[4], StringComparison.InvariantCultureIgnoreCase)
+							&& !String.IsNullOrEmpty(nodeInfo[2]))
 						{
 							string[] vals = arr[5].Split(',');
 							int number = 0;
 							// For a value list, the server gets the 1-based position of the chosen
 							// value, not the value itself. With arr[5] = "a,b,c" and value "b",
-							// this sends "2". The loop has no bound, so a value missing from the
-							// list runs past the end of vals and throws.
+							// this sends "2". An empty value is sent as is. The loop has no bound,
+							// so a non-empty value missing from the list runs past the end of vals
+							// and throws.
 							while (nodeInfo[2] != vals[number]) //т.к. значения при смене параметра заменяется
 								number++;
 							condParams[3] = (number + 1).ToString();

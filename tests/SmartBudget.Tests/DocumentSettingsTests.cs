@@ -97,11 +97,27 @@ namespace SmartBudget.Tests
                     Save(form);
                     Assert.Equal("Сумма > 700", ServerRow(users, condition)[1]);
 
-                    // Delete
+                    // Delete, after an edit that is not saved
                     Select(tree, node);
+                    Type(valueBox, "900");
                     Ui.FindItem(form, "Удалить элемент условия").PerformClick();
                     Save(form);
                     Assert.Null(ServerRow(users, condition));
+
+                    // A field with a list of values, compared with "= Пусто"
+                    Select(tree, and);
+                    Answer<FormDocumentSettingsOperAsk>("noButton");
+                    Ui.FindItem(form, "Добавить элемент условия").PerformClick();
+                    UltraTreeNode empty = tree.ActiveNode;
+                    fieldBox.SelectedIndex = fieldBox.Items.IndexOf("Строка документа");
+                    functionBox.SelectedIndex = functionBox.Items.IndexOf("= Пусто");
+                    Save(form);
+                    string emptyCondition = ((string[])empty.Tag)[0];
+                    Assert.Equal("Строка документа = Пусто", ServerRow(users, emptyCondition)[1]);
+                    Select(tree, empty);
+                    Ui.FindItem(form, "Удалить элемент условия").PerformClick();
+                    Save(form);
+                    Assert.Null(ServerRow(users, emptyCondition));
                     Ui.FindItem(form, "Выход").PerformClick();
                 });
 
