@@ -477,13 +477,13 @@ namespace VALSANO.Web.SmartBudget.Settings
                 // and 9 and the active row at 5, downward checks only 9 and upward checks only 2.
                 if (String.IsNullOrEmpty(srchOper[1]))
                 {
-                    indxMin = nextIndxDown;
+                    indxMin = nextIndxDown < 0 ? selectRowsIndex.Count : nextIndxDown;
                     indxMax = selectRowsIndex.Count;
                 }
                 else
                 {
                     indxMin = 0;
-                    indxMax = nextIndxUp;
+                    indxMax = nextIndxUp + 1;
                 }
                 isFound = indxMin < indxMax;
                 // Once set, m_dataHasChanged stays true; a selection that finds nothing never
