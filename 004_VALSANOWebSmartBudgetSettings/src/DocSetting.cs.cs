@@ -394,7 +394,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             s = "";
             foreach (string t in currPropes)
             {
-                if (t != propCode)
+                if (t != propCode && !string.IsNullOrEmpty(t))
                 {
                     s += String.Format(";{0}", t);
                 }
