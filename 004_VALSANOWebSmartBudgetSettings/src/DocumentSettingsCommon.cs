@@ -545,9 +545,9 @@ namespace VALSANO.Web.SmartBudget.Settings
             }
             Regex pattern;
             if (fullMatch)
-                pattern = new Regex("^" + searchText.Trim() + "$", RegexOptions.IgnoreCase);
+                pattern = new Regex("^" + Regex.Escape(searchText.Trim()) + "$", RegexOptions.IgnoreCase);
             else
-                pattern = new Regex("^.*" + searchText.Trim() + ".*$", RegexOptions.IgnoreCase);
+                pattern = new Regex("^.*" + Regex.Escape(searchText.Trim()) + ".*$", RegexOptions.IgnoreCase);
             bool result = SearchInTo(rootChildren, pattern, startNode, goUp, findEq);
             if (result)
                 return m_foundNode;

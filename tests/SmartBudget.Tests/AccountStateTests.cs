@@ -131,6 +131,12 @@ namespace SmartBudget.Tests
                                  root.Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
                     Assert.Equal("Изменение лимитов бюджетных обязательств", root.Nodes[1].Nodes.Cast<UltraTreeNode>().Single().Text);
                     Assert.Empty(root.Nodes[0].Nodes);
+
+                    // The search takes the text as it is typed
+                    string[] options = { "searchButton", "", "", "0" };
+                    Assert.True(form.Search(options, new[] { "Название", "NAME", "=", "лимитов бюджетных" }));
+                    Assert.Same(root.Nodes[1], tree.ActiveNode);
+                    Assert.False(form.Search(options, new[] { "Название", "NAME", "=", "ассигнований (" }));
                 }
             }
         }
