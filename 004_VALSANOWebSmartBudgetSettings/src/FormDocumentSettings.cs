@@ -324,6 +324,12 @@ namespace VALSANO.Web.SmartBudget.Settings
             bwGetData.DoWork -= GetProperties_DoWork;
             bwGetData.RunWorkerCompleted -= GetProperties_RunWorkerCompleted;
 
+            if (propSettings == null)
+            {
+                CommonUtils.ShowErrMsg(e.Result as global::KSCommon.Services.ServerResult, "Ошибка получения свойств. ");
+                return;
+            }
+
             if (CommonUtils.ShowErrMsg((ILoadResult)propSettings, "Ошибка получения свойств. "))
                 return;
 
