@@ -798,6 +798,8 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// <param name="e">Аргументы события</param>
         private void saveButton_Click(object sender, EventArgs e)
         {
+            if (bwSaveData.IsBusy)
+                return;
             m_closeAfterSave = false;
             if (!m_dataLoaded)
                 return;
@@ -825,7 +827,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             }
             if (result == DialogResult.Yes)
             {
-                saveButton_Click(null, null);
+                m_saveResult = !KSCommon.CommonUtils.ShowErrMsg(SaveData(), "Ошибка сохранения формата строки. ");
                 e.Cancel = !m_saveResult;
             }
             if (e.Cancel)
