@@ -1246,6 +1246,11 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// </summary>
         private void ExportAutomat()
         {
+            if (bwLongOperationDo.IsBusy)
+            {
+                MessageBox.Show("Выполняется другая операция. Повторите попытку позже.", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
             // Запрашиваем подтверждение, если есть изменения в автомате 
             if (DataChanged)
             {
@@ -1282,6 +1287,11 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// </summary>
         private void ImportAutomat()
         {
+            if (bwLongOperationDo.IsBusy)
+            {
+                MessageBox.Show("Выполняется другая операция. Повторите попытку позже.", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
             if (openFileDialog.ShowDialog() != DialogResult.OK)
             {
                 return;
@@ -1358,6 +1368,11 @@ namespace VALSANO.Web.SmartBudget.Settings
         private void generateButton_Click(object sender, EventArgs e)
         {
             ClientLogger.Debug("Пересоздание хранимой процедуры автомата");
+            if (bwLongOperationDo.IsBusy)
+            {
+                MessageBox.Show("Выполняется другая операция. Повторите попытку позже.", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
             m_asyncOperMode = LongOperationType.ReBuildAutomat;
             bwLongOperationDo.RunWorkerAsync();
             m_statusmanager.StartProgress("Пересоздание хранимой процедуры автомата", false);
