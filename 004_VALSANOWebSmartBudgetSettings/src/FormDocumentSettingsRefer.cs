@@ -291,8 +291,9 @@ namespace VALSANO.Web.SmartBudget.Settings
                 }
                 if (dr == DialogResult.Yes)
                 {
+                    m_closeAfterSave = true;
                     applyButton_Click(null, null);
-                    e.Cancel = !m_saveResult;
+                    e.Cancel = true;
                 }
                 if(e.Cancel) return;
             }
@@ -331,7 +332,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 
         private void applyButton_Click(object sender, EventArgs e)
         {
-            if(m_dataLoaded && DataChanged)
+            if(m_dataLoaded && DataChanged && !bwGetData.IsBusy)
             {
                 SaveData();
             }
