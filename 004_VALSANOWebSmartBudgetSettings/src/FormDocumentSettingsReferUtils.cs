@@ -908,7 +908,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 
         private void sortTotalGrid_DoubleClickCell(object sender, Infragistics.Win.UltraWinGrid.DoubleClickCellEventArgs e)
         {
-            if ((m_currentMode != ReferFormMode.Sort && m_currentMode != ReferFormMode.Total) ||
+            if (m_currentMode != ReferFormMode.Sort ||
                 sortTotalGrid.ActiveCell == null || sortTotalGrid.ActiveCell.Column.Index != 0)
                 return;
             Int32 rowIndex = sortTotalGrid.ActiveRow.Index;
@@ -1193,16 +1193,24 @@ namespace VALSANO.Web.SmartBudget.Settings
             sortTotalGrid.Rows[sortTotalGrid.Rows.Count - 1].Cells[0].Value = gridImageList.Images["total.ico"];
             row[m_currentTable.Columns.Count - 1] = totalRows.ToString();
 
-            // Adds every cell in the summa column that parses as a double, skipping any that do
-            // not.
+            // Adds every body value in the summa column that parses as a double, skipping any
+            // that do not.
             if (m_fullTotalMode && m_currentTable.Columns.IndexOf("summa") >= 0)
             {
                 double total = 0;
-                foreach (DataRow data in m_currentTable.Rows)
+                foreach (String[] colInfo in vector)
                 {
-                    double val;
-                    if (double.TryParse(data["summa"].ToString(), out val))
-                        total += val;
+                    if (colInfo.Length > 3 && String.Equals(colInfo[3], "summa", StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        int sumCol = int.Parse(colInfo[2]);
+                        foreach (String[] bodyRow in m_tableBody)
+                        {
+                            double val;
+                            if (double.TryParse(bodyRow[sumCol], out val))
+                                total += val;
+                        }
+                        break;
+                    }
                 }
                 sortTotalGrid.Rows[sortTotalGrid.Rows.Count - 1].Cells["summa"].Value = total;
             }
@@ -1283,9 +1291,9 @@ namespace VALSANO.Web.SmartBudget.Settings
                 var valList = searchGrid.DisplayLayout.ValueLists.Add("OpList");
                 valList.ValueListItems.Add("=", "=");
                 valList.ValueListItems.Add("<>", "<>");
-                foreach (UltraGridRow row in searchGrid.Rows)
-                    row.Cells[1].ValueList = valList;
             }
+            foreach (UltraGridRow row in searchGrid.Rows)
+                row.Cells[1].ValueList = searchGrid.DisplayLayout.ValueLists["OpList"];
 
             // Options entry: [0] name of the button pressed, [1] empty for forward, [2] empty for
             // from the beginning, [3] compare flag, [4] empty to show the select button.
@@ -1296,7 +1304,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             fromBeginRadio.Checked = String.IsNullOrEmpty(optionsRow[2]);
             fromCurrentRadio.Checked = !fromBeginRadio.Checked;
 
-            fullCompareCheck.Checked = String.IsNullOrEmpty(optionsRow[3]);
+            fullCompareCheck.Checked = !String.IsNullOrEmpty(optionsRow[3]);
             selectButton.Visible = String.IsNullOrEmpty(optionsRow[4]);
             // Writes the radio states back into entry 0 and enables or disables the direction box.
             straightRadio_Click(null, null);
@@ -1346,7 +1354,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 
         private void resetButton_Click(object sender, EventArgs e)
         {
-            // Entry 0 is cleared too, so InitSearch restarts from the beginning and rechecks full
+            // Entry 0 is cleared too, so InitSearch restarts from the beginning and clears full
             // compare.
             foreach (String[] param in m_parametres)
             {

@@ -173,6 +173,11 @@ namespace Infragistics.Win
             return list;
         }
 
+        public ValueList this[string key]
+        {
+            get { return Find(key); }
+        }
+
         public bool Exists(string key)
         {
             return Find(key) != null;
