@@ -211,16 +211,9 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// <param name="e"></param>
         private void quitButton_Click(object sender, EventArgs e)
         {
-            FormClosingEventArgs arg = new FormClosingEventArgs(CloseReason.None, false);
-            // The closing handler is run first so the save prompt can cancel the exit before Close
-            // is called.
-            FormDocumentSettingsEdit_FormClosing(sender, arg);
-            if (arg.Cancel)
-            {
-                return;
-            }
+            // The button's DialogResult (Cancel) closes the modal form, and FormClosing asks about
+            // saving; asking here too would ask again after Cancel.
             ClientLogger.Debug("Закрытие формы редактирования простых данных");
-            Close();
         }
 
         /// <summary>
@@ -369,9 +362,6 @@ namespace VALSANO.Web.SmartBudget.Settings
             if (m_saveableData)
             {
                 dr = MessageBox.Show("Сохранить измененные данные?", "Внимание", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
-                // The flag is cleared here so that the FormClosing raised by a later Close does
-                // not ask a second time.
-                m_saveableData = false;
             }
             DialogResult = dr;
             bool dataSaveResult = true;
@@ -386,6 +376,9 @@ namespace VALSANO.Web.SmartBudget.Settings
             {
                 return;
             }
+            // The flag is cleared here so that the FormClosing raised by a later Close does
+            // not ask a second time.
+            m_saveableData = false;
             ClientLogger.Debug("Закрываем форму простых настроек");
             SaveBounds();
         }
