@@ -127,7 +127,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 str.Append(string.Format("{0}|{1}||{4}|{2}|{3}|", item.BankBicReciever, item.BankNameReciever, item.PaymentDeadline, item.PaymentOrder, item.BankAccReciever));
                 str.Append(string.Format("{0}|{1}|{2}|{3}|{4}|{5}|", item.PaymentDestination, 0, item.Status, item.Kbk, item.OkatoCode, item.IndexPaymentBasis));
                 str.Append(string.Format("{0}|{1}|{2}|{3}|{4}|\r\n", item.IndexTax, item.IndexNumber, item.IndexDate, item.IndexPaymentType, ""));
-                str.Append(string.Format("PPST|{0}|{1}|{2}|{3}|{4}||||||||{5}||", item.m_vedom, item.m_podrazdel, item.m_centralStat, item.m_rashodType, item.m_econClass, item.Summa));
+                str.Append(string.Format("PPST|{0}|{1}|{2}|{3}|{4}||||||||{5}||\r\n", item.m_vedom, item.m_podrazdel, item.m_centralStat, item.m_rashodType, item.m_econClass, item.Summa));
             }
             // The header goes in front after the loop because the version is known only once
             // documents are prepared.
