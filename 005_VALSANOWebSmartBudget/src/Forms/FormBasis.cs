@@ -35,6 +35,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         private readonly string m_code;
         private readonly int m_bitMask;
         private bool m_activeEdit;
+        private bool m_saveOk;
         private readonly IDataCoordinates m_activeCoord;
         private readonly string m_initPlugin;
         private readonly string m_savePlugin;
@@ -192,6 +193,13 @@ namespace VALSANO.Web.SmartBudget.Forms
                     return;
                 }
 
+                BackgroundWorker worker = sender as BackgroundWorker;
+                if (worker != null && worker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+
                 // Runs on the worker thread; the schema is handed back through e.Result and the UI
                 // is built only in the completion handler.
                 e.Result = ServiceWrapper.GetResultObject(this.m_basisesSchema, true);
@@ -207,6 +215,9 @@ namespace VALSANO.Web.SmartBudget.Forms
         {
             // Cleared first so FormClosing won't try to cancel a finished worker.
             m_currentWorker = null;
+
+            if (IsDisposed || Disposing)
+                return;
 
             m_statusmanager.ShowProgress = false;
 
@@ -257,10 +268,13 @@ namespace VALSANO.Web.SmartBudget.Forms
             switch (e.Tool.Key)
             {
                 case SAVE_BUTTON:
-                    // Close runs even if SaveValues logged an error and returned early, so a
-                    // failed save is not reported to the user here.
+                    // The form closes only when SaveValues completed; otherwise the user is told
+                    // and the form stays open.
                     SaveValues();
-                    Close();
+                    if (m_saveOk)
+                        Close();
+                    else
+                        MessageBox.Show(this, "Не удалось сохранить значения оснований.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 case ADD_LINE_BUTTON:
                     AddNewLine();
@@ -282,9 +296,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                 SaveBounds(m_basisesSchema.ObjectCode);
             }
 
-            // Cancelling only requests a stop; the handler does not poll for it, so the load may
-            // still finish, and the completion handler returns early when the result is marked
-            // cancelled.
+            // Cancelling only requests a stop; the handler checks for it only once loading is
+            // done, so the load may still run to its end, and the completion handler returns early
+            // when the result is marked cancelled.
             if (m_currentWorker != null && m_currentWorker.IsBusy)
             {
                 m_currentWorker.CancelAsync();
@@ -293,6 +307,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 
         private void SaveValues()
         {
+            m_saveOk = false;
 
             try
             {
@@ -352,6 +367,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     }
                 }
 
+                m_saveOk = true;
             }
             catch (Exception e)
             {
