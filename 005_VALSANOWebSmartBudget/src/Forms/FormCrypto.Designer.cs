@@ -761,7 +761,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         private void SetButtonsState(bool state)
         {
             // WEB-1865
-            ubSign.Enabled = state && m_isUseSigning;
+            ubSign.Enabled = state && m_isUseSigning && m_isAllowModify;
             ubDelete.Enabled = state;
         }
 
