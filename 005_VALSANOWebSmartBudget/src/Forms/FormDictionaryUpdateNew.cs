@@ -233,6 +233,8 @@ namespace VALSANO.Web.SmartBudget.Forms
         private void ScanComplete(object sender, RunWorkerCompletedEventArgs e)
         {
             m_currentWorker = null;
+            if (IsDisposed)
+                return;
             m_statusManager.ShowProgress = false;
 
             if (e.Cancelled)
@@ -434,11 +436,24 @@ namespace VALSANO.Web.SmartBudget.Forms
         private void CompleteHandler(object sender, RunWorkerCompletedEventArgs e)
         {
             m_currentWorker = null;
+            if (IsDisposed)
+                return;
             m_statusManager.ShowProgress = false;
 
             // After cancellation e.Result is not read, so the grid keeps its old statuses.
             if (e.Cancelled)
                 return;
+
+            if (e.Error != null)
+            {
+                ClientLogger.Error("Ошибка обновления справочников", e.Error);
+                MessageBox.Show(
+                    "Ошибка обновления справочников",
+                    "Ошибка",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Error);
+                return;
+            }
 
             var result = (Dictionary<string, Dictionary<string, string>>) e.Result;
 
