@@ -240,6 +240,11 @@ namespace VALSANO.Web.SmartBudget.Forms
 		/// </summary>
 		private void bwEDEGetDocumentList_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (IsDisposed || webBrowser.IsDisposed)
+			{
+				m_currentWorker = null;
+				return;
+			}
 			m_statusmanager.ShowProgress = false;
 			m_currentWorker = null;
 			if (e.Cancelled)
@@ -323,6 +328,10 @@ namespace VALSANO.Web.SmartBudget.Forms
 		private void bwEDESaveDocuments_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			m_currentWorker = null;
+			if (IsDisposed || webBrowser.IsDisposed)
+			{
+				return;
+			}
 			m_statusmanager.ShowProgress = false;
 			if (e.Cancelled) 
 			{
