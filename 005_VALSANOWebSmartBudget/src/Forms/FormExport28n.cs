@@ -640,13 +640,17 @@ namespace VALSANO.Web.SmartBudget.Forms
       if (ds == null || ds.Tables.Count < 1)
       {
         ClientLogger.Error(@"Не удалось получить линки на созданные отборы по 28Н");
+        e.Result = ServiceWrapper.GetResultObject(null, new Exception(@"Не удалось получить линки на созданные отборы по 28Н"));
         return;
       }
 
       string[] selectionLinks = GetSelectionLinks(ds, exportParameters);
 
       if (selectionLinks == null)
+      {
+        e.Result = ServiceWrapper.GetResultObject(null, new Exception(@"Не удалось получить линки на созданные отборы по 28Н"));
         return;
+      }
 
       //Запись значений фильтров
       sql = GetFillValuesSqlScripts(selectionLinks, exportParameters);
@@ -736,9 +740,18 @@ namespace VALSANO.Web.SmartBudget.Forms
         }
 
         // Order matters: write the text files, pack each into an archive, then remove the unpacked
-        // files. Only the archives stay in the folder.
+        // files. If packing fails, the unpacked files are kept.
         WriteDataToFiles(files);
-        ArjFiles(files);
+        try
+        {
+          ArjFiles(files);
+        }
+        catch (Exception ex)
+        {
+          MessageBox.Show("Ошибка при упаковке файлов.\r\n" + ex.Message, @"Ошибка", MessageBoxButtons.OK,
+                          MessageBoxIcon.Hand);
+          continue;
+        }
         DeleteFiles(files);
       }
     }
@@ -874,10 +887,12 @@ namespace VALSANO.Web.SmartBudget.Forms
         catch (IOException ex)
         {
           ClientLogger.Error(@"IOException при упаковке файла.", ex);
+          throw;
         }
         catch (Exception ex)
         {
           ClientLogger.Error(@"Exception при упаковке файла.", ex);
+          throw;
         }
       }
     }
