@@ -328,6 +328,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             if (CommonUtils.ShowErrMsg(toolManager, "Ошибка загрузки панели инструментов. ") ||
                 (toolManager == null))
             {
+                GetTreeAsync(false);
                 return;
             }
             // Строим тулбар, 63 - все без Настройка и Выход
