@@ -417,6 +417,8 @@ namespace VALSANO.Web.SmartBudget.Forms
                         string res = ((System.Data.DataSet)r1.D).Tables[0].Rows[0][0].ToString();
                         if (res != null && res != "")
                         {
+                            if (!res.Contains("#"))
+                                res = "4#Excel#OpenOffice#HTML#На клиенте";
                             string nastr = res;
                             string nastr0 = res;
 
@@ -635,6 +637,8 @@ namespace VALSANO.Web.SmartBudget.Forms
 		{
             //	Получаем	таблицу arrayGroup с группировками
 			 DataTable arrayGroup = groupTable1;
+			 if (arrayGroup == null)
+				 return;
 			
 			 if(arrayGroup.Columns["link_up"] == null)
 			 {
