@@ -309,6 +309,8 @@ namespace VALSANO.Web.SmartBudget.Forms
                     break;
                 case "refreshButton":
                     {
+                        if (bwGetTree.IsBusy)
+                            break;
                         // Nodes are cleared before reloading because BuildSubTree only appends.
                         operTree.Nodes.Clear();
                         FormOperationTree_Load(null, null);
