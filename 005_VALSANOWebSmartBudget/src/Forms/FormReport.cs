@@ -503,7 +503,8 @@ namespace VALSANO.Web.SmartBudget.Forms
                 }
                 catch
                 {
-                    b = true;
+                    b = dsReportSettings.Tables["TreeCaption"] != null &&
+                        dsReportSettings.Tables["TreeCaption"].Rows.Count > 0;
                 }
             } while (b);
         }
@@ -1911,7 +1912,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     {
                         if (groupTable1 != null)
                         {
-                            d.Tables.Add(groupTable1);
+                            d.Tables.Add(groupTable1.Copy());
                             // Index 1 is the table that was just added, provided d holds exactly
                             // one table before the Add.
                             d.Tables[1].TableName = "data1";
@@ -2131,6 +2132,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             catch (Exception ex)
             {
                 KSBase.ClientLogger.Error(ex);
+                reportData = null;
                 needClose = true;
             }
         }
@@ -2155,7 +2157,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                                     MessageBoxIcon.Error);
                     // In visible mode the Create button is re-enabled so the request can be sent
                     // again. Exec_Report disabled it when it started the request.
-                    if (dsReportSettings != null && WindowState == FormWindowState.Minimized)
+                    if (dsReportSettings != null)
                     {
                         if (pnlContainer.Controls.ContainsKey("btnExecRep"))
                         {
@@ -2171,7 +2173,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 else if (reportData.Tables[0].Rows.Count == 0)
                 {
                     MessageBox.Show("Нет данных для печати", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.None);
-                    if (dsReportSettings != null && WindowState == FormWindowState.Minimized)
+                    if (dsReportSettings != null)
                     {
                         pnlContainer.Controls["btnExecRep"].Enabled = true;
                     }
@@ -2185,7 +2187,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 {
                     MessageBox.Show("Не удалось получить настройки отчета", "Ошибка", MessageBoxButtons.OK,
                                     MessageBoxIcon.Error);
-                    if (dsReportSettings != null && WindowState == FormWindowState.Minimized)
+                    if (dsReportSettings != null)
                     {
                         pnlContainer.Controls["btnExecRep"].Enabled = true;
                     }
@@ -2403,6 +2405,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 // The format chosen on the UI thread is stored back into the field. The completion
                 // handler then switches on the same value.
                 repGenFormat = (int) e.Argument;
+                result = null;
 
                 try
                 {
