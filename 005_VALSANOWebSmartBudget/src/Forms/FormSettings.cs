@@ -571,7 +571,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 // A file is skipped unless it is strictly newer than the best so far, so the most
                 // recently written file is kept. With no matching files the folder path itself is
                 // returned, and callers treat that as "not found".
-                if (updTime.Date <= lastUpd.Date && (updTime.Date != lastUpd || updTime.TimeOfDay <= lastUpd.TimeOfDay)) continue;
+                if (updTime.Date <= lastUpd.Date && (updTime.Date != lastUpd.Date || updTime.TimeOfDay <= lastUpd.TimeOfDay)) continue;
                 lastUpd = updTime;
                 logFolder = file;
             }
