@@ -520,12 +520,20 @@ namespace VALSANO.Web.SmartBudget.Forms
         {
             // In BoState mode movements use the document's own link; in other modes they use the
             // link the form was opened with.
+            if (m_document == null)
+            {
+                return;
+            }
             FormSumMoving form = m_mode == StateMode.BoState ? new FormSumMoving(m_document, m_document.Link) : new FormSumMoving(m_document, m_link);
             form.ShowDialog();
         }
 
         private void ExportExcel()
         {
+            if (m_document == null)
+            {
+                return;
+            }
             m_document.ExportExcel(ultraGrid);
         }
     }
