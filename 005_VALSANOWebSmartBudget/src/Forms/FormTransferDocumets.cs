@@ -384,8 +384,12 @@ namespace VALSANO.Web.SmartBudget.Forms {
 				}
 			} catch (Exception ex) {
 				// An exception while signing is written into the save result's error text, but its
-				// success flag is left as it was.
+				// success flag is left as it was; the sign result carries the same error.
 				sdr.ER = ex.Message;
+				if (m_signDocumentsResult == null) {
+					m_signDocumentsResult = new SignDocumentResult();
+				}
+				m_signDocumentsResult.E = ex.Message;
 			}
 		}
 
@@ -396,7 +400,10 @@ namespace VALSANO.Web.SmartBudget.Forms {
 		/// </summary>
 		private void bwSaveDocument_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
 			m_statusmanager.ShowProgress = false;
-			SaveDocumentResult res = (SaveDocumentResult)e.Result;
+			SaveDocumentResult res = e.Error == null ? (SaveDocumentResult)e.Result : new SaveDocumentResult { ER = e.Error.Message };
+			if (e.Error != null) {
+				ClientLogger.Error("Ошибка при сохранении документа.", e.Error);
+			}
 			UpdateTransferList(CurrentDocument.Link, res, m_signDocumentsResult);
 
 			if (res != null && res.S) {
