@@ -92,6 +92,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             catch (Exception exct)
             {
                 ClientLogger.Error("Ошибка сохранения файлов. ", exct);
+                CommonUtils.ShowErrMsg(global::KSCommon.Services.ServiceWrapper.GetResultObject(null, exct), "Ошибка сохранения файлов. ");
             }
             finally
             {
