@@ -184,6 +184,9 @@ namespace SmartBudget.Tests
                 File.WriteAllText(zip, "старая копия шаблона");
                 KSSmartService service = ServiceWrapper.GetService(SmartClientSettings.ConnectionString).Service;
 
+                // The user's grouping, which the form fetches from the service as Draw does
+                typeof(FormNewReport).GetMethod("GetGroup", Private).Invoke(form, null);
+                Assert.NotNull(form.groupTable1);
                 // The generator's worker of ReportClass, for HTML
                 typeof(ReportClass).GetMethod("bwGenDll_DoWork", Private)
                     .Invoke(report, new object[] { null, new DoWorkEventArgs((int)GenFormats.HTML) });

@@ -85,6 +85,8 @@ namespace VALSANO.Web.SmartBudget.Forms
 
         public void Draw()
         {
+            if (rc == null)
+                return;
             fnr.Draw(rc);
             fnr.ShowDialog();
         }
@@ -98,8 +100,10 @@ namespace VALSANO.Web.SmartBudget.Forms
             DateManager dateManager = DateManager.GetDateManager();
             dateManager.GetData();
 
-            // This assumes the settings load succeeded and the "user" table has at least one row.
-            // A null DataSet throws here.
+            // This assumes the "user" table has at least one row. A null DataSet means the
+            // settings could not be loaded, and the message has already been shown.
+            if (myDS == null)
+                return;
             string tempUser = myDS.Tables["user"].Rows[0]["link"].ToString();
             fnr.user = tempUser;
             rc = new ReportControls(myDS, tempUser, dateManager.Begin.ToShortDateString(), dateManager.End.ToShortDateString(), dateManager.Current.ToShortDateString());
@@ -488,6 +492,9 @@ namespace VALSANO.Web.SmartBudget.Forms
         {
             fmProgress.Close();
 
+            if (result == null || result.Count == 0)
+                return;
+
             string fileName;
             Allabex.Repmaker.Repmaker r = new Allabex.Repmaker.Repmaker();
 
@@ -639,9 +646,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                     {
                         if (fnr.groupTable1 != null)
                         {
-                            // groupTable1 is added itself, not a copy. Adding it fails if it
-                            // already belongs to another DataSet, for example on a second run.
-                            data.Tables.Add(fnr.groupTable1);//нужно переименовать в data1
+                            // A copy of groupTable1 is added, because a table can belong to
+                            // only one DataSet, for example on a second run.
+                            data.Tables.Add(fnr.groupTable1.Copy());//нужно переименовать в data1
                             data.Tables[1].TableName = "data1";
 
                         }
@@ -892,6 +899,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             // The format is stored in a field because the completed handler reads it on the UI
             // thread to decide how to open the result.
             repGenFormat = (int)e.Argument;
+            result = null;
 
             try
             {
@@ -910,7 +918,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     #endregion
                     string templ = templName.ToString();
                     // Same containment rule as in the DBF path. On failure the method returns
-                    // without setting e.Result, and result keeps its previous value.
+                    // without setting e.Result, and result stays null.
                     if (!IsInReportsPath(templ))
                     {
                         Logger.Error(String.Format("Некорректное имя шаблона: {0}", templ));
@@ -925,7 +933,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     {
                         if (fnr.groupTable1 != null)
                         {
-                            data.Tables.Add(fnr.groupTable1);//нужно переименовать в data1
+                            data.Tables.Add(fnr.groupTable1.Copy());//нужно переименовать в data1
                             data.Tables[1].TableName = "data1";
 
                         }
@@ -1102,7 +1110,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             catch (Exception ex)
             {
                 // Errors here, including those rethrown by the generator cases, are only logged.
-                // result then keeps its previous value, which the completed handler reads.
+                // result then stays null, and the completed handler opens nothing.
                 ClientLogger.Error(ex);
             }
         }
