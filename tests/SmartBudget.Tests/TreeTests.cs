@@ -45,8 +45,13 @@ namespace SmartBudget.Tests
                 Assert.Equal(2, pasted.Nodes.Count);
                 tree.Override.AllowPaste = DefaultableBoolean.True;
                 plugin.Execute(new object[] { tree, new[] { "new" } });
-                Assert.Equal(new[] { "office", "store", "NewNode" }, Keys(pasted.Nodes));
-                Assert.Same(pasted.Nodes["NewNode"], tree.SelectedNodes[0]);
+                Assert.Equal(new[] { "office", "store" }, Keys(pasted.Nodes).Take(2));
+                Assert.Same(pasted.Nodes[2], tree.SelectedNodes[0]);
+                // A second new node gets a key of its own.
+                pasted.Selected = true;
+                plugin.Execute(new object[] { tree, new[] { "new" } });
+                Assert.Equal(4, pasted.Nodes.Count);
+                Assert.Same(pasted.Nodes[3], tree.SelectedNodes[0]);
             }
         }
 

@@ -45,11 +45,11 @@ namespace VALSANO.Web.SmartBudget.Plugins
                     // nothing is selected.
                     if ( (tree.SelectedNodes != null) && (tree.SelectedNodes.Count > 0) )
                     {
-                        newNode = tree.SelectedNodes[0].Nodes.Add("NewNode", "");
+                        newNode = tree.SelectedNodes[0].Nodes.Add(System.Guid.NewGuid().ToString(), "");
                     }
                     else
                     {
-                        newNode = tree.Nodes.Add("NewNode", "");
+                        newNode = tree.Nodes.Add(System.Guid.NewGuid().ToString(), "");
                     }
                     // Selected before BeginEdit so the edit box opens on the node that was just
                     // added.
