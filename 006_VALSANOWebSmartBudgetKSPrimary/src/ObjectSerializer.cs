@@ -105,7 +105,7 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
 
                 // GetDirectoryName returns an empty string for a bare file name, and
                 // Directory.Exists("") is false, so CreateDirectory("") would throw.
-                if (!Directory.Exists(dir))
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                     Directory.CreateDirectory(dir);
 
                 // An existing file is overwritten.
