@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Allabex.Reports {
     public class CustomDateTime {
@@ -60,15 +61,14 @@ namespace Allabex.Reports {
 
         public static string ConvertToDMY(DateTime dt) {
 
-            // Output follows the current culture's short date pattern, so separators and order can
-            // differ from ddMMyyyy.
-            return dt.ToShortDateString();
+            // Output is always ddMMyyyy, whatever the current culture.
+            return dt.ToString("ddMMyyyy", CultureInfo.InvariantCulture);
         }
 
         public static string ConvertToDMYP(DateTime dt) {
 
-            // Day and month are not zero-padded: 5 March 2024 gives "5.3.2024", not "05.03.2024".
-            return string.Format("{0}.{1}.{2}", dt.Day, dt.Month, dt.Year);
+            // Day and month are zero-padded: 5 March 2024 gives "05.03.2024".
+            return dt.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
         }
 
         public static string ConvertToYMD(DateTime dt) {
