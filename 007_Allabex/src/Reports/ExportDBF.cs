@@ -459,8 +459,8 @@ namespace Allabex.Reports
 
         private void createDir()
         {
-            // The DBF folder is created if missing. Files whose names equal a table name exactly
-            // are deleted, and every subfolder is removed recursively.
+            // The DBF folder is created if missing. Files named after a table with the "c_" prefix,
+            // whatever their extension, are deleted, and every subfolder is removed recursively.
             DirectoryInfo di = new DirectoryInfo(pathDbf);
 
             if (!(di.Exists))
@@ -475,7 +475,7 @@ namespace Allabex.Reports
             {
                 foreach (DataTable dt in this.ds.Tables)
                 {
-                    if (fi1.Name == dt.TableName)
+                    if (String.Equals(Path.GetFileNameWithoutExtension(fi1.Name), "c_" + dt.TableName, StringComparison.OrdinalIgnoreCase))
                     {
                         try
                         {
@@ -1005,6 +1005,7 @@ namespace Allabex.Reports
                     OdCom = new OdbcCommand();
                     foreach (DataColumn dc in DSF.Tables[t].Columns)
                     {
+                        if (dc.DataType == typeof(Guid)) continue;
                         fields = fields + "[" + dc.ColumnName + "],";
                         if (dr[dc.ColumnName] != DBNull.Value)
                         {
@@ -1206,9 +1207,8 @@ namespace Allabex.Reports
                 OleDbCommandBuilder comm2= new OleDbCommandBuilder(dapt1);
                 try
                 {
-                    // Errors from Update and from the row-by-row retry are logged here and not
-                    // rethrown. Only failures in opening, in create table or in the header rewrite
-                    // reach the caller and trigger the ODBC fallback there.
+                    // Errors from Update and from the row-by-row retry are logged here and
+                    // rethrown, so they reach the caller and trigger the ODBC fallback there.
                     dapt1.Update(ds, tablename);
                     DataSet ds1 = new DataSet();
                     OleDbDataAdapter dapt = new OleDbDataAdapter("select * from " + tablename, oCon);
@@ -1286,10 +1286,12 @@ namespace Allabex.Reports
                 catch (OleDbException ex)
                 {
                     Logger.Error("Ошибка при выгрузке дбф", ex);
+                    throw;
                 }
                 catch (Exception ex)
                 {
                     Logger.Error("Ошибка при выгрузке дбф", ex);
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -1512,8 +1514,8 @@ namespace Allabex.Reports
                 oCon.Close();
 
 
-                // The whole loop shares one try. A failing row is logged, and the rows after it
-                // are not written, but the header rewrite still runs on the partial table.
+                // The whole loop shares one try. A failing row is logged and rethrown, so the
+                // export stops and the caller sees the error.
                 foreach (DataRow dr in ds.Tables[tablename].Rows)
                 {
                     OleDbCommand com = new OleDbCommand();
@@ -1554,10 +1556,12 @@ namespace Allabex.Reports
             catch (OleDbException ex)
             {
                 Logger.Error("Ошибка при выгрузке дбф", ex);
+                throw;
             }
             catch (Exception ex)
             {
                 Logger.Error("Ошибка при выгрузке дбф", ex);
+                throw;
             }
             string path1 = pathDbf + tablename + ".dbf";
 
