@@ -38,7 +38,6 @@ namespace Allabex.Reports
             resultNastr.Columns.Add("dictionary");
             resultNastr.Columns.Add("dictionary_links");
             resultNastr.Columns.Add("dictionary_add_parameters");
-            resultNastr.Columns.Add("label_attributes");
             resultNastr.Columns.Add("orders");
             resultNastr.Columns.Add("nastrSave");
         }
