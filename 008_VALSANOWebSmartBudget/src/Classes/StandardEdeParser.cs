@@ -483,10 +483,10 @@ namespace VALSANO.Web.SmartBudget.Classes
                 MatchCollection mc2 = rx2.Matches(m.Groups[12].Value);
                 foreach (Match m2 in mc2)
                 {
-                    strDepartment = m2.Groups[1].Value != null ? m2.Groups[1].Value : strDepartment;
-                    strDivision = m2.Groups[2].Value != null ? m2.Groups[2].Value : strDivision;
-                    strTargetItem = m2.Groups[3].Value != null ? m2.Groups[3].Value : strTargetItem;
-                    strExpend = m2.Groups[4].Value != null ? m2.Groups[4].Value : strExpend;
+                    strDepartment = m2.Groups[1].Success ? m2.Groups[1].Value : strDepartment;
+                    strDivision = m2.Groups[2].Success ? m2.Groups[2].Value : strDivision;
+                    strTargetItem = m2.Groups[3].Success ? m2.Groups[3].Value : strTargetItem;
+                    strExpend = m2.Groups[4].Success ? m2.Groups[4].Value : strExpend;
                     insquery.Append(string.Format("\r\n INSERT INTO #aps_kbk (DEPARTMENT, DIVISION, TARGET_ITEM, EXPEND, ITEM, kod_fp, SUMMA, NBO, MFIN, ls_pay, kod_bp_pay, ls_02, link)  VALUES ('{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}','{10}','{11}',{12})", strDepartment, strDivision, strTargetItem, strExpend, m2.Groups[5].Value, m2.Groups[6].Value, m2.Groups[7].Value, m2.Groups[8].Value, m2.Groups[9].Value, strLS_Pay, strKBP_Pay, strLS_02, kbkLink));
                 }
             }
@@ -529,10 +529,10 @@ namespace VALSANO.Web.SmartBudget.Classes
                 MatchCollection mc2 = rx2.Matches(m.Groups[12].Value);
                 foreach (Match m2 in mc2)
                 {
-                    strDepartment = m2.Groups[1].Value != null ? m2.Groups[1].Value : strDepartment;
-                    strDivision = m2.Groups[2].Value != null ? m2.Groups[2].Value : strDivision;
-                    strTargetItem = m2.Groups[3].Value != null ? m2.Groups[3].Value : strTargetItem;
-                    strExpend = m2.Groups[4].Value != null ? m2.Groups[4].Value : strExpend;
+                    strDepartment = m2.Groups[1].Success ? m2.Groups[1].Value : strDepartment;
+                    strDivision = m2.Groups[2].Success ? m2.Groups[2].Value : strDivision;
+                    strTargetItem = m2.Groups[3].Success ? m2.Groups[3].Value : strTargetItem;
+                    strExpend = m2.Groups[4].Success ? m2.Groups[4].Value : strExpend;
                     strNBO = m2.Groups[7].Value;
                     strMFO = m2.Groups[8].Value;
                     if (strNBO == "0" && strMFO == "0")
@@ -574,10 +574,10 @@ namespace VALSANO.Web.SmartBudget.Classes
                 MatchCollection mc2 = rx2.Matches(m.Groups[10].Value);
                 foreach (Match m2 in mc2)
                 {
-                    strDepartment = m2.Groups[1].Value != null ? m2.Groups[1].Value : strDepartment;
-                    strDivision = m2.Groups[2].Value != null ? m2.Groups[2].Value : strDivision;
-                    strTargetItem = m2.Groups[3].Value != null ? m2.Groups[3].Value : strTargetItem;
-                    strExpend = m2.Groups[4].Value != null ? m2.Groups[4].Value : strExpend;
+                    strDepartment = m2.Groups[1].Success ? m2.Groups[1].Value : strDepartment;
+                    strDivision = m2.Groups[2].Success ? m2.Groups[2].Value : strDivision;
+                    strTargetItem = m2.Groups[3].Success ? m2.Groups[3].Value : strTargetItem;
+                    strExpend = m2.Groups[4].Success ? m2.Groups[4].Value : strExpend;
                     insquery.Append(string.Format("\r\n INSERT INTO #aps_kbk (DEPARTMENT, DIVISION, TARGET_ITEM, EXPEND, ITEM, kod_fp, SUMMA, ls_pay, kod_bp_pay, ls_02, link)  VALUES ('{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}',{10})", strDepartment, strDivision, strTargetItem, strExpend, m2.Groups[5].Value, m2.Groups[6].Value, m2.Groups[7].Value, strLS_Pay, strKBP_Pay, strLS_02, kbkLink));
                 }
             }
@@ -655,7 +655,7 @@ namespace VALSANO.Web.SmartBudget.Classes
             //Подстановка конкретных значений группам "Раздел", "подраздел", "целевая статья", "вид расходов", "КФД", "ИПА", "сумма", "номер БО", "МФО".
             if (iCase == 1)
             {
-                insquery.Append(string.Format("\r\n INSERT INTO #aps_kbk (kdoh, summa, ls_pay, kod_bp_pay, no02, ls_02, link)  VALUES ('{0}','{1}','{2}','{3}','{4}','{5}',{6})", m.Groups[1].Value, m.Groups[2].Value, m.Groups[5].Value, m.Groups[6].Value, m.Groups[3].Value != null ? 0 : 1, m.Groups[4].Value, kbkLink));
+                insquery.Append(string.Format("\r\n INSERT INTO #aps_kbk (kdoh, summa, ls_pay, kod_bp_pay, no02, ls_02, link)  VALUES ('{0}','{1}','{2}','{3}','{4}','{5}',{6})", m.Groups[1].Value, m.Groups[2].Value, m.Groups[5].Value, m.Groups[6].Value, m.Groups[3].Success ? 0 : 1, m.Groups[4].Value, kbkLink));
             }
             else
             {
@@ -721,7 +721,7 @@ namespace VALSANO.Web.SmartBudget.Classes
             Match m = mc[0];
             //Подстановка конкретных значений группам "Раздел", "подраздел", "целевая статья", "вид расходов", "КФД", "ИПА", "сумма", "номер БО", "МФО".
             insquery.Append(string.Format("\r\n INSERT INTO #aps_kbk (DEPARTMENT, DIVISION, TARGET_ITEM, EXPEND, ITEM, kod_fp, ls_pay, kod_bp_pay, link)  VALUES ('{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}',{8})", m.Groups[3].Value, m.Groups[4].Value, m.Groups[5].Value, m.Groups[6].Value, m.Groups[7].Value, m.Groups[1].Value, m.Groups[8].Value, m.Groups[9].Value, kbkLink));
-            return false;
+            return true;
         }
         #endregion
 
