@@ -121,8 +121,8 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             {
                 if (col.AspType.StartsWith("gc_"))
                     continue;
-                objStart = string.Format("[{0}.text]", col.ObjCode);
-                objEnd = string.Format("[{0}.value]", col.ObjCode);
+                objStart = string.Format("[{0}.text]", col.ObjCode).ToLower();
+                objEnd = string.Format("[{0}.value]", col.ObjCode).ToLower();
                 if (!cmd.Contains(objStart) && !cmd.Contains(objEnd))
                     continue;
                 DataCoordinates dataCoors = new DataCoordinates(col.Alias, col.FieldData);
