@@ -425,10 +425,9 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
                     var doc = new Document(m_schema, strLink, this);
                     if (ObjectManager.LoadCached(doc) == null)
                     {
-                        // A file whose cached data cannot be loaded ends the whole scan, not just
-                        // this file. Any files after it are not added, and the ForceDates restore
-                        // below is skipped too.
-                        return;
+                        // A file whose cached data cannot be loaded is skipped; the remaining
+                        // files are still added and the ForceDates restore below still runs.
+                        continue;
                     }
                     doc.Init();
                     doc.FillDocument();
