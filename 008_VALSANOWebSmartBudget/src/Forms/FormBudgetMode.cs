@@ -102,6 +102,9 @@ namespace VALSANO.Web.SmartBudget.Forms
 
     private void SaveBudgetMode()
     {
+      if (m_budgetDocument == null)
+        return;
+
       ColumnDescription account = null;
       // Only the first column whose code matches, ignoring case, is used.
       foreach (ColumnDescription description in m_budgetDocument.Schema.ControlsList)
