@@ -71,7 +71,60 @@ namespace SmartBudget.Tests
         [Fact]
         public void OfflineFileSignedByThePluginVerifiesAndNoMoreOnceChanged()
         {
-            using (new ClientSession("operator", "operator"))
+            WithOfflineFile("operator", (form, list, dialogs, file) =>
+            {
+                Tick(form);
+                DocumentUi.Click(form, "Подписать");
+                Assert.True(File.Exists(file + ".p7s"));
+                Assert.False(File.Exists(file));
+
+                DocumentUi.Click(form, "Обновить");
+                DocumentUi.WaitFor(() => list.GetText("sig_count", DocumentUi.RowOf(list, AUTONOM_LINK)) == "1");
+                Tick(form);
+                DocumentUi.Click(form, "Проверить подпись");
+                Assert.Contains("Все наложенные подписи верны.", Protocol());
+
+                byte[] signed = File.ReadAllBytes(file + ".p7s");
+                byte[] date = Encoding.ASCII.GetBytes("2026-12-01");
+                int at = Enumerable.Range(0, signed.Length - date.Length).First(i => signed.Skip(i).Take(date.Length).SequenceEqual(date));
+                signed[at + date.Length - 1] = (byte)'2';
+                File.WriteAllBytes(file + ".p7s", signed);
+                Tick(form);
+                DocumentUi.Click(form, "Проверить подпись");
+                Assert.Contains("При проверке подписи уровня 1 произошла ошибка.", Protocol());
+                Assert.Empty(dialogs.Texts);
+            });
+        }
+
+        [Fact]
+        public void OfflineFileWithBothSignaturesVerifies()
+        {
+            // the administrator may put both signatures that the file's report asks for
+            WithOfflineFile("admin", (form, list, dialogs, file) =>
+            {
+                foreach (string count in new[] { "1", "2" })
+                {
+                    Tick(form);
+                    DocumentUi.Click(form, "Подписать");
+                    DocumentUi.Click(form, "Обновить");
+                    DocumentUi.WaitFor(() => list.GetText("sig_count", DocumentUi.RowOf(list, AUTONOM_LINK)) == count);
+                }
+                Assert.True(File.Exists(file + ".p7s.p7s"));
+                Tick(form);
+                DocumentUi.Click(form, "Проверить подпись");
+                Assert.Contains("Все наложенные подписи верны.", Protocol());
+                Assert.True(File.Exists(file + ".p7s.p7s"));
+                Assert.Empty(dialogs.Texts);
+            });
+        }
+
+        /// <summary>
+        /// The seeded autonomous document pointed at a new unsigned file, its list open for the user;
+        /// the document's file and signatures are put back afterwards
+        /// </summary>
+        private static void WithOfflineFile(string user, Action<FormDocList, DocumentList, Dialogs, string> check)
+        {
+            using (new ClientSession(user, user))
             {
                 SmartClientSettings.Authorized = true;
                 DataRow[] saved = Query("select object, value, orders from rem1_app where link_up = " + AUTONOM_LINK).Tables[0].Select();
@@ -89,27 +142,7 @@ namespace SmartBudget.Tests
                     {
                         dialogs.CloseWhen<FormPrint>(f => true);
                         DocumentList list = DocumentUi.List(form);
-
-                        Tick(form);
-                        DocumentUi.Click(form, "Подписать");
-                        Assert.True(File.Exists(file + ".p7s"));
-                        Assert.False(File.Exists(file));
-
-                        DocumentUi.Click(form, "Обновить");
-                        DocumentUi.WaitFor(() => list.GetText("sig_count", DocumentUi.RowOf(list, AUTONOM_LINK)) == "1");
-                        Tick(form);
-                        DocumentUi.Click(form, "Проверить подпись");
-                        Assert.Contains("Все наложенные подписи верны.", Protocol());
-
-                        byte[] signed = File.ReadAllBytes(file + ".p7s");
-                        byte[] date = Encoding.ASCII.GetBytes("2026-12-01");
-                        int at = Enumerable.Range(0, signed.Length - date.Length).First(i => signed.Skip(i).Take(date.Length).SequenceEqual(date));
-                        signed[at + date.Length - 1] = (byte)'2';
-                        File.WriteAllBytes(file + ".p7s", signed);
-                        Tick(form);
-                        DocumentUi.Click(form, "Проверить подпись");
-                        Assert.Contains("При проверке подписи уровня 1 произошла ошибка.", Protocol());
-                        Assert.Empty(dialogs.Texts);
+                        check(form, list, dialogs, file);
                     }
                 }
                 finally

@@ -454,6 +454,13 @@ namespace VALSANO.Web.SmartBudget.Plugins
                         throw new Exception("Ошибка на сервисе. " + getService.L);
 
                     string decryptFilePath = filePath;
+                    if (!unsignMode)
+                    {
+                        // Check mode works on a copy in its own folder, so the inner files of each level stay beside it.
+                        decryptFilePath = Path.Combine(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), Path.GetFileName(filePath));
+                        Directory.CreateDirectory(Path.GetDirectoryName(decryptFilePath));
+                        File.Copy(filePath, decryptFilePath);
+                    }
                     int i;
                     // Levels are checked from the outermost signature inward, cutting ".p7s" (4
                     // characters) off the path after each one.
@@ -465,7 +472,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
                         else
                             errinfo = String.Format("При проверке подписи уровня {0} произошла ошибка. ", i);
 
-                        string mess = VerifyFile(errinfo, getService.Service, decryptFilePath, unsignMode);
+                        string mess = VerifyFile(errinfo, getService.Service, decryptFilePath, true);
                         
                         if (! Misc.IsStringEmpty(mess))
                         {
