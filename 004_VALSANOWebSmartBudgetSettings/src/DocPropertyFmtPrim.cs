@@ -555,10 +555,10 @@ namespace VALSANO.Web.SmartBudget.Settings
             var attr = node.Tag as string[];
             if (attr == null || !fmtTmpl.IsMatch(attr[1]))
                 return;
-            Match mailForm = fmtTmpl.Match(attr[1]);
+            Match formatMatch = fmtTmpl.Match(attr[1]);
 
-            string[] src = mailForm.Groups[1].Value.Trim().Split('#');
-            string[] opts = mailForm.Groups[2].Value.Trim().Split('#');
+            string[] src = formatMatch.Groups[1].Value.Trim().Split('#');
+            string[] opts = formatMatch.Groups[2].Value.Trim().Split('#');
 
             FormDocumentSettingsFmtPrimEdit editForm = new FormDocumentSettingsFmtPrimEdit(this, src, opts);
             bool updated = editForm.ShowDialog() == DialogResult.Yes || editForm.HasModifiedData;

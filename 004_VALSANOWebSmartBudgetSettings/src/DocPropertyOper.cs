@@ -518,16 +518,16 @@ namespace VALSANO.Web.SmartBudget.Settings
 				arr[1] = string.Format("{0} - {1}", csStr1, nodeText); //динамический текст, не сохраняется
 				arr[2] = "OPERATION"; //тип подразделения(операция)
 				arr[6] = "insert"; //insert/update/delete - state
-				bool uniqName = false;
+				bool duplicateName = false;
 				int i = 0;
-				while (i < m_operTree.Nodes.Count && !uniqName)
+				while (i < m_operTree.Nodes.Count && !duplicateName)
 				{
 					// The flag is true once any operation text contains the same code and name. In
 					// that case the user is asked before a duplicate is added.
-					uniqName = m_operTree.Nodes[i].Text.IndexOf(nodeText) >= 0;
+					duplicateName = m_operTree.Nodes[i].Text.IndexOf(nodeText) >= 0;
 					i++;
 				}
-				if (!uniqName || MessageBox.Show("В документе операция уже присутствует. Добавить еще?",
+				if (!duplicateName || MessageBox.Show("В документе операция уже присутствует. Добавить еще?",
 												 "Внимание", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 				{
 					UltraTreeNode node = new UltraTreeNode(arr[1]) { Tag = arr };

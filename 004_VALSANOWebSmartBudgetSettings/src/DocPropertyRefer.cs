@@ -435,12 +435,12 @@ namespace VALSANO.Web.SmartBudget.Settings
             // inside selectRowsIndex, not row indexes.
             for (int i = 0; i < selectRowsIndex.Count; i++)
             {
-                var cursCell = (int)selectRowsIndex.GetKey(i);
-                if (cursCell < activeRowIndex)
+                var hitRow = (int)selectRowsIndex.GetKey(i);
+                if (hitRow < activeRowIndex)
                 {
                     nextIndxUp = i;
                 }
-                else if (!foundDown && cursCell > activeRowIndex)
+                else if (!foundDown && hitRow > activeRowIndex)
                 {
                     nextIndxDown = i;
                     foundDown = true;
@@ -491,8 +491,8 @@ namespace VALSANO.Web.SmartBudget.Settings
                 m_dataHasChanged = m_dataHasChanged ? true : isFound;
                 for (int i = indxMin; i < indxMax; i++)
                 {
-                    var selCell = (int)selectRowsIndex.GetKey(i);
-                    m_referGrid.Rows[selCell].Cells[m_chColIndex].Value = "True";
+                    var hitRow = (int)selectRowsIndex.GetKey(i);
+                    m_referGrid.Rows[hitRow].Cells[m_chColIndex].Value = "True";
                 }
             }
             return isFound;

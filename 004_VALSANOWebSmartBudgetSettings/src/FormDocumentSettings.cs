@@ -55,7 +55,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         // менеджер прогресса статус-бара
         private readonly StatusBarManager m_statusmanager;
 
-        public FormDocumentSettings(string doсCode)
+        public FormDocumentSettings(string docCode)
         {
             ClientLogger.Debug("Создание экземпляра класса формы настроек");
 
@@ -64,7 +64,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             // Загрузим положение и размеры сохраненные в настройках
             LoadBounds(); // инициализация настройки размера окна
 
-            m_settings = new DocumentSettings(doсCode);
+            m_settings = new DocumentSettings(docCode);
 
             // IsBusy is passed as a callback, so the progress display follows the shared worker's
             // state.
@@ -224,10 +224,10 @@ namespace VALSANO.Web.SmartBudget.Settings
         private void toolbarManager_ToolClick(object sender, ToolClickEventArgs e)
         {
             var uiManager = (UltraToolbarsManager)sender;
-            var toolbar = uiManager.ActiveTool;
+            var activeTool = uiManager.ActiveTool;
             // Quit is handled before the loaded check, so the form can be closed while loading or
             // after a failed load.
-            if (toolbar.Key.Equals("quitButton", StringComparison.InvariantCultureIgnoreCase))
+            if (activeTool.Key.Equals("quitButton", StringComparison.InvariantCultureIgnoreCase))
             {
                 quitButton_Click(null, null);
                 return;
@@ -241,7 +241,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 
             if (m_selectedNode == null) return;
 
-            switch (toolbar.Key)
+            switch (activeTool.Key)
             {
                 case "editButton":
                     if (m_selectedNode != null)
@@ -333,18 +333,18 @@ namespace VALSANO.Web.SmartBudget.Settings
             if (CommonUtils.ShowErrMsg((ILoadResult)propSettings, "Ошибка получения свойств. "))
                 return;
 
-            var count = propSettings.RenderData(subPropTree);
+            var renderResult = propSettings.RenderData(subPropTree);
             // The user list is unlocked only for an administrator, and only when the setting
             // allows choosing a user.
             usersComboBox.Enabled = propSettings.AllowUserSelect && m_settings.IsAdminCurrentUser;
 
-            if (count == 0)
+            if (renderResult == 0)
             {
                 MessageBox.Show(string.Format("Ошибка получения свойств. {0}", propSettings.LoadResult.U), "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             // RenderData returning 2 is treated as "no properties set", and 0 as a load error. Any
-            // other count is shown silently.
-            if (count == 2)
+            // other result is shown silently.
+            if (renderResult == 2)
             {
                 MessageBox.Show("Свойства не заданы!", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }

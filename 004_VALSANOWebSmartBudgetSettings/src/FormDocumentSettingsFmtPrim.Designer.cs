@@ -899,9 +899,9 @@ namespace VALSANO.Web.SmartBudget.Settings
         {
             if (!m_dataLoaded || m_currentNode == null)
                 return;
-            var ressetFieldChange = m_property.ProcessFieldsChange(m_currentNode, fieldsCombo, condValue, !m_nodeChanged);
+            var resFieldChange = m_property.ProcessFieldsChange(m_currentNode, fieldsCombo, condValue, !m_nodeChanged);
             if (!m_nodeChanged)
-                DataChanged = ressetFieldChange || DataChanged;
+                DataChanged = resFieldChange || DataChanged;
         }
 
         /// <summary>

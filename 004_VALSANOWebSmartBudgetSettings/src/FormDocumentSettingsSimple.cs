@@ -291,9 +291,9 @@ namespace VALSANO.Web.SmartBudget.Settings
                     String[] mcaseValues = new String[groupPanel.Controls.Count + 1];
                     for ( int i = 0; i < groupPanel.Controls.Count; i++)
                     {
-                        CheckBox rb = (CheckBox)groupPanel.Controls[i];
-                        mcaseValues[i + 1] = rb.Text;
-                        if (rb.Checked)
+                        CheckBox checkBox = (CheckBox)groupPanel.Controls[i];
+                        mcaseValues[i + 1] = checkBox.Text;
+                        if (checkBox.Checked)
                         {
                             // Control i sets bit i, which matches the constructor because the
                             // checkboxes were added in option order. With the first and third
