@@ -138,7 +138,7 @@ namespace VALSANO.Web.SmartBudget.KSBase {
 		/// <summary>
 		/// Возвращает массив ссылок из которого удалены отрицательные ссылки и сам набор
 		/// </summary>
-		/// <param name="links">Позитивные ссылки согласно АКТИВ 12843</param>
+		/// <param name="links">Позитивные ссылки</param>
 		/// <returns></returns>
 		public static string[] FilterNegativeLinks(string[] links) {
 			if(links == null) {
@@ -147,12 +147,12 @@ namespace VALSANO.Web.SmartBudget.KSBase {
 			var positiveLinks = new List<string>();
 			// Empty entries are dropped, not kept, so the result can be shorter than the input
 			// even when nothing is negative.
-			foreach(string url in links) {
-				if(Misc.IsStringEmpty(url)) {
+			foreach(string link in links) {
+				if(Misc.IsStringEmpty(link)) {
 					continue;
 				}
-				if(!url.StartsWith("-")) {
-					positiveLinks.Add(url);
+				if(!link.StartsWith("-")) {
+					positiveLinks.Add(link);
 				}
 			}
 			return positiveLinks.ToArray();
@@ -160,18 +160,18 @@ namespace VALSANO.Web.SmartBudget.KSBase {
 
 		/// <summary>
 		/// Возвращает true, если в массиве ссылок есть хотя бы одна становящаяся таковой при удалении знака минуса
-		/// согласно АКТИВ 12843; иначе возвращает false.
+		/// иначе возвращает false.
 		/// </summary>
-		/// <param name="links">Позитивные ссылки согласно АКТИВ 12843</param>
+		/// <param name="links">Позитивные ссылки</param>
 		/// <returns></returns>
 		public static bool HasNegativeLinks(string[] links) {
 			// Unlike FilterNegativeLinks, a null array is not checked here, so the caller must
 			// pass a non-null array.
-			foreach(string url in links) {
-				if(Misc.IsStringEmpty(url)) {
+			foreach(string link in links) {
+				if(Misc.IsStringEmpty(link)) {
 					continue;
 				}
-				if(url.StartsWith("-")) {
+				if(link.StartsWith("-")) {
 					return true;
 				}
 			}
