@@ -735,8 +735,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             if (MessageBox.Show(" Это приведет к изменению запроса на сервере. Продолжить?", "Внимание", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
                 return false;
 
-            ServerResult sr = SaveQuery(dict.Values[0]);
-            return !CommonUtils.ShowErrMsg(sr, "Ошибка сохранения запроса. ");
+            return !CommonUtils.ShowErrMsg(SaveQuery(dict.Values[0]), "Ошибка сохранения запроса. ");
         }
         #endregion
 

@@ -219,10 +219,9 @@ namespace VALSANO.Web.SmartBudget.Settings
 				m_dictButton = dictionaryButton;
 				m_fieldValues = new Dictionary<string, string[]>();
 				fieldBox.Items.Clear();
-				string[][] tmp = m_operData[1];
 				// The field box index, as a string, is the key into m_fieldValues. Items must not
 				// be reordered or removed without rebuilding this map.
-				foreach (var t in tmp)
+				foreach (var t in m_operData[1])
 				{
 					int newIndex = fieldBox.Items.Add(t[0]);
 					m_fieldValues.Add(newIndex.ToString(), t);
@@ -362,8 +361,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 			m_valueComboBox.Items.Clear();
 			if ("Список значений".Equals(arr[4], StringComparison.InvariantCultureIgnoreCase))
 			{
-				string[] valParts = arr[5].Split(',');
-				foreach (string t in valParts)
+				foreach (string t in arr[5].Split(','))
 					m_valueComboBox.Items.Add(t);
 				m_valueComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			}

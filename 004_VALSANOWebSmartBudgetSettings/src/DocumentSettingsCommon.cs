@@ -498,8 +498,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                     // Если есть дети узла - ищем в них
                     if (currenNode.HasNodes)
                     {
-                        TreeNodesCollection childNodes = currenNode.Nodes;
-                        result = SearchInTo(childNodes, pattern, startNode, goUp, findEq);
+                        result = SearchInTo(currenNode.Nodes, pattern, startNode, goUp, findEq);
                     }
                 }
                 if (!m_skipFirst && goin)

@@ -169,8 +169,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             {
                 ClientLogger.Debug("Получаем настройки документа");
                 var settings = (DocumentSettings) e.Argument;
-                var res = settings.LoadFromWebService();
-                e.Result = res;
+                e.Result = settings.LoadFromWebService();
             }
             catch (Exception ex)
             {
@@ -303,7 +302,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             var settings = e.Argument as DocSetting;
             try
             {
-                var manager = ObjectManager.PrepareManager((ILoadResult)settings);
+                var manager = ObjectManager.PrepareManager(settings);
                 manager.Load();
 
                 e.Result = settings;
@@ -330,7 +329,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                 return;
             }
 
-            if (CommonUtils.ShowErrMsg((ILoadResult)propSettings, "Ошибка получения свойств. "))
+            if (CommonUtils.ShowErrMsg(propSettings, "Ошибка получения свойств. "))
                 return;
 
             var renderResult = propSettings.RenderData(subPropTree);
@@ -518,9 +517,8 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// <summary> Обработка нажатия клавиши Enter в узле подсвойств </summary>
         private void subPropTree_KeyPress(object sender, KeyPressEventArgs e)
         {
-            var keyChar = e.KeyChar;
             // Enter opens the edit dialog just like a double click.
-            if (keyChar != '\r')
+            if (e.KeyChar != '\r')
                 return;
             // на Enter имитируем двойной клик
             subPropTree_MouseDoubleClick(null, null);

@@ -35,13 +35,13 @@ namespace VALSANO.Web.SmartBudget.Classes {
 					tool.SharedProps.DisplayStyle = ToolDisplayStyle.ImageAndText;
 					tool.SharedProps.MergeType = MenuMergeType.Merge;
 					//галка "Обозревателя"
-					((ListTool)windowList).DisplayCheckmark = true;
+					windowList.DisplayCheckmark = true;
 					//Максимальное количество отображаемых окон - 5
-					((ListTool)windowList).MaxItemsToDisplay = 5;
+					windowList.MaxItemsToDisplay = 5;
 					//Строка отображаемая в случае если окон больше максимального числа
-					((ListTool)windowList).MoreItemsText = "...";
+					windowList.MoreItemsText = "...";
 					//Доп настройки
-					((ListTool)windowList).MoreItemsText = "...";
+					windowList.MoreItemsText = "...";
 					break;
 				case UToolsType.Button:
 					tool = new ButtonTool(key.Trim());
