@@ -178,7 +178,7 @@ namespace SmartBudget.Tests
         {
             KSCommon.Services.ServerResult result = AnaliticSigns.LoadSigns(DocumentListTests.CODE, new[] { link });
             Assert.True(result.S, result.L);
-            DataTable signs = ((DataSet)((KSCommon.Services.ServerQueryResult)result).D).Tables["doc_signs"];
+            DataTable signs = ((DataSet)result.D).Tables["doc_signs"];
             return signs.Rows.Cast<DataRow>().Select(r => r["name"].ToString()).ToArray();
         }
 

@@ -45,7 +45,7 @@ namespace SmartBudget.Tests
                 KSSmartService service = ServiceWrapper.GetService(SmartClientSettings.ConnectionString).Service;
                 KSCommon.Services.ServerResult settingsResult = CryptoSettings.GetCryptoSettings();
                 Assert.True(settingsResult.S, settingsResult.L);
-                CryptoSettings settings = (CryptoSettings)((KSCommon.Services.ServerQueryResult)settingsResult).D;
+                CryptoSettings settings = (CryptoSettings)settingsResult.D;
 
                 DataSet signInfo = GetSignInfo(service);
                 string text = signInfo.Tables["SignStrings"].Rows[0]["text"].ToString();
@@ -161,7 +161,7 @@ namespace SmartBudget.Tests
         {
             KSCommon.Services.ServerResult result = CommonUtils.GetDataSet(sql);
             Assert.True(result.S, result.L);
-            return (DataSet)((KSCommon.Services.ServerQueryResult)result).D;
+            return (DataSet)result.D;
         }
 
         /// <summary>

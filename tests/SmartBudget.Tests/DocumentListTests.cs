@@ -99,7 +99,7 @@ namespace SmartBudget.Tests
                 Assert.Equal("Скопировано в проекты документов: 1.", dialogs.Texts.Single());
                 string file = Directory.GetFiles(Mapper.LocalDocsPath, "DOCUMENTS_T7700022#*").Except(before).Single();
                 string link = Path.GetFileNameWithoutExtension(file).Split('#')[1];
-                Document draft = new Document(SchemaBuilder.CreateSchema("DOCUMENTS_T7700022"), link, (IDocumentList)null);
+                Document draft = new Document(SchemaBuilder.CreateSchema("DOCUMENTS_T7700022"), link, null);
                 ObjectManager.PrepareManager((ILoadResult)draft.Schema).Load();
                 ObjectManager.LoadCached(draft);
                 draft.FillDocument();
@@ -123,7 +123,7 @@ namespace SmartBudget.Tests
             using (new ClientSession("operator", "operator"))
             {
                 SmartClientSettings.Authorized = true;
-                DataSet gate = (DataSet)((KSCommon.Services.ServerQueryResult)CommonUtils.GetDataSet("select link from gate where object = dbo.obj_id('DOCUMENTS_BO')")).D;
+                DataSet gate = (DataSet)CommonUtils.GetDataSet("select link from gate where object = dbo.obj_id('DOCUMENTS_BO')").D;
                 using (FormDocList form = DocumentUi.OpenList("DOCUMENTS_BO", gate.Tables[0].Rows[0][0].ToString()))
                 using (Dialogs dialogs = new Dialogs())
                 {
@@ -133,11 +133,11 @@ namespace SmartBudget.Tests
                     DocumentUi.WaitFor(() => dialogs.Texts.Count > 0);
 
                     string file = Directory.GetFiles(Mapper.LocalDocsPath, "DOCUMENTS_T0401002#*").Except(before).Single();
-                    Document order = new Document(SchemaBuilder.CreateSchema("DOCUMENTS_T0401002"), Path.GetFileNameWithoutExtension(file).Split('#')[1], (IDocumentList)null);
+                    Document order = new Document(SchemaBuilder.CreateSchema("DOCUMENTS_T0401002"), Path.GetFileNameWithoutExtension(file).Split('#')[1], null);
                     ObjectManager.PrepareManager((ILoadResult)order.Schema).Load();
                     ObjectManager.LoadCached(order);
                     order.FillDocument();
-                    Document obligation = new Document(DocumentUi.List(form).Schema, "5301", (IDocumentList)null);
+                    Document obligation = new Document(DocumentUi.List(form).Schema, "5301", null);
                     ObjectManager.PrepareManager(obligation).Load();
                     obligation.FillDocument();
                     try
@@ -200,8 +200,8 @@ namespace SmartBudget.Tests
                 try
                 {
                     Assert.Equal("5001", served.GetText("linkdoc", row));
-                    string fetched = (string)((VALSANO.Web.SmartBudget.KSPrimary.ServerQueryResult)DocumentList.LoadPrimaryDocument(
-                        new[] { served.GetText("path", row), "schet_16.txt" })).D;
+                    string fetched = (string)DocumentList.LoadPrimaryDocument(
+                        new[] { served.GetText("path", row), "schet_16.txt" }).D;
                     Assert.Equal("Счет на оплату № 16", File.ReadAllText(fetched));
                 }
                 finally

@@ -140,7 +140,7 @@ namespace SmartBudget.Tests
 
                 ServerResult exported = oper.ExportAutomat(null, true);
                 Assert.True(exported.S, exported.L);
-                string script = (string)((ServerQueryResult)exported).D;
+                string script = (string)exported.D;
                 ServerResult imported = oper.ImportAutomat(script, true);
                 Assert.True(imported.S, imported.L);
                 string[][] after = OperTree(oper);
@@ -202,7 +202,7 @@ namespace SmartBudget.Tests
         {
             ObjectManager.PrepareManager(oper).Load();
             Assert.True(oper.LoadResult.S, oper.LoadResult.L);
-            return ((string[][][])((ServerQueryResult)oper.LoadResult).D)[2];
+            return ((string[][][])oper.LoadResult.D)[2];
         }
 
         /// <summary>

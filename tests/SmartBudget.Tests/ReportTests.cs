@@ -203,7 +203,7 @@ namespace SmartBudget.Tests
         {
             global::KSCommon.Services.ServerResult result = CommonUtils.GetDataSet(string.Format("select link from s_account where account = '{0}'", account));
             Assert.True(result.S, result.L);
-            return ((DataSet)((global::KSCommon.Services.ServerQueryResult)result).D).Tables[0].Rows[0][0].ToString();
+            return ((DataSet)result.D).Tables[0].Rows[0][0].ToString();
         }
     }
 }
