@@ -268,9 +268,9 @@ namespace SqlServerStandIn
         {
             if (next.Length == 0) return false;
             char first = next[0];
-            bool lw = char.IsLetterOrDigit(last) || last == '_' || last == '"' || last == '\'';
-            bool fw = char.IsLetterOrDigit(first) || first == '_' || first == '"' || first == '\'' || first == '@';
-            return lw && fw;
+            bool lastIsWordLike = char.IsLetterOrDigit(last) || last == '_' || last == '"' || last == '\'';
+            bool firstIsWordLike = char.IsLetterOrDigit(first) || first == '_' || first == '"' || first == '\'' || first == '@';
+            return lastIsWordLike && firstIsWordLike;
         }
     }
 

@@ -185,7 +185,7 @@ namespace SqlServerStandIn
         /// <summary>The last DONE of a batch (DONE) or of an RPC (DONEPROC)</summary>
         public void Final(bool rpc, bool error)
         {
-            Done(rpc ? TokDoneProc : TokDone, (ushort)(error ? DoneError : DoneFinal), 0, 0);
+            Done(rpc ? TokDoneProc : TokDone, error ? DoneError : DoneFinal, 0, 0);
         }
 
         public void Attention()
