@@ -253,12 +253,12 @@ namespace VALSANO.Web.SmartBudget.Services
         /// </summary>
         public static ServerQueryResult GetReportVariant(string connectionString, string link, string variant, string user)
         {
-            int connectionProperty = Utils.ExtSqlCmdTimeout(connectionString);
+            int commandTimeout = Utils.ExtSqlCmdTimeout(connectionString);
             link = FormatSqlNumber(link);
             variant = FormatSqlNumber(variant);
             user = FormatSqlNumber(user);
             DataSet ds = SqlHelper.ExecuteDataset(connectionString, CommandType.Text,
-                                                  string.Format("exec ISV_get_squery_variants {0},null,{1}", link, variant), connectionProperty);
+                                                  string.Format("exec ISV_get_squery_variants {0},null,{1}", link, variant), commandTimeout);
             DataRow[] drs = ds.Tables[0].Select("obj_code='SQUERY_USER_VARIANT'");
             string varUser = drs[0]["users"].ToString();
 
@@ -270,7 +270,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 {
                     string query = string.Format("SELECT * FROM OBJECT_VAR_RECORDS WHERE LINK_UP={0}", dr["link"]);
                     DataSet dsOtborRecords = SqlHelper.ExecuteDataset(connectionString, CommandType.Text, query,
-                                                               connectionProperty);
+                                                               commandTimeout);
                     if (dsOtborRecords.Tables[0].Rows.Count == 0)
                     {
                         foreach (var druser in drsOtborsUser)
@@ -279,7 +279,7 @@ namespace VALSANO.Web.SmartBudget.Services
                             {
                                 query = string.Format("SELECT * FROM OBJECT_VAR_RECORDS WHERE LINK_UP={0}", druser["link"]);
                                 dsOtborRecords = SqlHelper.ExecuteDataset(connectionString, CommandType.Text, query,
-                                                               connectionProperty);
+                                                               commandTimeout);
                                 dsOtborRecords.Tables[0].TableName = "O" + druser["link"];
                                 ds.Tables.Add(dsOtborRecords.Tables[0].Copy());
 
@@ -298,14 +298,14 @@ namespace VALSANO.Web.SmartBudget.Services
                 //Делаем персональные оборы для пользователя
                 createUserOtborsForVariants(user, connectionString, link, variant);
                 ds = SqlHelper.ExecuteDataset(connectionString, CommandType.Text,
-                                                                  string.Format("exec ISV_get_squery_variants {0},null,{1}", link, variant), connectionProperty);
+                                                                  string.Format("exec ISV_get_squery_variants {0},null,{1}", link, variant), commandTimeout);
                 drsOtbors = ds.Tables[0].Select("obj_code='SQUERY_USER_OTBOR' and users=" + varUser);
                 drsOtborsUser = ds.Tables[0].Select("obj_code='SQUERY_USER_OTBOR' and users=" + user);
                 foreach (var dr in drsOtbors)
                 {
                     string query = string.Format("SELECT * FROM OBJECT_VAR_RECORDS WHERE LINK_UP={0}", dr["link"]);
                     DataSet dsOtborRecords = SqlHelper.ExecuteDataset(connectionString, CommandType.Text, query,
-                                                               connectionProperty);
+                                                               commandTimeout);
                     if (dsOtborRecords.Tables[0].Rows.Count == 0)
                     {
                         foreach (var druser in drsOtborsUser)
@@ -314,7 +314,7 @@ namespace VALSANO.Web.SmartBudget.Services
                             {
                                 query = string.Format("SELECT * FROM OBJECT_VAR_RECORDS WHERE LINK_UP={0}", druser["link"]);
                                 dsOtborRecords = SqlHelper.ExecuteDataset(connectionString, CommandType.Text, query,
-                                                               connectionProperty);
+                                                               commandTimeout);
                                 dsOtborRecords.Tables[0].TableName = "O" + druser["link"];
                                 ds.Tables.Add(dsOtborRecords.Tables[0].Copy());
 
@@ -575,7 +575,7 @@ namespace VALSANO.Web.SmartBudget.Services
                                             string.Format(
                                                 "select code from s_objects where link=(select object from object_var where link=(select link_self from object_var where link={0}))",
                                                 otbor), connectionTimeOut).ToString();
-                bool tp = !objCode.StartsWith("SQUERY_");
+                bool isOldQuery = !objCode.StartsWith("SQUERY_");
                 val = val == null ? null : val.Replace("'", "''");
 
                 // появился ли отбор
@@ -602,7 +602,7 @@ namespace VALSANO.Web.SmartBudget.Services
                     stringIsActive = "1";
                 }
 
-                if (tp)
+                if (isOldQuery)
                 {
                     int VALUE_QUANT = 0;
                     VALUE_QUANT = System.Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text,
@@ -692,14 +692,14 @@ namespace VALSANO.Web.SmartBudget.Services
             int connectionTimeOut = Utils.ExtSqlCmdTimeout(connectionString);
             user = FormatSqlNumber(user);
             val = val == null ? null : val.Replace("'", "''");
-            string NASTR_value =
+            string valueCount =
                     SqlCommon.GetScalar(connectionString,
                         string.Format(
                             @"select count(*) from object_var_values where link_up={0} and users={1} and property=(select link from s_objects where code='SQUERY_NASTR_VALUE')",
                             link, user));
 
 
-            if (NASTR_value == "0")
+            if (valueCount == "0")
             {
                 SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format(
                                                                                   "insert into object_var_values(link_up,users,value, property) select {0},{1},'{2}',(select link from s_objects where code='SQUERY_NASTR_VALUE')",
@@ -781,7 +781,7 @@ namespace VALSANO.Web.SmartBudget.Services
 
         private static void Exec_m_get_squery_objects(string user, DataSet myDS, string repNum, bool tp, string connectionString)
         {
-            SqlDataAdapter reader = new SqlDataAdapter();
+            SqlDataAdapter adapter = new SqlDataAdapter();
             SqlCommand myCommand = new SqlCommand();
             myCommand.Connection = new SqlConnection(connectionString);
             myCommand.CommandTimeout = NorveVia.Lib.cmdTimeout;
@@ -793,8 +793,8 @@ namespace VALSANO.Web.SmartBudget.Services
             }
             myCommand.CommandType = CommandType.Text;
             myCommand.Connection.Open();
-            reader.SelectCommand = myCommand;
-            reader.Fill(myDS);
+            adapter.SelectCommand = myCommand;
+            adapter.Fill(myDS);
             myDS.Tables[0].TableName = "obj";
             myCommand.Connection.Close();
         }
@@ -820,16 +820,16 @@ namespace VALSANO.Web.SmartBudget.Services
                                                            @"select top 1 link from object_var where link_self={1} and object = (select link from s_objects where code like 'QUERY_OTBORS')and users={0} order by orders desc",
                                                            user, repNum), connectionTimeOut);
 
-                bool trueLessFasle = true;
-                while (!(fLink == null) & (trueLessFasle == true))
+                bool repeat = true;
+                while (!(fLink == null) & (repeat == true))
                 {
                     if (!UFequalSF(fLink.ToString(), connectionString, repNum))
                     {
                         deleteUF(fLink.ToString(), connectionString);
                     }
                     else
-                        trueLessFasle = false;
-                    if (trueLessFasle)
+                        repeat = false;
+                    if (repeat)
                     {
                         fLink = SqlHelper.ExecuteScalar(connectionString, CommandType.Text,
                                                         string.Format(
@@ -849,16 +849,16 @@ namespace VALSANO.Web.SmartBudget.Services
                                                        string.Format(
                                                            @"select top 1 link from object_var where link_self={1} and object=(select link from s_objects where code='SQUERY_FILTER') and users={0} order by orders desc",
                                                            user, repNum), connectionTimeOut);
-                bool trueLessFasle=true;
-                while (!(fLink == null) & (trueLessFasle == true))
+                bool repeat=true;
+                while (!(fLink == null) & (repeat == true))
                 {
                     if (!UFequalSF1(fLink.ToString(), connectionString, repNum))
                     {
                         deleteUF1(fLink.ToString(), connectionString);
                     }
                     else
-                        trueLessFasle = false;
-                    if (trueLessFasle)
+                        repeat = false;
+                    if (repeat)
                     {
                         fLink = SqlHelper.ExecuteScalar(connectionString, CommandType.Text,
                                                         string.Format(

@@ -979,36 +979,36 @@ namespace VALSANO.Web.SmartBudget.Services
                 {
                     if (i != ot.Length)
                     {
-                        string kvc = "";
-                        int lv = 0;
+                        string checkValue = "";
+                        int selectedCount = 0;
                         ReportService.ClearOVR(t, connectionString);
 
-                        string qew = otb1[i].Split('=')[1];
-                        if (qew.Length > 0)
+                        string selectedLinks = otb1[i].Split('=')[1];
+                        if (selectedLinks.Length > 0)
                         {
-                            string[] wer = qew.Split(',');
-                            lv = wer.Length;
-                            foreach (string s1 in wer)
+                            string[] linkArray = selectedLinks.Split(',');
+                            selectedCount = linkArray.Length;
+                            foreach (string s1 in linkArray)
                             {
                                 ReportService.AddOVR(t, s1, connectionString);
                             }
                         }
                         else ot[i] = "0";
 
-                        if (lv > 0)
+                        if (selectedCount > 0)
                         {
-                            kvc = "1";
+                            checkValue = "1";
                         }
 
 
-                        string wol1 = string.Format("Отобрано элементов:{0}", lv);
-                        if (lv == 0) wol1 = "Не отобрано";
+                        string valueText = string.Format("Отобрано элементов:{0}", selectedCount);
+                        if (selectedCount == 0) valueText = "Не отобрано";
                         SqlCommon.ExecNonQuery(connectionString,
                             string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select link from s_objects where code='QUERY_OTBOR_VALUE')",
-                                t, wol1));
+                                t, valueText));
                         SqlCommon.ExecNonQuery(connectionString,
                             string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select link from s_objects where code='QUERY_OTBOR_CHECK')",
-                                t, kvc));
+                                t, checkValue));
                     }
                     i++;
                 }
@@ -1028,63 +1028,63 @@ namespace VALSANO.Web.SmartBudget.Services
 
                 string stateCode = SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format(@"select code from s_objects where link=(select object from object_var where link=(select link_self from object_var where link={0}))", SqlNumber(otbor)), timeout).ToString();
 
-                string kvc = "";
-                int lv = 0;
+                string checkValue = "";
+                int selectedCount = 0;
                 string t = SqlNumber(otbor);
                 ReportService.ClearOVR(t, connectionString);
 
                 if (links != "")
                 {
-                    string[] wer = links.Split(',');
-                    for (int n = 0; n < wer.Length; n++)
+                    string[] linkArray = links.Split(',');
+                    for (int n = 0; n < linkArray.Length; n++)
                     {
-                        lv++;
-                        ReportService.AddOVR(t, wer[n], connectionString);
+                        selectedCount++;
+                        ReportService.AddOVR(t, linkArray[n], connectionString);
                     }
                 }
 
                 string fldCode = "";
 
-                if ((lv > 0) || (fldCode == "DICTIONARY_PERSONAL_ACCOUNT"))
+                if ((selectedCount > 0) || (fldCode == "DICTIONARY_PERSONAL_ACCOUNT"))
                 {
-                    kvc = "1";
+                    checkValue = "1";
                 }
 
-                string wol1 = string.Format("Отобрано элементов:{0}", lv);
-                if (lv == 0) wol1 = "Не отобрано";
+                string valueText = string.Format("Отобрано элементов:{0}", selectedCount);
+                if (selectedCount == 0) valueText = "Не отобрано";
                 if (!stateCode.StartsWith("SQUERY_"))
                 {
                     int count = 0;
-                    count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='QUERY_OTBOR_VALUE')", t, wol1), timeout));
+                    count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='QUERY_OTBOR_VALUE')", t, valueText), timeout));
                     if (count != 0)
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select link from s_objects where code='QUERY_OTBOR_VALUE')", t, wol1), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select link from s_objects where code='QUERY_OTBOR_VALUE')", t, valueText), timeout);
                     else
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='QUERY_OTBOR_VALUE'),'{1}',{2}", t, wol1, SqlNumber(user)), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='QUERY_OTBOR_VALUE'),'{1}',{2}", t, valueText, SqlNumber(user)), timeout);
 
-                    count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='QUERY_OTBOR_CHECK')", t, wol1), timeout));
+                    count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='QUERY_OTBOR_CHECK')", t, valueText), timeout));
                     if (count != 0)
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select top 1 link from s_objects where code='QUERY_OTBOR_CHECK')", t, kvc), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select top 1 link from s_objects where code='QUERY_OTBOR_CHECK')", t, checkValue), timeout);
                     else
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='QUERY_OTBOR_CHECK'),'{1}',{2}", t, kvc, SqlNumber(user)), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='QUERY_OTBOR_CHECK'),'{1}',{2}", t, checkValue, SqlNumber(user)), timeout);
 
                 }
                 else
                 {
-                    int count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_VALUE')", t, wol1), timeout));
+                    int count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_VALUE')", t, valueText), timeout));
                     if (count != 0)
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_VALUE')", t, wol1), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_VALUE')", t, valueText), timeout);
                     else
                     {
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='SQUERY_OTBOR_VALUE'),'{1}',{2}", t, wol1, SqlNumber(user)), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='SQUERY_OTBOR_VALUE'),'{1}',{2}", t, valueText, SqlNumber(user)), timeout);
 
                     }
 
-                    count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_CHECK')", t, wol1), timeout));
+                    count = Convert.ToInt32(SqlHelper.ExecuteScalar(connectionString, CommandType.Text, string.Format("select count(*) from object_var_values where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_CHECK')", t, valueText), timeout));
                     if (count != 0)
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_CHECK')", t, kvc), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("update object_var_values set value='{1}' where link_up={0} and property=(select top 1 link from s_objects where code='SQUERY_OTBOR_CHECK')", t, checkValue), timeout);
                     else
                     {
-                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='SQUERY_OTBOR_CHECK'),'{1}',{2}", t, kvc, SqlNumber(user)), timeout);
+                        SqlHelper.ExecuteNonQuery(connectionString, CommandType.Text, string.Format("insert into object_var_values(link_up,property,value,users) select {0},(select top 1 link from s_objects where code='SQUERY_OTBOR_CHECK'),'{1}',{2}", t, checkValue, SqlNumber(user)), timeout);
                     }
 
                 }

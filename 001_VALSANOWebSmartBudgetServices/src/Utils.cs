@@ -294,8 +294,8 @@ namespace VALSANO.Web.SmartBudget.Services
             // find correct app settings element
             foreach (XmlNode node in founded.ChildNodes)
             {
-                XmlAttribute kk = node.Attributes == null ? null : node.Attributes["key"];
-                if (kk != null && kk.Value.Equals(settingCode, StringComparison.InvariantCultureIgnoreCase))
+                XmlAttribute keyAttr = node.Attributes == null ? null : node.Attributes["key"];
+                if (keyAttr != null && keyAttr.Value.Equals(settingCode, StringComparison.InvariantCultureIgnoreCase))
                 {
                     cacheNode = node;
                     isFound = true;

@@ -885,8 +885,8 @@ namespace NorveVia
 
             public static string mprop(int month, bool padezh)
             {
-                string[][] boo = new string[2][];
-                boo[0] = new string[13]{    "пусто",
+                string[][] monthNames = new string[2][];
+                monthNames[0] = new string[13]{    "пусто",
                                             "январь",
                                             "февраль",
                                             "март",
@@ -901,7 +901,7 @@ namespace NorveVia
                                             "декабрь"};
 
 
-                boo[1] = new string[13]{    "пусто",
+                monthNames[1] = new string[13]{    "пусто",
                                             "января",
                                             "февраля",
                                             "марта",
@@ -915,7 +915,7 @@ namespace NorveVia
                                             "ноября",
                                             "декабря"};
 
-                return boo[Convert.ToInt32(padezh)][month];
+                return monthNames[Convert.ToInt32(padezh)][month];
             }
 
             public static bool epusto(string param)
@@ -1458,9 +1458,9 @@ namespace NorveVia
                 string tt = "";
                 string acc = "";
                 
-				int Delim4=1;
-				int Delim5=0;
-                int Delim7 = 0;
+				int depth=1;
+				int scanned=0;
+                int endPos = 0;
 				
 				 int pos = str.IndexOf(fName + Delim1);
                 if (pos>-1)
@@ -1468,21 +1468,21 @@ namespace NorveVia
 					tt1=str.Substring(pos+fName.Length+1);
                     if (Delim1 != Delim2)
                     {
-                        while ((Delim4 > 0) & (Delim5 < tt1.Length))
+                        while ((depth > 0) & (scanned < tt1.Length))
                         {
-                            if (tt1[Delim5] == Delim1)
+                            if (tt1[scanned] == Delim1)
                             {
-                                Delim4++;
+                                depth++;
                             }
-                            if (tt1[Delim5] == Delim2)
+                            if (tt1[scanned] == Delim2)
                             {
-                                Delim4--;
+                                depth--;
                             }
-                            Delim5++;
+                            scanned++;
                         }
-                        if ((Delim5 != tt1.Length) | (Delim4==0))
+                        if ((scanned != tt1.Length) | (depth==0))
                         {
-                            result = str.Substring(pos, Delim5 + fName.Length + 1);
+                            result = str.Substring(pos, scanned + fName.Length + 1);
                         }
                         else
                         {
@@ -1496,10 +1496,10 @@ namespace NorveVia
                         tt=tt1;
                         while(Math.Round((double)l / 2) == (double)l / 2) 
                         {
-                            Delim7 = tt1.IndexOf(Delim3);
-                            tt = acc + tt1.Substring(0, Delim7 - 1);
+                            endPos = tt1.IndexOf(Delim3);
+                            tt = acc + tt1.Substring(0, endPos - 1);
 
-                            tt1 = tt1.Substring(Delim7 - 1);
+                            tt1 = tt1.Substring(endPos - 1);
                             l = occurs(tt, Delim1+"");
                             if (Math.Round((double)l / 2) == (double)l / 2)
                             {
