@@ -16,9 +16,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 object res = SqlHelper.ExecuteScalar(connectionString, CommandType.StoredProcedure, "[dbo].[WEB_GET_CUSTOMDATES]", Utils.ExtSqlCmdTimeout(connectionString));
                 if (res != null && !Misc.IsStringEmpty(res.ToString()))
                 {
-                    string str = res.ToString();
-
-                    return new ServerQueryResult(KSZipHandler.Compress(Encoding.Unicode.GetBytes(str)), true);                    
+                    return new ServerQueryResult(KSZipHandler.Compress(Encoding.Unicode.GetBytes(res.ToString())), true);                    
                 }
                 return new ServerQueryResult(null, false, "", "Получен пустой объект с данными");
             }

@@ -802,11 +802,10 @@ namespace VALSANO.Web.SmartBudget.Services
         private static string createVariant(string repNum, string user, string connectionString)
         {
             // Создание варианта
-            string variant = SqlCommon.GetScalar(connectionString,
+            return SqlCommon.GetScalar(connectionString,
                                                  string.Format(
                                                      "declare @resVar int exec IsvSqueryCreateVariant 1,{0},{1},null,null,@resVar output select @resVar",
                                                      repNum, user));
-            return variant;
         }
 
         private static void FixOtbors(bool tp, string repNum, string user, string connectionString)

@@ -158,9 +158,7 @@ namespace VALSANO.Web.SmartBudget.Services
         public static string Test()
         {
             UploadService proxy = new UploadService(GetServiceUrl());
-            string result = proxy.Test();
-
-            return result;
+            return proxy.Test();
         }
 
         /// <summary>

@@ -717,8 +717,7 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 if (variant == "null") //если отчет не использует пользовательские варианты (или не установлен конкретный вариант)
                 {
-                    string ll = GetLastUserOtborLink(connectionString, link, user);
-                    ot1 = ll;
+                    ot1 = GetLastUserOtborLink(connectionString, link, user);
                 }
                 else //устанавливаем отбор по указанному варианту
                 {
@@ -1115,9 +1114,8 @@ namespace VALSANO.Web.SmartBudget.Services
         private static string GetLastUserOtborLink(string connectionString, string repNum, string user)
         {
             Logger.Debug("Получение линка на последний пользовательский отбор.  " + Utils.GetConnParams(connectionString));
-            string comm = SqlCommon.GetScalar(connectionString,
+            return SqlCommon.GetScalar(connectionString,
                                 string.Format("select top 1 link from object_var where link_self={1} and (object = (select link from s_objects where code like 'QUERY_OTBORS') or object=(select link from s_objects where code like 'SQUERY_FILTER'))and users={0} order by orders desc", ReportService.GetUserId(user, connectionString), repNum));
-            return comm;
         }
 
         private static DataSet AddOtherDate(string connectionString, string doc_code, DataSet ds)
@@ -1185,10 +1183,10 @@ namespace VALSANO.Web.SmartBudget.Services
                 {
                     dr[0] = d["link"];
                     dr[1] = d["number"];
-                    dr[2] = NorveVia.Lib.Comm.dateprop1(Convert.ToDateTime(d["date"]), Convert.ToBoolean(long_year == "1"), Convert.ToBoolean(month_word == "1"));
+                    dr[2] = NorveVia.Lib.Comm.dateprop1(Convert.ToDateTime(d["date"]), long_year == "1", month_word == "1");
                     double df = Convert.ToDouble(d["summa"].ToString());
-                    dr[3] = NorveVia.Lib.Comm.summaprop1(df, true, Convert.ToBoolean(pad_kop == "1"), Convert.ToBoolean(sum_sign == "1"));
-                    dr[4] = NorveVia.Lib.Comm.summaprop1(df, false, false, Convert.ToBoolean(sum_sign == "1"));
+                    dr[3] = NorveVia.Lib.Comm.summaprop1(df, true, pad_kop == "1", sum_sign == "1");
+                    dr[4] = NorveVia.Lib.Comm.summaprop1(df, false, false, sum_sign == "1");
                     dr[5] = d["summa"];
                     dr[6] = "1";
                     if (d["LINE_PL"] == DBNull.Value | d["LINE_PL"].ToString().Trim() == "") { dr[7] = line_pp; } else { dr[7] = d["LINE_PL"]; }

@@ -32,10 +32,7 @@ namespace VALSANO.Web.SmartBudget.Services
             {
                 string fp = path + System.IO.Path.DirectorySeparatorChar + fileName;
 
-                byte[] hash = Misc.GetHashFromFile(fp);
-
-
-                return hash;
+                return Misc.GetHashFromFile(fp);
             }
             catch(Exception exp)
             {
@@ -135,7 +132,7 @@ namespace VALSANO.Web.SmartBudget.Services
 
             Logger.Debug("Завершение архивации шаблона для скачивания");
 
-            return new ServerQueryResult((object)null, success, msg, mstInfo);
+            return new ServerQueryResult(null, success, msg, mstInfo);
           }
           catch (Exception exp)
           {
@@ -185,7 +182,7 @@ namespace VALSANO.Web.SmartBudget.Services
 
           Logger.Debug("Завершение архивации модулей для скачивания");
             
-          return new ServerQueryResult((object)success, true, msg, mstInfo);
+          return new ServerQueryResult(success, true, msg, mstInfo);
         }
 
 
@@ -284,7 +281,7 @@ namespace VALSANO.Web.SmartBudget.Services
 
           Logger.Debug("Завершение получения настроек отчета.  " + Utils.GetConnParams(connectionString));
 
-          return new ServerQueryResult((object)res, true);
+          return new ServerQueryResult(res, true);
           }
 
       private static DataSet AddGroup(string conString, DataSet ds, object lnk)

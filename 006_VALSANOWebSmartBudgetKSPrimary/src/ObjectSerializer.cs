@@ -161,9 +161,7 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
                 // A null objectType is not checked here, unlike in the byte[] overload.
                 XmlSerializer xmlsr = new XmlSerializer(objectType);
                 
-                object ds = xmlsr.Deserialize(fs);
-
-                return ds;
+                return xmlsr.Deserialize(fs);
             }
             catch (IOException ioe)
             {

@@ -92,7 +92,7 @@ namespace NorveVia
                     res = res.Substring(0, start) + newVal + res.Substring(start + oldVal.Length);
                     start = res.ToUpper().IndexOf(oldVal.ToUpper());
                 }
-                return res.ToString();
+                return res;
             }
             public static string dateprop1(DateTime dat, bool dt_long_year, bool dt_m_word)
             {

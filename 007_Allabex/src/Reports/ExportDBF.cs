@@ -410,10 +410,10 @@ namespace Allabex.Reports
                 fs.Read(bytes, 0, 31);
 
                 // посчитка размера заголовка
-                int lenHead = Convert.ToInt32(bytes[8] + 255 * bytes[9]) - 32;
+                int lenHead = (bytes[8] + 255 * bytes[9]) - 32;
 
                 // размер записи
-                int lenRec = Convert.ToInt32(bytes[10] + 255 * bytes[11]);
+                int lenRec = bytes[10] + 255 * bytes[11];
 
                 // Same rule as in SaveDS1: a header without 201 means the record bytes are
                 // transcoded from cp866 to windows-1251 on the way through.
@@ -1063,10 +1063,10 @@ namespace Allabex.Reports
                 fs.Read(bytes, 0, 31);
 
                 // посчитка размера заголовка
-                int lenHead = Convert.ToInt32(bytes[8] + 255 * bytes[9]) - 32;
+                int lenHead = (bytes[8] + 255 * bytes[9]) - 32;
 
                 // размер записи
-                int lenRec = Convert.ToInt32(bytes[10] + 255 * bytes[11]);
+                int lenRec = bytes[10] + 255 * bytes[11];
 
                 // When the header did not already carry 201, b1 turns false and every record is
                 // re-read as cp866 and written back as windows-1251. Both are single-byte code
@@ -1321,10 +1321,10 @@ namespace Allabex.Reports
                     fs.Read(bytes, 0, 31);
 
                     // длина раздела полей описания
-                    int lenHead = Convert.ToInt32(bytes[8] + 255 * bytes[9]) - 32;
+                    int lenHead = (bytes[8] + 255 * bytes[9]) - 32;
 
                     // длина раздела полей данных
-                    int lenRec = Convert.ToInt32(bytes[10] + 255 * bytes[11]);
+                    int lenRec = bytes[10] + 255 * bytes[11];
 
                     // Forces the header's code-page byte at offset 29 to 201, the mark this class
                     // writes on every finished table. Record bytes are copied unchanged here.
@@ -1443,10 +1443,10 @@ namespace Allabex.Reports
                 fs.Read(bytes, 0, 31);
 
                 // длина раздела полей описания
-                int lenHead = Convert.ToInt32(bytes[8] + 255 * bytes[9]) - 32;
+                int lenHead = (bytes[8] + 255 * bytes[9]) - 32;
 
                 // длина раздела полей данных
-                int lenRec = Convert.ToInt32(bytes[10] + 255 * bytes[11]);
+                int lenRec = bytes[10] + 255 * bytes[11];
 
                 if (bytes[29] != 201)
                 {
@@ -1582,10 +1582,10 @@ namespace Allabex.Reports
                 fs.Read(bytes, 0, 31);
 
                 // длина раздела полей описания
-                int lenHead = Convert.ToInt32(bytes[8] + 255 * bytes[9]) - 32;
+                int lenHead = (bytes[8] + 255 * bytes[9]) - 32;
 
                 // длина раздела полей данных
-                int lenRec = Convert.ToInt32(bytes[10] + 255 * bytes[11]);
+                int lenRec = bytes[10] + 255 * bytes[11];
 
                 if (bytes[29] != 201)
                 {
@@ -1662,10 +1662,10 @@ namespace Allabex.Reports
                 fs.Read(bytes, 0, 31);
 
                 // длина раздела полей описания
-                int lenHead = Convert.ToInt32(bytes[8] + 255 * bytes[9]) - 32;
+                int lenHead = (bytes[8] + 255 * bytes[9]) - 32;
 
                 // длина раздела полей данных
-                int lenRec = Convert.ToInt32(bytes[10] + 255 * bytes[11]);
+                int lenRec = bytes[10] + 255 * bytes[11];
 
                 if (bytes[29] != 201)
                 {
