@@ -2517,7 +2517,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                             case 0:
                                 {
                                     KSBase.ClientLogger.Warn("Настройка 'Формат генерируемых отчётов' в базе не найдена. Используем HTML формат.");
-                                    rm.reportType = 4;
+                                    rm.reportType = ExportTo.create_html;
                                     try
                                     {
                                         result = rm.ReportGenerate(kv, ds, dsPath.Tables[0], Service.Mapper.RepGenPath, 
@@ -2534,7 +2534,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                             case 1:
                                 {
                                     KSBase.ClientLogger.Debug("Формат генерируемых отчётов - Excel.");
-                                    rm.reportType = 1;
+                                    rm.reportType = ExportTo.create_excel;
                                     try
                                     {
                                         result = rm.ReportGenerate(kv, ds, dsPath.Tables[0], Service.Mapper.RepGenPath,
@@ -2551,7 +2551,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                             case 2:
                                 {
                                     KSBase.ClientLogger.Debug("Формат генерируемых отчётов - Open Office.");
-                                    rm.reportType = 2;
+                                    rm.reportType = ExportTo.create_calc;
                                     try
                                     {
                                         result = rm.ReportGenerate(kv, ds, dsPath.Tables[0], Service.Mapper.RepGenPath,
@@ -2568,7 +2568,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                             case 3:
                                 {
                                     KSBase.ClientLogger.Debug("Формат генерируемых отчётов - HTML.");
-                                    rm.reportType = 4;
+                                    rm.reportType = ExportTo.create_html;
                                     result = rm.ReportGenerate(kv, ds, dsPath.Tables[0], Service.Mapper.RepGenPath,
                                     Service.Mapper.RepGenPath, s);
                                     break;
