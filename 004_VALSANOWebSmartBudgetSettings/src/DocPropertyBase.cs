@@ -30,14 +30,14 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// Index 3 non-empty marks a per-user property; throws if the description has fewer than
         /// four entries.
         /// </summary>
-        public bool IsUserProperty { get { return !string.IsNullOrEmpty(this.PropertyDescription[3]); } }  
+        public bool IsUserProperty { get { return !string.IsNullOrEmpty(this.PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.WRITER]); } }  
 
         /// <summary>
         /// Only the exact string "1" at index 4 allows a reset of all values.
         /// </summary>
         public bool AllowResetAll { get { return "1".Equals(this.PropertyDescription[4]); } }
         public bool PropertyChanged { get { return this.m_dataHasChanged; } }
-        public string PropertyCode { get { return PropertyDescription[1]; } } 
+        public string PropertyCode { get { return PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP]; } } 
         public string[] PropertyDescription
         {
             get { return this.m_pDescr; }

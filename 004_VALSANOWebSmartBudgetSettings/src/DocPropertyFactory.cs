@@ -20,7 +20,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 			IDocumentProperty prop = null;
 			// property must have at least 3 elements; the data type at index 2 picks the class,
 			// and codes are case-sensitive.
-			switch (property[2])
+			switch (property[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE])
 			{
 				case "NUMERIC":
 				case "DATETIME":
@@ -48,7 +48,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                     break;
 				// An unknown type is logged and null is returned, so callers must check for null.
 				default:
-					ClientLogger.Error(String.Format("Объект типа {0} не поддерживается", property[2]));
+					ClientLogger.Error(String.Format("Объект типа {0} не поддерживается", property[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE]));
 					break;
 			}
 			return prop;

@@ -914,10 +914,10 @@ namespace VALSANO.Web.SmartBudget.Settings
                 if (!getSvcResult.S)
                     return getSvcResult;
                 ServerQueryResult saveResult = getSvcResult.Service.SaveFmtPrim(SmartClientSettings.ConnectionString, m_settingCode,
-                            PropertyDescription[1], formatInfo, m_users.CurrentUid);
+                            PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], formatInfo, m_users.CurrentUid);
                 if (saveResult.S)
                 {
-                    PropertyDescription[5] = formatInfo[0];
+                    PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = formatInfo[0];
                     m_dataHasChanged = true;
                 }
                 else
@@ -940,7 +940,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                 ServerGetResult getSvcResult = ServiceWrapper.GetService(SmartClientSettings.ConnectionString);
                 if (!getSvcResult.S)
                     return getSvcResult;
-                ServerQueryResult loadResult = getSvcResult.Service.GetFmtData(SmartClientSettings.ConnectionString, m_settingCode, PropertyDescription[1],
+                ServerQueryResult loadResult = getSvcResult.Service.GetFmtData(SmartClientSettings.ConnectionString, m_settingCode, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP],
                                                              m_users.CurrentUid);
                 if (loadResult.S)
                 {
@@ -967,7 +967,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         public override ServerResult ResetUserProperty()
         {
             ClientLogger.Debug("Сбрасываем формат строки через WEB-сервис");
-            return ResetOnWebService(new[] { m_settingCode, PropertyDescription[1], m_users.CurrentUid }, false);
+            return ResetOnWebService(new[] { m_settingCode, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], m_users.CurrentUid }, false);
         }
 
         /// <summary>
@@ -976,7 +976,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         public override ServerResult ResetAll()
         {
             ClientLogger.Debug("Сбрасываем формат строки для всех пользователей через WEB-сервис");
-            return ResetOnWebService(new[] { m_settingCode, PropertyDescription[1], m_users.CurrentUid }, true);
+            return ResetOnWebService(new[] { m_settingCode, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], m_users.CurrentUid }, true);
         }
     }
 }

@@ -153,7 +153,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 		/// </summary>
 		protected override void CalcPropertyValue()
 		{
-			m_propValue = PropertyDescription[5];
+			m_propValue = PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE];
 		}
 
 		#endregion
@@ -1563,7 +1563,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 					return false;
 				stb.Append(string.Format("{0}\n", node.Text));
 			}
-			PropertyDescription[5] = stb.ToString();
+			PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = stb.ToString();
 			return true;
 		}
 
@@ -1645,7 +1645,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 				if (!resultInfo.S)
 					return resultInfo;
 
-				ServerQueryResult result = resultInfo.Service.ImportAutomat(SmartClientSettings.ConnectionString, m_operData[0][0][0], PropertyDescription[1], importData, replace);
+				ServerQueryResult result = resultInfo.Service.ImportAutomat(SmartClientSettings.ConnectionString, m_operData[0][0][0], PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], importData, replace);
 				if (!result.S)
 				{
 					ClientLogger.Error(string.Format("Ошибка на сервисе при импорте автомата. {0}", result.L));
@@ -1670,7 +1670,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 				if (!resultInfo.S)
 					return resultInfo;
 
-				ServerQueryResult result = resultInfo.Service.GenerateAutomatSql(SmartClientSettings.ConnectionString, m_operData[0][0][0], PropertyDescription[1]);
+				ServerQueryResult result = resultInfo.Service.GenerateAutomatSql(SmartClientSettings.ConnectionString, m_operData[0][0][0], PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP]);
 				if (!result.S)
 				{
 					ClientLogger.Error(string.Format("Ошибка на сервисе при пересоздании автомата {0}", result.L));
@@ -1697,7 +1697,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 				if (!resultInfo.S)
 					return resultInfo;
 
-				ServerQueryResult result = resultInfo.Service.ExportAutomat(SmartClientSettings.ConnectionString, m_operData[0][0][0], PropertyDescription[1], operLinks, allExport);
+				ServerQueryResult result = resultInfo.Service.ExportAutomat(SmartClientSettings.ConnectionString, m_operData[0][0][0], PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], operLinks, allExport);
 				if (result.S)
 				{
 					result.D = Misc.UnPackData<string>(result.D as byte[]);
@@ -1758,11 +1758,11 @@ namespace VALSANO.Web.SmartBudget.Settings
 				{
 					// The tree is written to the server first. Only after that is the text summary
 					// of the operations, which SmartSave built, saved as the parameter value.
-					string[] settParams = new[] {m_settingCode, PropertyDescription[1], m_users.CurrentUid};
+					string[] settParams = new[] {m_settingCode, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], m_users.CurrentUid};
 					ServerGetResult resultInfo = ServiceWrapper.GetService(SmartClientSettings.ConnectionString);
 					if (!resultInfo.S)
 						return resultInfo;
-					result = resultInfo.Service.SaveParamValue(SmartClientSettings.ConnectionString, settParams, PropertyDescription[5]);
+					result = resultInfo.Service.SaveParamValue(SmartClientSettings.ConnectionString, settParams, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE]);
 					if (!result.S)
 					{
 						ClientLogger.Error(string.Format("Ошибка на сервисе при сохранении OPER. {0}", result.L));
@@ -1790,7 +1790,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 		{
 			try
 			{
-				ServerQueryResult result = service.GetOperData(SmartClientSettings.ConnectionString, m_settingCode, PropertyDescription[1]);
+				ServerQueryResult result = service.GetOperData(SmartClientSettings.ConnectionString, m_settingCode, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP]);
 				if (result.S)
 				{
 					// On failure m_operData keeps its previous value, and only an exception resets
@@ -1816,7 +1816,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 		public override ServerResult ResetUserProperty()
 		{
 			ClientLogger.Debug("Сбрасываем значение автомата через WEB-сервис");
-			return ResetOnWebService(new[] {m_settingCode, PropertyDescription[1], m_users.CurrentUid}, false);
+			return ResetOnWebService(new[] {m_settingCode, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], m_users.CurrentUid}, false);
 		}
 
 		/// <summary>
@@ -1825,7 +1825,7 @@ namespace VALSANO.Web.SmartBudget.Settings
 		public override ServerResult ResetAll()
 		{
 			ClientLogger.Debug("Сбрасываем значение автомата для всех пользователей через WEB-сервис");
-			return ResetOnWebService(new[] {m_settingCode, PropertyDescription[1], m_users.CurrentUid}, true);
+			return ResetOnWebService(new[] {m_settingCode, PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP], m_users.CurrentUid}, true);
 		}
 
 		#endregion

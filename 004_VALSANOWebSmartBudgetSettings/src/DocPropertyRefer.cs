@@ -59,7 +59,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         #region Свойства
         public bool AllowMutliSelect
         {
-            get { return !"SINGLE_REFER".Equals(PropertyDescription[2], StringComparison.InvariantCultureIgnoreCase); }
+            get { return !"SINGLE_REFER".Equals(PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE], StringComparison.InvariantCultureIgnoreCase); }
         }
         #endregion
         #region Конструкторы
@@ -74,8 +74,8 @@ namespace VALSANO.Web.SmartBudget.Settings
             m_parametres = new string[]
                 {
                     m_settingCode,
-                    PropertyDescription[1],
-                    PropertyDescription[2],
+                    PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP],
+                    PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE],
                     PropertyDescription[6],
                     m_users.CurrentUid
                 };
@@ -85,7 +85,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         // Вычислить значение настройки
         protected override void CalcPropertyValue()
         {
-            m_propValue = PropertyDescription[5];
+            m_propValue = PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE];
         }
         #endregion
         #region Показ формы изменения настройки
@@ -186,22 +186,22 @@ namespace VALSANO.Web.SmartBudget.Settings
             // plus "3".
             if (addrow.Count == 0)
             {
-                PropertyDescription[5] = m_selectFormat[0].Substring(1, m_selectFormat[0].Length - 2);
+                PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = m_selectFormat[0].Substring(1, m_selectFormat[0].Length - 2);
             }
             // Если 1 выбранный элемент, то создаем строку из данных формата выбора.
             if (addrow.Count == 1)
             {
-                PropertyDescription[5] = DocumentSettingsCommon.GetByMsgSelOne(addrow[0], m_selectFormat[1]);
+                PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = DocumentSettingsCommon.GetByMsgSelOne(addrow[0], m_selectFormat[1]);
             }
             if (addrow.Count > 1 && addrow.Count < m_referGrid.Rows.Count)
             {
-                PropertyDescription[5] = m_selectFormat[2].Substring(1, m_selectFormat[2].Length - 2) + addrow.Count;
+                PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = m_selectFormat[2].Substring(1, m_selectFormat[2].Length - 2) + addrow.Count;
             }
             // When the grid has exactly one row, this overwrites the single-item text from above
             // with the "all" text.
             if (addrow.Count == m_referGrid.Rows.Count)
             {
-                PropertyDescription[5] = m_selectFormat[3].Substring(1, m_selectFormat[3].Length - 2);
+                PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = m_selectFormat[3].Substring(1, m_selectFormat[3].Length - 2);
             }
             
            
@@ -561,7 +561,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                                                               m_dictName,
                                                               addChecks,
                                                               remChecks,
-                                                              PropertyDescription[5]);
+                                                              PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE]);
                 if (result.S)
                 {
                     // After a successful save the new selection becomes the baseline for the next

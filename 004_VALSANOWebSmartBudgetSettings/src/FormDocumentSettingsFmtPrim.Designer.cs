@@ -554,7 +554,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         public FormDocumentSettingsFmtPrim(DocPropertyFmtPrim fmtProperty)
         {
             InitializeComponent();
-            KSBase.ClientLogger.Debug(string.Format("Создание экземпляра формы данных типа {1} [{0}]", fmtProperty.PropertyDescription[1],"FMT_EDIT"));
+            KSBase.ClientLogger.Debug(string.Format("Создание экземпляра формы данных типа {1} [{0}]", fmtProperty.PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP],"FMT_EDIT"));
             m_property = fmtProperty;
             DataChanged = false;
             LoadBounds();

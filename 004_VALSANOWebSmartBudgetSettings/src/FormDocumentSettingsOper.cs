@@ -719,7 +719,7 @@ namespace VALSANO.Web.SmartBudget.Settings
         {
             // operProp must be non-null, because it is dereferenced for this log line before it is
             // stored.
-            ClientLogger.Debug(string.Format("Создание экземпляра класса для формы данных типа OPERATION[{0}]", operProp.PropertyDescription[1]));
+            ClientLogger.Debug(string.Format("Создание экземпляра класса для формы данных типа OPERATION[{0}]", operProp.PropertyDescription[(int)DocumentSettingsCommon.PREDEF_FIELDS.SETTING_PROP]));
             InitializeComponent();
 
             // Инициализация свойств

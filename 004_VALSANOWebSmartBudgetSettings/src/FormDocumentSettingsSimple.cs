@@ -64,7 +64,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             //спрячем все
             HideAll();
             //модификация формы в зависимости  от типа документа
-            switch (m_propValues[2])
+            switch (m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE])
             {
                 //CASE или BIT - задают значения переключателем 
                 case "CASE":
@@ -77,7 +77,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                     groupPanel.Top = multiLineValue.Top;
                     string[] optValues;
                     //для CASE варианты и выбранное значение берем из описания свойства
-                    if ("CASE".Equals(m_propValues[2], StringComparison.InvariantCultureIgnoreCase))
+                    if ("CASE".Equals(m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE], StringComparison.InvariantCultureIgnoreCase))
                     {
                         optValues = m_propValues;
                     }
@@ -143,12 +143,12 @@ namespace VALSANO.Web.SmartBudget.Settings
                 case "SMALLINT":
                 case "INT":
                     oneLineValue.Visible = true;
-                    oneLineValue.Text = m_propValues[5];
+                    oneLineValue.Text = m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE];
                     oneLineValue.Top = 27;
                     Height = 115;
                     saveButton.Top = 55;
                     quitButton.Top = 55;
-                    if ("DIRPATH".Equals(m_propValues[2], StringComparison.InvariantCultureIgnoreCase))
+                    if ("DIRPATH".Equals(m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE], StringComparison.InvariantCultureIgnoreCase))
                     {
                         // This narrows the box to fit the "..." button: 359-(27+5) = 327.
                         oneLineValue.Width -= selectPath.Width + 5;
@@ -163,7 +163,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                 //строковый тип (можно с учетом мультилинии)
                 case "VARCHAR":
                     multiLineValue.Visible = true;
-                    multiLineValue.Text = m_propValues[5];
+                    multiLineValue.Text = m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE];
                     Height = 230;
                     saveButton.Top = 170;
                     quitButton.Top = 170;
@@ -175,7 +175,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                     groupPanel.Top = multiLineValue.Top;
                     // The MCASE value must be an integer; an empty or non-numeric value makes
                     // int.Parse throw.
-                    int bVal = int.Parse(m_propValues[5]);
+                    int bVal = int.Parse(m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE]);
                     //cоздаем поля по ПАРАМЕТРично компонентам выбора
                     for (int i = m_baseLength + 1; i < m_propValues.Length; i++)
                     {
@@ -199,10 +199,10 @@ namespace VALSANO.Web.SmartBudget.Settings
                     break;
             }
             //может быть int или smallint - значит проверяем на целое число
-            m_checkInt = m_propValues[2].Equals("INT", StringComparison.InvariantCultureIgnoreCase) ||
-                            m_propValues[2].Equals("SMALLINT", StringComparison.InvariantCultureIgnoreCase);
+            m_checkInt = m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE].Equals("INT", StringComparison.InvariantCultureIgnoreCase) ||
+                            m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE].Equals("SMALLINT", StringComparison.InvariantCultureIgnoreCase);
             //может быть Float  - значит проверяем на лдробное число
-            m_checkfloat = m_propValues[2].Equals("NUMERIC", StringComparison.InvariantCultureIgnoreCase);
+            m_checkfloat = m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE].Equals("NUMERIC", StringComparison.InvariantCultureIgnoreCase);
         }
         /// <summary>
         /// Выход 
@@ -235,7 +235,7 @@ namespace VALSANO.Web.SmartBudget.Settings
             }
 
             //сохраняем данные и пробуем сохранить на сервере 
-            switch (m_propValues[2])
+            switch (m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.TYPE_CODE])
             {
                     //сохранение в case
                 case "CASE":
@@ -251,7 +251,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                             values[0] = (i + 1).ToString();
                         }
                     }
-                    m_propValues[5] = values[0];
+                    m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = values[0];
                     break;
                 //сохранение в битике
                 case "BIT":
@@ -265,25 +265,25 @@ namespace VALSANO.Web.SmartBudget.Settings
                     // This is the inverse of the constructor's shift. Control 0 (Нет) stores "0",
                     // control 1 (Да) stores "1", and control 2 (Не определено) stores an empty
                     // string.
-                    m_propValues[5] = bitIndex!=2 ? bitIndex.ToString():"";
+                    m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = bitIndex!=2 ? bitIndex.ToString():"";
                     break;
                 //сохранение в дате
                 case "DATETIME":
                     // This writes the same yyyyMMdd format that the constructor parses.
-                    m_propValues[5] = dateEditor.DateTime.ToString(m_dateTimeFormat);
+                    m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = dateEditor.DateTime.ToString(m_dateTimeFormat);
                     break;
                 //строки и целые числа
                 case "DIRPATH":
                 case "SMALLINT":
                 case "INT":
-                    m_propValues[5] = oneLineValue.Text;
+                    m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = oneLineValue.Text;
                     break;
                 case "NUMERIC":
-                    m_propValues[5] = oneLineValue.Text;
+                    m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = oneLineValue.Text;
                     break;
                 //строки
                 case "VARCHAR":
-                    m_propValues[5] = multiLineValue.Text;
+                    m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = multiLineValue.Text;
                     break;
                 //mcase
                 case "MCASE":
@@ -302,7 +302,7 @@ namespace VALSANO.Web.SmartBudget.Settings
                         }
                     }
                     mcaseValues[0] = newValue.ToString();
-                    m_propValues[5] = mcaseValues[0];
+                    m_propValues[(int)DocumentSettingsCommon.PREDEF_FIELDS.VALUE] = mcaseValues[0];
                     break;
 
             }
