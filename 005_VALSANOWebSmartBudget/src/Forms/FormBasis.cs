@@ -317,7 +317,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 // The row count comes from the edited document, not from m_dataTable, so a save
                 // plug-in that returns more or fewer rows does not change how many rows are
                 // written.
-                int ic = m_basisDoc.GetRowCount(m_dataAlias);
+                int rowCount = m_basisDoc.GetRowCount(m_dataAlias);
                 m_viewTable = m_basisDoc.GetDataTableCopy(m_dataAlias);
 
                 if (Misc.IsStringEmpty(m_savePlugin))
@@ -345,7 +345,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     return;
                 }
 
-                for (int i = 0; i < ic; i++)
+                for (int i = 0; i < rowCount; i++)
                 {
                     if (m_basisMode && !m_doc.AddRow(mc))
                     {

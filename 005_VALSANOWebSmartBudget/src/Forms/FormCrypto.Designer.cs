@@ -324,10 +324,10 @@ namespace VALSANO.Web.SmartBudget.Forms
                 }
 
                 // WEB-1865
-                ServerQueryResult result2 = result.Service.IsUseSigning(SmartClientSettings.ConnectionString);
-                if (result2.S)
+                ServerQueryResult useSigningResult = result.Service.IsUseSigning(SmartClientSettings.ConnectionString);
+                if (useSigningResult.S)
                 {
-                    m_isUseSigning = (bool)result2.D;
+                    m_isUseSigning = (bool)useSigningResult.D;
                 }
 
                 ServerQueryResult queryResult = result.Service.GetSignatures(SmartClientSettings.ConnectionString, m_documentCode, m_links);

@@ -36,7 +36,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         {
             // This handler is subscribed before InitializeComponent runs, so the background is
             // drawn by this class and not by any designer setting.
-            Paint += TextureBrush;
+            Paint += FormLogin_Paint;
             InitializeComponent();
         }
 
@@ -390,7 +390,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         /// <summary>
         /// Отрисовка текстуры.
         /// </summary>
-        private void TextureBrush(object sender, PaintEventArgs e)
+        private void FormLogin_Paint(object sender, PaintEventArgs e)
         {
             // A painting failure is only logged, so the form still opens without the background.
             try

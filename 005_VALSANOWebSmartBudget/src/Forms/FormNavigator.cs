@@ -72,9 +72,9 @@ namespace VALSANO.Web.SmartBudget.Forms
             {
                 // Фильтр бэкапа, по умолчанию архив, можно изменить на папку
                 // чтобы сразу появлялись кнопки восстановления из каталога
-                string backupFilter = string.Format("loc_{0}_.zip", DateTime.Now.ToString("yyyy_MM_dd"));
+                string backupFileName = string.Format("loc_{0}_.zip", DateTime.Now.ToString("yyyy_MM_dd"));
                 // Имя и маршрут архива
-                string backupPath = string.Format("{0}\\{1}", Mapper.BackupsPath, backupFilter);
+                string backupPath = string.Format("{0}\\{1}", Mapper.BackupsPath, backupFileName);
                 // One archive per calendar day: if today's file already exists the backup is
                 // skipped, so only the first start of the day produces a backup.
                 if (File.Exists(backupPath))
@@ -364,15 +364,15 @@ namespace VALSANO.Web.SmartBudget.Forms
                 return;
             }
 
-            object result = manager.Tools[e.Tool.Key].Tag;
-            Debug.Assert(result != null, "Ошибка вызова модуля тулбара, тег кнопки нулевой");
-            if (Misc.IsStringEmpty(result))
+            object pluginCallString = manager.Tools[e.Tool.Key].Tag;
+            Debug.Assert(pluginCallString != null, "Ошибка вызова модуля тулбара, тег кнопки нулевой");
+            if (Misc.IsStringEmpty(pluginCallString))
             { 
                 ClientLogger.Error("Не вызываем плагин, строка вызова плагина пуста.");
                 MessageBox.Show(@"Ошибка вызова модуля.", @"Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 return;
             }
-            ExecutePlugin(result.ToString());
+            ExecutePlugin(pluginCallString.ToString());
         }
 
         private void ExecutePlugin(string pluginCallString)

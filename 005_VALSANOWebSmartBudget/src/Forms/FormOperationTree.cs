@@ -82,12 +82,12 @@ namespace VALSANO.Web.SmartBudget.Forms
                 // so far in row order; 0 or less makes a root node. Because a parent must already
                 // be in the list, levels are built in ascending order, so a row can only point at
                 // a node from a lower level or an earlier row.
-                int prevNode = int.Parse(dataRow["link_self"].ToString()) - 1;
+                int parentIndex = int.Parse(dataRow["link_self"].ToString()) - 1;
                 UltraTreeNode node;
-                if (prevNode >= 0)
+                if (parentIndex >= 0)
                 {
-                    node = treeNodes[prevNode].Nodes.Add();
-                    treeNodes[prevNode].Expanded = true;
+                    node = treeNodes[parentIndex].Nodes.Add();
+                    treeNodes[parentIndex].Expanded = true;
                 }
                 else
                     node = operTree.Nodes.Add();
@@ -298,9 +298,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                             break;
                         }
                         string[] dataForJournal = dataViewJournal.Split('@');
-                        string code = dataForJournal[0].Trim();
+                        string link = dataForJournal[0].Trim();
                         // An empty or "null" link means the node has no journal, so nothing opens.
-                        if (string.IsNullOrEmpty(code) || code.Equals("null", StringComparison.InvariantCultureIgnoreCase))
+                        if (string.IsNullOrEmpty(link) || link.Equals("null", StringComparison.InvariantCultureIgnoreCase))
                             break;
                         FormOperationJournal surveyOpJournal = new FormOperationJournal(dataForJournal[0],
                                                                                         dataForJournal[1]);

@@ -116,22 +116,22 @@ namespace VALSANO.Web.SmartBudget.Forms
         {
             StringBuilder html = new StringBuilder();
             html.Append("<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=windows-1251\"></head><body>");
-            html.AppendFormat("<h3>{0}</h3><table border=\"1\" cellspacing=\"0\" cellpadding=\"3\"><tr>", HttpEncode(title));
+            html.AppendFormat("<h3>{0}</h3><table border=\"1\" cellspacing=\"0\" cellpadding=\"3\"><tr>", HtmlEncode(title));
             foreach (DataColumn column in table.Columns)
-                html.AppendFormat("<th>{0}</th>", HttpEncode(column.Caption));
+                html.AppendFormat("<th>{0}</th>", HtmlEncode(column.Caption));
             html.Append("</tr>");
             foreach (DataRow row in table.Rows)
             {
                 html.Append("<tr>");
                 foreach (DataColumn column in table.Columns)
-                    html.AppendFormat("<td>{0}</td>", HttpEncode(row[column] is DateTime ? ((DateTime)row[column]).ToString("dd.MM.yyyy") : row[column].ToString()));
+                    html.AppendFormat("<td>{0}</td>", HtmlEncode(row[column] is DateTime ? ((DateTime)row[column]).ToString("dd.MM.yyyy") : row[column].ToString()));
                 html.Append("</tr>");
             }
             html.AppendFormat("</table><p>Строк: {0}</p></body></html>", table.Rows.Count);
             return html.ToString();
         }
 
-        private static string HttpEncode(string text)
+        private static string HtmlEncode(string text)
         {
             return (text ?? "").Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
         }

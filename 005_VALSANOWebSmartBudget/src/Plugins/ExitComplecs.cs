@@ -687,10 +687,10 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 return null;
             }
 
-            PluginEod form = new PluginEod();
+            PluginEod eodWriter = new PluginEod();
             // The links are joined again with commas after validation. The split above exists only
             // to run the local-document check.
-            form.SaveFile(schema.ObjectCode,String.Join(",",link_arr));
+            eodWriter.SaveFile(schema.ObjectCode,String.Join(",",link_arr));
             
             return null;
         }

@@ -35,8 +35,8 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
             // The row is parsed from its text form, so it may arrive as an int or a string; a
             // non-numeric value makes int.Parse throw.
-            int current_row = int.Parse( args[0].ToString() );
-            FormBasis frm = new FormBasis( doc, current_row );
+            int basisNum = int.Parse( args[0].ToString() );
+            FormBasis frm = new FormBasis( doc, basisNum );
             frm.ShowDialog();
             return null;
         }

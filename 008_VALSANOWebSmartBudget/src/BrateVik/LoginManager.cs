@@ -21,20 +21,20 @@ namespace VALSANO.Web.SmartBudget.BrateVik
             {
                 // Any exception here or in the SQL test is turned into a failed result instead of
                 // being thrown.
-                var state = global::KSCommon.Services.ServiceWrapper.GetService(SmartClientSettings.ConnectionString, false);
+                var serviceResult = global::KSCommon.Services.ServiceWrapper.GetService(SmartClientSettings.ConnectionString, false);
 
                 //Проверка доступности веб-сервиса
-                if (state.S)
+                if (serviceResult.S)
                 {
                     ClientLogger.Debug("Web-сервис, соединение ОК");
 
                     result.WebServiceAccessible = true;
 
-                    var soes = state.Service.TestSqlConnection(SmartClientSettings.ConnectionString);
+                    var sqlTest = serviceResult.Service.TestSqlConnection(SmartClientSettings.ConnectionString);
 
                     // Status strings must match exactly. Any other reply counts as Failed with no
                     // error message.
-                    switch (soes.Rt)
+                    switch (sqlTest.Rt)
                     {
                         case "SUCCESS":
                             ClientLogger.Debug("SQL, соединение ОК");
@@ -43,12 +43,12 @@ namespace VALSANO.Web.SmartBudget.BrateVik
                         case "LOGIN FAILED":
                             ClientLogger.Debug("SQL, неверная комбинация имя пользователя, пароль");
                             result.SqlConnectResult = SqlConnectResult.LoginFailed;
-                            result.SqlConnectErrorMessage = soes.Er;
+                            result.SqlConnectErrorMessage = sqlTest.Er;
                             break;
                         case "FAILED":
-                            ClientLogger.Debug(String.Format("SQL, не удалось установить соединение с SQL-сервером [{0}]", soes.Er));
+                            ClientLogger.Debug(String.Format("SQL, не удалось установить соединение с SQL-сервером [{0}]", sqlTest.Er));
                             result.SqlConnectResult = SqlConnectResult.Failed;
-                            result.SqlConnectErrorMessage = soes.Er;
+                            result.SqlConnectErrorMessage = sqlTest.Er;
                             break;
                         default:
                             ClientLogger.Debug("SQL, не удалось установить соединение с SQL-сервером");
@@ -58,8 +58,8 @@ namespace VALSANO.Web.SmartBudget.BrateVik
                 }
                 else
                 {
-                    ClientLogger.Error(String.Format("Не удалось установить соединение с web-сервисом. {0}", state.U));
-                    result.WebServiceAccessErrorMessage = state.U;
+                    ClientLogger.Error(String.Format("Не удалось установить соединение с web-сервисом. {0}", serviceResult.U));
+                    result.WebServiceAccessErrorMessage = serviceResult.U;
                     result.WebServiceAccessible = false;
                     result.SqlConnectResult = SqlConnectResult.Failed;
                 }

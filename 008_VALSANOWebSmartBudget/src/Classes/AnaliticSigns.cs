@@ -88,11 +88,11 @@ namespace VALSANO.Web.SmartBudget.Classes
         /// <param name="links">ключи объектов</param>
         /// <param name="operMode">режим выполнения операции</param>
         /// <returns>признак успешного выполнения операции</returns>
-        private static ServerResult RunSignsByWebService(string[] links, bool operMode)
+        private static ServerResult RunSignsByWebService(string[] links, bool undoMode)
         {
             try
             {
-                if (operMode)
+                if (undoMode)
                 {
                     ClientLogger.Debug("Откат автоматической простановки значений аналитических признаков через Web-сервис");
                 }
@@ -106,7 +106,7 @@ namespace VALSANO.Web.SmartBudget.Classes
                     return serv;
                 }
 
-                ServerQueryResult res = serv.Service.AutoSetDocsSigns(KSCommon.SmartClientSettings.ConnectionString, links,operMode);
+                ServerQueryResult res = serv.Service.AutoSetDocsSigns(KSCommon.SmartClientSettings.ConnectionString, links,undoMode);
            
                 if (!res.S)
                 {

@@ -212,12 +212,12 @@ namespace VALSANO.Web.SmartBudget.Classes
                                                 // The link passed here equals the index just used
                                                 // for this record's insert, which ties the #aps_kbk
                                                 // rows to that record.
-                                                string clairment = RazborKBKnew(columns[indexOfApField], dictMarkerAndRowIndex[currentMarker], maskForResearch);
-                                                if (!Misc.IsStringEmpty(clairment))
+                                                string purposeInserts = RazborKBKnew(columns[indexOfApField], dictMarkerAndRowIndex[currentMarker], maskForResearch);
+                                                if (!Misc.IsStringEmpty(purposeInserts))
                                                 {
                                                     // The parsed rows are placed directly after the
                                                     // insert of the record they belong to.
-                                                    m_sqlScriptInsert.AppendLine(clairment);
+                                                    m_sqlScriptInsert.AppendLine(purposeInserts);
                                                 }
                                                 else
                                                 {

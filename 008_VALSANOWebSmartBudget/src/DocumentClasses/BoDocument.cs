@@ -164,10 +164,10 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             if(BeforeEvaluate != null)
                 BeforeEvaluate(this, EventArgs.Empty);
             // Тут добавляем в очередь на выполнение
-            Utils.StartToWork(сalculate_DoWork, сalculate_RunWorkerCompleted, cmd);
+            Utils.StartToWork(calculate_DoWork, calculate_RunWorkerCompleted, cmd);
         }
 
-        private static void сalculate_DoWork(object sender, DoWorkEventArgs e)
+        private static void calculate_DoWork(object sender, DoWorkEventArgs e)
         {
             string value = e.Argument as string;
             ClientLogger.Debug(string.Format("Пытаемся вычислить состояние БО [{0}]", value));
@@ -193,7 +193,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             }
         }
 
-        void сalculate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void calculate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {            
             ServerResult result = e.Result as ServerResult;
             if (result == null || !result.S)

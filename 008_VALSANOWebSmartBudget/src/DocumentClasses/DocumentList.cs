@@ -464,17 +464,17 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
 
             foreach (ColumnDescription column in document.Schema.DocListColumns)
             {
-                string xblockAlias = column.Alias;
-                if (xblockAlias.IsStringEmpty())
+                string alias = column.Alias;
+                if (alias.IsStringEmpty())
                 {
-                    xblockAlias = aliasTmpl;
+                    alias = aliasTmpl;
                 }
                 string fieldName = column.FieldData;
                 if (fieldName.IsStringEmpty())
                 {
                     continue;
                 }
-                var coord = new DataCoordinates(xblockAlias, column.FieldData);
+                var coord = new DataCoordinates(alias, column.FieldData);
                 // When the data field is missing from the document, the edit control's source
                 // field is tried instead. The value is still stored under the data field name, so
                 // it lands in the list column of that name.

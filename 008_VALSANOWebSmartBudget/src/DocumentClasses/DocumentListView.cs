@@ -238,7 +238,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             // Items are separated by '@', and each item is split on '#': the second part is the
             // cell value used as the key and the first is the picture name. Quotes around either
             // part are trimmed.
-            char[] semicolon = new char[] { '@' };
+            char[] itemSeparator = new char[] { '@' };
             char[] numSign = new char[] { '#' };
             char[] quote = new char[] { '"' };
             
@@ -248,10 +248,10 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
                 {
                     Dictionary<string, string> map = new Dictionary<string, string>();
 
-                    string Dictionary = col.Dictionary;
-                    if (!Misc.IsStringEmpty(Dictionary))
+                    string imageMap = col.Dictionary;
+                    if (!Misc.IsStringEmpty(imageMap))
                     {
-                        string[] columnItems = Dictionary.Split(semicolon);
+                        string[] columnItems = imageMap.Split(itemSeparator);
 
                         foreach (string item in columnItems)
                         {
@@ -312,7 +312,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
         /// </summary>
         private void ColorizeGrid()
         {
-            string model = "";
+            string groupLinkdoc = "";
 
             // Banding is applied only when there are at least two links and the link column
             // exists.
@@ -329,9 +329,9 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             foreach (UltraGridRow row in m_viewGrid.Rows)
             {
                 linkdocText = row.Cells[LINKDOC_COLUMN].Text;
-                if (!model.Equals(linkdocText, StringComparison.InvariantCultureIgnoreCase))
+                if (!groupLinkdoc.Equals(linkdocText, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    model = linkdocText;
+                    groupLinkdoc = linkdocText;
                     // zebra starts as true and flips on the first row, so the first group stays
                     // uncoloured and groups then alternate. Adjacent rows with equal link numbers
                     // (case-insensitive) share a band.

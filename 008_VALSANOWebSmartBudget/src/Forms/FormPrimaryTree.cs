@@ -286,18 +286,18 @@ namespace VALSANO.Web.SmartBudget.Forms
                 string trimPath = row[PATH_COLUMN].ToString().Trim(trimChars); //Удаляем первый и последний символ слеш
                 string[] folders = trimPath.Split(new[] { '\\' });
                 string user;
-                string mode;
+                string userCaption;
                 string file;
                 if (folders.Length == 3)
                 {
                     user = folders[0];
-                    mode = folders[0];
+                    userCaption = folders[0];
                     file = trimPath;
                 }
                 else
                 {
                     user = UNKNOWN_USER;
-                    mode = @"Неизвестный пользователь";
+                    userCaption = @"Неизвестный пользователь";
                     file = trimPath;
                 }
                 // Single quotes are doubled so a user name containing one does not break the
@@ -308,7 +308,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     DataRow newUser = data.Tables[0].NewRow();
                     newUser[CHECKED_COLUMN] = @"false";
                     newUser[KEY_COLUMN] = user;
-                    newUser[TEXT_COLUMN] = mode;
+                    newUser[TEXT_COLUMN] = userCaption;
                     // A user row is never marked missing. It keeps the path of its first file in
                     // sorted order.
                     newUser[NODB_COLUMN] = false;

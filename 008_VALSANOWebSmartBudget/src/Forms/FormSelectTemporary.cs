@@ -321,7 +321,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     continue;
 
                 string alias = Path.GetFileName(subPath);
-                bool def = showSubDirs;
+                bool expandSubDirs = showSubDirs;
                 
                 allowed = NodeState.Delete;
                 visible = NodeState.Delete;
@@ -342,7 +342,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     // A subfolder is expanded only if the caller asked for subfolders and the
                     // matched entry allows SearchSubDirs. An unmatched folder keeps the caller's
                     // setting and gets Delete as both its allowed and visible states.
-                    def = def && item.SearchSubDirs;
+                    expandSubDirs = expandSubDirs && item.SearchSubDirs;
                     allowed = item.AllowedStates;
                     visible = item.VisibleStates;
 
@@ -370,7 +370,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 NodeData data = new NodeData(node, subPath, false, allowed, visible);
                 node.Tag = data;
 
-                if (def)
+                if (expandSubDirs)
                 {
                     BuildTree(node, subPath, true);
                     data.BindChilds();

@@ -29,7 +29,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
         /// </summary>
         private const int INDEX_LINK = 0;
         private const int INDEX_SQUERY_OBJECT = 1;
-        private const int INDEX_SIGHCOUNT = 2;
+        private const int INDEX_SIGNCOUNT = 2;
         private const int INDEX_SIGNNAMES = 3;
         private const int INDEX_STATUS = 4;
 
@@ -112,7 +112,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
                     int currentCount;
                     // An empty or unparsable signature count is treated as zero signatures.
-                    if (Misc.IsStringEmpty(path[INDEX_SIGHCOUNT]) || !Int32.TryParse(path[INDEX_SIGHCOUNT], out currentCount))
+                    if (Misc.IsStringEmpty(path[INDEX_SIGNCOUNT]) || !Int32.TryParse(path[INDEX_SIGNCOUNT], out currentCount))
                         currentCount = 0;
                     // A document already at the server's signing level gets no further signature;
                     // e.g. level 2 with 2 signatures stops here.
@@ -180,8 +180,8 @@ namespace VALSANO.Web.SmartBudget.Plugins
             }
             try
             {
-                CDigSigClass crypted = new CDigSigClass();
-                string certificate = crypted.SelectCertificate(crySettings.CertID);
+                CDigSigClass digSig = new CDigSigClass();
+                string certificate = digSig.SelectCertificate(crySettings.CertID);
                 // Slot 1 is replaced by the settings object itself, which filesSignWork casts from
                 // data[1].
                 result[1] = crySettings;
@@ -216,14 +216,14 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 CryptoSettings crySettings = (CryptoSettings)data[1];
                 string certificate = (string)data[2];
                 
-                CDigSigClass crypted = new CDigSigClass();
+                CDigSigClass digSig = new CDigSigClass();
 
                 foreach (string[] docFiles in docsFiles)
                 {
                     string filePath = docFiles[docFiles.Length - 1].Trim();
 
                     int currentCount;
-                    if (Misc.IsStringEmpty(docFiles[INDEX_SIGHCOUNT]) || !Int32.TryParse(docFiles[INDEX_SIGHCOUNT], out currentCount))
+                    if (Misc.IsStringEmpty(docFiles[INDEX_SIGNCOUNT]) || !Int32.TryParse(docFiles[INDEX_SIGNCOUNT], out currentCount))
                         currentCount = 0;
 
                     // An already signed file has its existing signatures verified first; a failed
@@ -240,14 +240,14 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
                     try
                     {
-                        crypted.SignFile(filePath, certificate);
+                        digSig.SignFile(filePath, certificate);
                         // The count is raised only after SignFile succeeds, so the server stores
                         // the new number of signatures.
                         currentCount++;
                     }
                     catch(System.Runtime.InteropServices.COMException exc)
                     {
-                        string lastErr = crypted.GetLastError();
+                        string lastErr = digSig.GetLastError();
                         ClientLogger.Error("Ошибка подписывания. " + lastErr, exc);
                         
                         docFiles[INDEX_STATUS] = "Ошибка подписывания. " + lastErr;
@@ -311,9 +311,9 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 m_messageForm.Close();
             }
 
-            FormPrint formMailProt = new FormPrint(GetAutonomSignHtml("Результат подписывания"), false) { Text = "Протокол подписывания" };
-            formMailProt.ShowDialog();
-            formMailProt.Dispose();
+            FormPrint protocolForm = new FormPrint(GetAutonomSignHtml("Результат подписывания"), false) { Text = "Протокол подписывания" };
+            protocolForm.ShowDialog();
+            protocolForm.Dispose();
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 return errMess;
             }
 
-            CDigSigClass crypted = new CDigSigClass();
+            CDigSigClass digSig = new CDigSigClass();
             try
             {
                 string filePath = path;
@@ -386,11 +386,11 @@ namespace VALSANO.Web.SmartBudget.Plugins
                     filePath = Utils.GetUniqueFileName(path);
                     File.Copy(path, filePath);
                 }
-                crypted.VerifyFile(filePath, level);
+                digSig.VerifyFile(filePath, level);
             }
             catch (System.Runtime.InteropServices.COMException exc)
             {
-                string lastErr = crypted.GetLastError();
+                string lastErr = digSig.GetLastError();
                 
                 ClientLogger.Error(errMess + lastErr, exc);
                 return errMess + lastErr;
@@ -433,7 +433,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
                     }
 
                     int currentCount;
-                    if (!Int32.TryParse(path[INDEX_SIGHCOUNT], out currentCount))
+                    if (!Int32.TryParse(path[INDEX_SIGNCOUNT], out currentCount))
                         currentCount = 0;
                     if (currentCount == 0)
                     {
@@ -499,8 +499,8 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 
                 string prHeader = unsignMode ? "Результат снятия подписи" : "Результат проверки";
                 
-                FormPrint formMailProt = new FormPrint(GetAutonomSignHtml(prHeader), false) { Text = prHeader };
-                formMailProt.ShowDialog();
+                FormPrint protocolForm = new FormPrint(GetAutonomSignHtml(prHeader), false) { Text = prHeader };
+                protocolForm.ShowDialog();
             }
             catch (Exception e)
             {
@@ -519,8 +519,8 @@ namespace VALSANO.Web.SmartBudget.Plugins
             // there is nothing to show.
             if (Misc.IsStringEmpty(m_autonomProtocol))
                 return null;
-            FormPrint formMailProt = new FormPrint(m_autonomProtocol, false) { Text = "Протокол" };
-            formMailProt.ShowDialog();
+            FormPrint protocolForm = new FormPrint(m_autonomProtocol, false) { Text = "Протокол" };
+            protocolForm.ShowDialog();
             return null;
         }
 	}
