@@ -247,9 +247,9 @@ namespace VALSANO.Web.SmartBudget.Forms
 				SqueryVariant.Enabled = true;
 			}
 		}
-		public void BuildToolbar(VALSANO.Web.SmartBudget.Classes.ToolBarManager m_toolBarManager)
+		public void BuildToolbar(VALSANO.Web.SmartBudget.Classes.ToolBarManager toolBarManager)
 		{
-			m_toolBarManager.BuildToolBar(utm, 0);
+			toolBarManager.BuildToolBar(utm, 0);
 		}
 		public void Draw(Allabex.Reports.ReportControls rc1)
 		{			

@@ -101,28 +101,28 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             var tableName = Schema.ResolveAlias("1");
             int rowCount = GetRowCount(tableName);
 
-            var table = new List<string[]>();
+            var rows = new List<string[]>();
 
             var coord = new MultiRowCoord(tableName, "");
             for (int i = 0; i < rowCount; i++)
             {
                 coord.RowNum = i;
                 coord.Field = "BACCOUNT";
-                var bcorr = GetText(coord);
-                bcorr = Misc.IsStringEmpty(bcorr) ? "NULL" : bcorr;
+                var baccount = GetText(coord);
+                baccount = Misc.IsStringEmpty(baccount) ? "NULL" : baccount;
                 coord.Field = "ACCOUNT";
+                var account = GetText(coord);
+                account = Misc.IsStringEmpty(account) ? "NULL" : account;
+                coord.Field = "CORR";
                 var corr = GetText(coord);
                 corr = Misc.IsStringEmpty(corr) ? "NULL" : corr;
-                coord.Field = "CORR";
-                var type = GetText(coord);
-                type = Misc.IsStringEmpty(type) ? "NULL" : type;
 
 
 
-                table.Add(new[] {corr, bcorr, type});
+                rows.Add(new[] {account, baccount, corr});
             }
 
-            return table.ToArray();
+            return rows.ToArray();
         }
 
         private void EvaluateDoWork(object sender, DoWorkEventArgs e)
@@ -143,13 +143,13 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
 
                     for (int i = 0; i < accData.Length; ++i)
                     {
-                        var a = accData[i][0];
-                        var ba = accData[i][1];
-                        var t = accData[i][2];
+                        var account = accData[i][0];
+                        var baccount = accData[i][1];
+                        var corr = accData[i][2];
 
                         qBuilder.AppendFormat(
                             "INSERT [dbo].[" + serverCorr + "](RID,account,baccount,corr) select '{0}', {1}, {2}, {3}\r\n",
-                            guid, ToSqlLiteral(a), ToSqlLiteral(ba), ToSqlLiteral(t));
+                            guid, ToSqlLiteral(account), ToSqlLiteral(baccount), ToSqlLiteral(corr));
                     }
                     var paramCoordinate = new MultiRowCoord(tableName, "DATE", 0);
                     var paramData = GetValue(paramCoordinate);
@@ -178,16 +178,16 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
 
                 qBuilder.AppendFormat("DELETE FROM [dbo].[Sys_Control_Corr_Acc] WHERE [rid] ='{0}'\r\n", guid);
 
-                ServerResult reslt = CommonUtils.GetDataSet(qBuilder.ToString());
+                ServerResult result = CommonUtils.GetDataSet(qBuilder.ToString());
 
-                e.Result = reslt;
-                if (!reslt.S)
+                e.Result = result;
+                if (!result.S)
                 {
-                    ClientLogger.Error(string.Format("Ошибка вычисления состояния счета. {0}", reslt.L));
+                    ClientLogger.Error(string.Format("Ошибка вычисления состояния счета. {0}", result.L));
                     return;
                 }
 
-                m_evalData = ((ServerQueryResult) reslt).D as DataSet;
+                m_evalData = ((ServerQueryResult) result).D as DataSet;
             }
             catch (Exception ex)
             {
@@ -235,16 +235,16 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
         }
 
         public static object ExportExcel(UltraGrid ultraGrid,
-                                         string m_code,
+                                         string code,
                                          string title, String[] exportData)
         {
-            ClientLogger.Debug(string.Format("Выводим {0} в Excel", m_code));
+            ClientLogger.Debug(string.Format("Выводим {0} в Excel", code));
             if (ultraGrid == null)
             {
                 throw new ArgumentNullException("ultraGrid", "Не инициализирован грид.");
             }
 
-            String rep = string.Format("{0}{1}{2}.xls", Mapper.ProtocolsPath, Path.DirectorySeparatorChar, m_code);
+            String rep = string.Format("{0}{1}{2}.xls", Mapper.ProtocolsPath, Path.DirectorySeparatorChar, code);
             String repName = Utils.GetUtcAppendedFileName(rep);
 
             try
@@ -288,7 +288,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             }
             catch (Exception ex)
             {
-                ClientLogger.Error(string.Format("Ошибка при выводе {0} в Excel", m_code), ex);
+                ClientLogger.Error(string.Format("Ошибка при выводе {0} в Excel", code), ex);
                 MessageBox.Show("Не удалость вывести в Excel", "Ошибка", MessageBoxButtons.OK,
                                 MessageBoxIcon.Hand);
                 return null;

@@ -290,12 +290,12 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 MessageBox.Show("Выберите документы для удаления", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return null;
             }
-            string[] failed;
-            bool success;
-            // success reports whether any local document was deleted; the list is refreshed only
+            string[] deleteFromServer;
+            bool hasDeleted;
+            // hasDeleted reports whether any local document was deleted; the list is refreshed only
             // in that case.
-            docList.DeleteLocalDocuments(linksArr, out failed, out success);
-            if (!success)
+            docList.DeleteLocalDocuments(linksArr, out deleteFromServer, out hasDeleted);
+            if (!hasDeleted)
             {
                 MessageBox.Show("Нет локальных документов для удаления", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return null;
@@ -361,7 +361,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
     public class ExportAccStateExcelBase
     {
-        protected static object Exec(UltraGrid ultraGrid, string m_code, string[] data)
+        protected static object Exec(UltraGrid ultraGrid, string code, string[] data)
         {
             // An empty grid is reported to the user before the export code is checked.
             if (ultraGrid.Rows.Count == 0)
@@ -371,7 +371,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 return null;
             }
 
-            if (Misc.IsStringEmpty(m_code))
+            if (Misc.IsStringEmpty(code))
             {
                 ClientLogger.Error("Нет указан код экспорта");
                 MessageBox.Show("Некорректные параметры вызова модуля.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -383,12 +383,12 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
                 // Returns the name of the created file to the caller; null means nothing was
                 // exported.
-                string fileName = LsDocument.ExportExcel(ultraGrid, m_code, "Состояние лицевого счета", data) as string;
+                string fileName = LsDocument.ExportExcel(ultraGrid, code, "Состояние лицевого счета", data) as string;
                 return fileName;
             }
             catch (Exception ex)
             {
-                ClientLogger.Error(string.Format("Ошибка при выводе {0} в Excel", m_code), ex);
+                ClientLogger.Error(string.Format("Ошибка при выводе {0} в Excel", code), ex);
                 MessageBox.Show("Не удалость вывести в Excel", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
             }
