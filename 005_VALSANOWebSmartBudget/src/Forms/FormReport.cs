@@ -191,18 +191,18 @@ namespace VALSANO.Web.SmartBudget.Forms
                 b.Height = btnHeight;
                 b.Top = ((int) (Math.Truncate(((double) fon.Controls.Count)/3)))*(btnHeight + 5) + 10;
                 b.Left = l.Left + l.Width + 20;
-                // The name is "GROUP" plus the group link. btn_Click1 strips the 5-character
+                // The name is "GROUP" plus the group link. groupButton_Click strips the 5-character
                 // prefix to recover the link.
                 b.Name = "GROUP" + dr[0]["link"];
                 // The Tag holds the grouping table that is edited. After a successful edit it is
                 // replaced by the user's copy.
                 b.Tag = dsReportSettings.Tables["GroupTable"];
-                b.Click += btn_Click1;
+                b.Click += groupButton_Click;
                 fon.Controls.Add(b);
             }
         }
 
-        void btn_Click1(object sender, EventArgs e)
+        void groupButton_Click(object sender, EventArgs e)
         {
             DataTable dt = (sender as Button).Tag as DataTable;
             // link_up is added only once. It is filled on the first row from the button name, so
@@ -1058,7 +1058,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     if (drr.Length > 0)
                     {
                         object lastUserFilterLink = drr[0]["link"];
-                        createQueryOtbors1(myDS, panLength, lastUserFilterLink);
+                        createSQueryOtbors(myDS, panLength, lastUserFilterLink);
                     }
                         else
                     {
@@ -1400,9 +1400,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                         }
                         if (data == "Предыдущий день")
                         {
-                            DateTime cData = udt.Current;
-                            DateTime nextData = cData.AddDays(-1);
-                            data = nextData.ToShortDateString();
+                            DateTime current = udt.Current;
+                            DateTime previousDay = current.AddDays(-1);
+                            data = previousDay.ToShortDateString();
                         }
                         label.Text = "  " + nameNastr;
                         label.Width = length;
@@ -1563,7 +1563,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 
             return maxLength;
         }
-        private void createQueryOtbors1(DataSet myDS, int length, object lastUserFilterLink)
+        private void createSQueryOtbors(DataSet myDS, int length, object lastUserFilterLink)
         {
             if (myDS != null && myDS.Tables.Count > 0)
             {
@@ -1704,17 +1704,17 @@ namespace VALSANO.Web.SmartBudget.Forms
             name1.Left = 10;
             fon.Controls.Add(name1);
 
-            Button need = new Button();
-            need.Text = "Отобрать...";
-            need.Width = need.Text.Length*fontSize + 20;
-            need.Height = btnHeight;
-            need.Top = ((int) (Math.Truncate(((double) fon.Controls.Count)/3)))*(btnHeight + 5) + 10;
-            need.Left = name1.Left + name1.Width + 20;
+            Button selectButton = new Button();
+            selectButton.Text = "Отобрать...";
+            selectButton.Width = selectButton.Text.Length*fontSize + 20;
+            selectButton.Height = btnHeight;
+            selectButton.Top = ((int) (Math.Truncate(((double) fon.Controls.Count)/3)))*(btnHeight + 5) + 10;
+            selectButton.Left = name1.Left + name1.Width + 20;
             OtborArg oa = new OtborArg(dictCode, code, link, links, own);
-            need.Tag = oa;
-            need.Name = code;
-            need.Click += CallDictionary_Click;
-            fon.Controls.Add(need);
+            selectButton.Tag = oa;
+            selectButton.Name = code;
+            selectButton.Click += CallDictionary_Click;
+            fon.Controls.Add(selectButton);
 
             string s = kol;
             if (s.Length == 0)
@@ -1725,7 +1725,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             kol1.Text = " " + s;
             kol1.Width = (l + 2)*8;
             kol1.Top = ((int) (Math.Truncate(((double) fon.Controls.Count)/3)))*(btnHeight + 5) + 15;
-            kol1.Left = need.Left + need.Width + 20;
+            kol1.Left = selectButton.Left + selectButton.Width + 20;
             // The count label is named after the button so that CallDictionary_Click can find and
             // update it.
             kol1.Name = "Label_" + code;
@@ -1931,7 +1931,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                                 foreach (DataRow dr in dsReportSettings.Tables["groupTable"].Rows)
                                 {
                                     // Every grouping row is tied to the SQUERY_GROUP settings
-                                    // object, the same link that btn_Click1 writes into link_up.
+                                    // object, the same link that groupButton_Click writes into link_up.
                                     dr["link_up"] = drs[0]["link"];
                                 }
                                 d.Tables.Add(dsReportSettings.Tables["groupTable"].Copy());
@@ -2598,14 +2598,14 @@ namespace VALSANO.Web.SmartBudget.Forms
         {
             // The process is started with the report generator folder as its working directory.
             // The handle is released right away, without waiting for the process.
-            Process configProcess = new Process();
+            Process reportProcess = new Process();
             try
             {
-                configProcess.StartInfo.FileName = process;
-                configProcess.StartInfo.Arguments = param;
-                configProcess.StartInfo.WorkingDirectory = Service.Mapper.RepGenPath;
-                configProcess.Start();
-                configProcess.Close();
+                reportProcess.StartInfo.FileName = process;
+                reportProcess.StartInfo.Arguments = param;
+                reportProcess.StartInfo.WorkingDirectory = Service.Mapper.RepGenPath;
+                reportProcess.Start();
+                reportProcess.Close();
             }
             catch (IOException ex)
             {

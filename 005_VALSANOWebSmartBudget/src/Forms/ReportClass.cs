@@ -440,8 +440,8 @@ namespace VALSANO.Web.SmartBudget.Forms
 
             // Index 10 is ItemParams, the grouping string. Its pairs are added to c_nastr as they
             // are, with no placeholder for empty values.
-            string mainHeader = (param[1] as string[])[10];
-            tmpStrArray = mainHeader.TrimEnd(';').Split(';');
+            string groupingParams = (param[1] as string[])[10];
+            tmpStrArray = groupingParams.TrimEnd(';').Split(';');
             foreach (string s in tmpStrArray)
             {
                 if (s.IndexOf('=') > -1)
@@ -548,9 +548,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                         }
                     }
 
-                    FileInfo fAbout = new FileInfo(fileName);
+                    FileInfo htmFile = new FileInfo(fileName);
                     // MoveTo fails if the target .xls already exists.
-                    fAbout.MoveTo(fileName.Replace(".htm", ".xls"));
+                    htmFile.MoveTo(fileName.Replace(".htm", ".xls"));
 
                     RunProcess(fileName.Replace(".htm", ".xls"), " ");
                 } break;
@@ -599,7 +599,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 
         private void bwCallExcl_DoWork(object sender, DoWorkEventArgs e)
         {
-            ExcelWrapper ex = new ExcelWrapper(ExportDBF.pathTempl + Path.DirectorySeparatorChar + ExportDBF.repmakerName + ".xls",
+            ExcelWrapper excel = new ExcelWrapper(ExportDBF.pathTempl + Path.DirectorySeparatorChar + ExportDBF.repmakerName + ".xls",
                 ExportDBF.pathDbf + Path.DirectorySeparatorChar + @"v_report.ini");
         }
 
@@ -948,12 +948,12 @@ namespace VALSANO.Web.SmartBudget.Forms
                     Allabex.Repmaker.Repmaker repmaker = new Allabex.Repmaker.Repmaker();
                     //здесь вызывается хранимка, возвращает шаблон
 
-                    ServerResult tmplDataSet = CommonUtils.GetDataSet(String.Format("exec m_get_shabl_prop '{0}'", templ.Replace("'", "''")));
+                    ServerResult templPropsResult = CommonUtils.GetDataSet(String.Format("exec m_get_shabl_prop '{0}'", templ.Replace("'", "''")));
 
-                    if ((tmplDataSet!=null)&&(tmplDataSet.S))
+                    if ((templPropsResult!=null)&&(templPropsResult.S))
                     {
                         DataSet templDataSet;
-                        ServerQueryResult localResult = (ServerQueryResult)tmplDataSet;
+                        ServerQueryResult localResult = (ServerQueryResult)templPropsResult;
                         templDataSet = localResult.D as DataSet;
 
                         // An empty result means the server holds no template data, so the template
