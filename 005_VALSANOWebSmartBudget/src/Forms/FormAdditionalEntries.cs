@@ -73,11 +73,11 @@ namespace VALSANO.Web.SmartBudget.Forms
             m_currentWorker = null;
             m_statusmanager.ShowProgress = false;
 
-            AddtitionalEntriesShema addL = managable as AddtitionalEntriesShema;
+            AddtitionalEntriesShema schema = managable as AddtitionalEntriesShema;
 
             // This branch also runs when PrepareManager returned null, because both arguments are
             // then null.
-            if (result == null || managable == null || addL == null)
+            if (result == null || managable == null || schema == null)
             {
                 ClientLogger.Error("Не инициализирована схема доп реквизитов. Закрываем форму. ");
                 MessageBox.Show("Не удалось получить схему дополнительных реквизитов.", "Ошибка",
@@ -93,7 +93,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 
             UltraDataSource dataSource = new UltraDataSource();
             UltraDataColumn uc;
-            foreach (ColumnDescription column in addL.DocListColumns)
+            foreach (ColumnDescription column in schema.DocListColumns)
             {
                 uc = dataSource.Band.Columns.Add(column.Title);
                 if (cs.IsStringsEqual(column.FieldData, "prop"))
@@ -104,7 +104,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             dataSource.Band.Columns.Add(CELL_DATA_TYPE);
 
 
-            foreach (ColumnDescription column in addL.ControlsList)
+            foreach (ColumnDescription column in schema.ControlsList)
             {
                 // Controls whose field is missing from the document's table are skipped, so the
                 // grid can hold fewer rows than ControlsList.

@@ -321,14 +321,14 @@ namespace VALSANO.Web.SmartBudget.Forms
                 return;
             }
 
-            string ddlAllGroups = "";
-            string lbRowVF = "";
+            string selectedGroupLink = "";
+            string groupLink = "";
             foreach (ReportsGroup rg in rc.Groups())
             {
-                ddlAllGroups = (rg.SelectedLink).ToString();
-                lbRowVF = (rg.Link).ToString();
+                selectedGroupLink = (rg.SelectedLink).ToString();
+                groupLink = (rg.Link).ToString();
             }
-            global::KSCommon.Services.ServerResult r = sgr.Service.GetGroup(VALSANO.Web.SmartBudget.KSCommon.SmartClientSettings.ConnectionString, ddlAllGroups, rc.Link.ToString(), lbRowVF);
+            global::KSCommon.Services.ServerResult r = sgr.Service.GetGroup(VALSANO.Web.SmartBudget.KSCommon.SmartClientSettings.ConnectionString, selectedGroupLink, rc.Link.ToString(), groupLink);
 
             if (r.S != true)
             {
@@ -1161,16 +1161,16 @@ namespace VALSANO.Web.SmartBudget.Forms
 		private void CallDictionary_Click(object sender, System.EventArgs e)
 		{
 
-			OtborArg dictCode1 = (sender as EditorButton).Tag as OtborArg;
-            VALSANO.Web.SmartBudget.DocumentClasses.Dictionary dictionary = VALSANO.Web.SmartBudget.DocumentClasses.Dictionary.PrepareDictionary(dictCode1.dictCode, dictCode1.OtborArr);
+			OtborArg otborArg = (sender as EditorButton).Tag as OtborArg;
+            VALSANO.Web.SmartBudget.DocumentClasses.Dictionary dictionary = VALSANO.Web.SmartBudget.DocumentClasses.Dictionary.PrepareDictionary(otborArg.dictCode, otborArg.OtborArr);
             dictionary.HandleDoubleClick = false;//чтобы при dblClick не закрывался справочник
             bool dictOk = dictionary.GetDictionaryWithProgress();
             if (!dictOk)
             {
-                VALSANO.Web.SmartBudget.KSBase.ClientLogger.Error(String.Format("Не инициализированный справочник для отбора [{0}]", dictCode1.dictCode));
+                VALSANO.Web.SmartBudget.KSBase.ClientLogger.Error(String.Format("Не инициализированный справочник для отбора [{0}]", otborArg.dictCode));
                 return;
             }
-            if (dictCode1.own != 0)
+            if (otborArg.own != 0)
             {
                 dictionary.CustomFilter = "OWN > 0";
                 dictionary.Filtered = true;

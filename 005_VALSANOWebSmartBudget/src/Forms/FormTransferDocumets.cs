@@ -295,8 +295,8 @@ namespace VALSANO.Web.SmartBudget.Forms {
 			// The file name is read before SaveToServer, while the cached document still holds it;
 			// signing later copies that file.
 			if (m_useSigning) {
-				string fn = CurrentDocument.Schema.ResolveAlias(DATA_COORDINATES);
-				filePath = CurrentDocument.GetText(new DataCoordinates(fn, "filename"));
+				string headerTable = CurrentDocument.Schema.ResolveAlias(DATA_COORDINATES);
+				filePath = CurrentDocument.GetText(new DataCoordinates(headerTable, "filename"));
 			}
 
 			e.Result = CurrentDocument.SaveToServer();
@@ -345,7 +345,7 @@ namespace VALSANO.Web.SmartBudget.Forms {
 			string tempFilePath = Utils.GetUniqueFileName("temp.tmp");
 			File.Copy(filePath, tempFilePath, true);
 
-			string sURL = m_signer.CalculateURL(String.Format("file:///{0}", tempFilePath), m_cryptoSettings.CertID);
+			string signature = m_signer.CalculateURL(String.Format("file:///{0}", tempFilePath), m_cryptoSettings.CertID);
 			
 			try {
 				// The short pause comes before deleting the copy; if the delete still fails the
@@ -358,7 +358,7 @@ namespace VALSANO.Web.SmartBudget.Forms {
 
 			// An empty URL means signing produced nothing; the save itself has already succeeded,
 			// so only the sign status shows the error.
-			if (Misc.IsStringEmpty(sURL)) {
+			if (Misc.IsStringEmpty(signature)) {
 				m_signDocumentsResult.E = "Ошибка подписания первичного документа"; 
 				return;
 			}
@@ -372,7 +372,7 @@ namespace VALSANO.Web.SmartBudget.Forms {
 
 				// One link and one signature are sent as single-element arrays whose positions
 				// pair them up.
-				m_signDocumentsResult = sgr.Service.SetSignatures(SmartClientSettings.ConnectionString, CurrentDocument.Schema.ObjectCode, new[] {sdr.LN}, new[] {sURL});
+				m_signDocumentsResult = sgr.Service.SetSignatures(SmartClientSettings.ConnectionString, CurrentDocument.Schema.ObjectCode, new[] {sdr.LN}, new[] {signature});
 				if (m_signDocumentsResult.S) {
 					if (m_signDocumentsResult.D != null) {
 						// On success the returned data comes as packed bytes and is replaced by
@@ -459,23 +459,23 @@ namespace VALSANO.Web.SmartBudget.Forms {
 				if (result != null) {
 					filePath = GetControlProtocolPath(link);
 					if (result.CDR != null) {
-						string hplug = result.CDR.HT == null ? "" :  Misc.UnPackData<string>(result.CDR.HT);
-						SaveText(filePath, hplug);
+						string controlHtml = result.CDR.HT == null ? "" :  Misc.UnPackData<string>(result.CDR.HT);
+						SaveText(filePath, controlHtml);
 					}
 
 					filePath = GetSaveProtocolPath(link);
 					tabControl.Tabs[1].Visible = true;
 
-					string hreal = result.HT == null ? "" : Misc.UnPackData<string>(result.HT);
-					SaveText(filePath, hreal);
+					string saveHtml = result.HT == null ? "" : Misc.UnPackData<string>(result.HT);
+					SaveText(filePath, saveHtml);
 				}
 
 				if (m_useSigning && signRes != null) {
 					filePath = GetCryptoProtocolPath(link);
-					string hsign = signRes.H == null ? "" : Misc.UnPackData<string>(signRes.H);
+					string signHtml = signRes.H == null ? "" : Misc.UnPackData<string>(signRes.H);
 
 					tabControl.Tabs[2].Visible = true;
-					SaveText(filePath, hsign);
+					SaveText(filePath, signHtml);
 				}
 
 				UltraDataRow ultraDataRow = (UltraDataRow)ultraGridRow.ListObject;

@@ -185,8 +185,8 @@ namespace VALSANO.Web.SmartBudget.Plugins
         {
             // Delegates to ViewBasis with the same parameters unchanged, so the DOCUMENT, ARGS
             // order must match what ViewBasis expects.
-            IPluginInterface doc_extAttr_Edit = new ViewBasis();
-            return doc_extAttr_Edit.Execute(callParameters);
+            IPluginInterface viewBasis = new ViewBasis();
+            return viewBasis.Execute(callParameters);
         }
 
         #endregion
@@ -499,12 +499,12 @@ namespace VALSANO.Web.SmartBudget.Plugins
             // With more than four arguments, args[3] and args[4] become the two extra parameters;
             // with exactly four, the first is empty and args[3] moves into the second. Fewer than
             // four arguments throws IndexOutOfRangeException.
-            string param1 = args.Length > 4 ? args[3] : "";
-            string param2 = args.Length > 4 ? args[4] : args[3];
+            string initPlugin = args.Length > 4 ? args[3] : "";
+            string savePlugin = args.Length > 4 ? args[4] : args[3];
             // args[1] and args[2] must be integer strings, since Int32.Parse throws
             // FormatException otherwise. For example, args "X","5","Y","7","P","Q" give 5 and 7 as
             // the numbers, with "P" and "Q" as the extra parameters.
-            FormBasis exttraAttrEdit = new FormBasis(document, Int32.Parse(args[1]), args[0], Int32.Parse(args[2]), param1, param2,
+            FormBasis exttraAttrEdit = new FormBasis(document, Int32.Parse(args[1]), args[0], Int32.Parse(args[2]), initPlugin, savePlugin,
                 document.GetActiveCoord());
             exttraAttrEdit.Text = "Реквизиты";
             exttraAttrEdit.ShowDialog();
