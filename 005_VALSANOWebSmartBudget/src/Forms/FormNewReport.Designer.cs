@@ -1164,8 +1164,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 			OtborArg otborArg = (sender as EditorButton).Tag as OtborArg;
             VALSANO.Web.SmartBudget.DocumentClasses.Dictionary dictionary = VALSANO.Web.SmartBudget.DocumentClasses.Dictionary.PrepareDictionary(otborArg.dictCode, otborArg.OtborArr);
             dictionary.HandleDoubleClick = false;//чтобы при dblClick не закрывался справочник
-            bool dictOk = dictionary.GetDictionaryWithProgress();
-            if (!dictOk)
+            if (!dictionary.GetDictionaryWithProgress())
             {
                 VALSANO.Web.SmartBudget.KSBase.ClientLogger.Error(String.Format("Не инициализированный справочник для отбора [{0}]", otborArg.dictCode));
                 return;

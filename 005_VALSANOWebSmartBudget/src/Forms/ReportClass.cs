@@ -952,9 +952,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 
                     if ((templPropsResult!=null)&&(templPropsResult.S))
                     {
-                        DataSet templDataSet;
-                        ServerQueryResult localResult = (ServerQueryResult)templPropsResult;
-                        templDataSet = localResult.D as DataSet;
+                        DataSet templDataSet = ((ServerQueryResult)templPropsResult).D as DataSet;
 
                         // An empty result means the server holds no template data, so the template
                         // file is downloaded, unpacked and converted locally instead.

@@ -29,7 +29,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
                 return null;
             }
             // The document must implement IMultiRow; otherwise the cast throws.
-            IMultiRow doc = (IMultiRow)(IDocument)callParameters[0];
+            IMultiRow doc = (IDocument)callParameters[0];
             doc.AddRow(c);
             return null;
         }

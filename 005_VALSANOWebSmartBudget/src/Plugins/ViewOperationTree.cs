@@ -26,7 +26,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
             else 
                 cur_cord = cur_cord.SmartCopy( doc.Schema.ResolveAlias(args[0]), args[1] );
 
-            string oper = (( IDocBase ) doc).GetText( cur_cord );
+            string oper = doc.GetText( cur_cord );
 
             // Null and empty text both mean the row has no operation; the user is warned and no
             // tree is opened.

@@ -326,7 +326,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
                 // The service returns the table packed as bytes. After unpacking, the result's
                 // data is replaced with the table itself, so callers and the cache see a DataTable
                 // and not bytes.
-                m_servDocListTable = (DataTable)Misc.UnPackData<DataTable>(r.D as byte[]);
+                m_servDocListTable = Misc.UnPackData<DataTable>(r.D as byte[]);
                 m_docListData = m_servDocListTable.Copy();
                 r.D = m_servDocListTable;
                 // IsFromService is set to true only when the whole load succeeds; a service error
@@ -1101,8 +1101,7 @@ namespace VALSANO.Web.SmartBudget.DocumentClasses
             // quotes in the mode are doubled (a'b becomes 'a''b'), and the link is emitted only as
             // an invariant-culture integer, or as NULL when it does not parse, so " 42" gives 42
             // and "4x" gives NULL.
-            ServerResult sr = CommonUtils.GetDataSet("dbo.SET_GET_PRIMARY_IMAGE @cMode = '" + safeArgument + "', @nLink = " + safeLink);
-            return sr;
+            return CommonUtils.GetDataSet("dbo.SET_GET_PRIMARY_IMAGE @cMode = '" + safeArgument + "', @nLink = " + safeLink);
         }
 
         /// <summary>

@@ -164,11 +164,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 // the string literal; a null number is sent as an empty string.
                 String sql = String.Format("exec SELECT_OPER_RELATION '{0}', 0", (m_operationNum ?? "").Replace("'", "''"));
 
-                ServerResult res = CommonUtils.GetDataSet(sql);
-                if (!res.S)
-                    return res;
-                ((ServerQueryResult)res).D = ((ServerQueryResult)res).D;
-                return res;
+                return CommonUtils.GetDataSet(sql);
             }
             catch (Exception e)
             {

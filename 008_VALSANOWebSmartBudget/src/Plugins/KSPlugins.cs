@@ -383,8 +383,7 @@ namespace VALSANO.Web.SmartBudget.Plugins
 
                 // Returns the name of the created file to the caller; null means nothing was
                 // exported.
-                string fileName = LsDocument.ExportExcel(ultraGrid, code, "Состояние лицевого счета", data) as string;
-                return fileName;
+                return LsDocument.ExportExcel(ultraGrid, code, "Состояние лицевого счета", data) as string;
             }
             catch (Exception ex)
             {
