@@ -283,7 +283,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 
                             string ReportFormats = nastr.Substring(nastr0.Split('#')[0].Length + 1);
                             string[] ReportFormat = ReportFormats.Split('#');
-                            if (repGenFormat == 0)//чтобы не перезаписывать значение вдруг мы его уже перепровили из локального хранилища
+                            if (repGenFormat == (int)Allabex.Repmaker.GenFormats.None)//чтобы не перезаписывать значение вдруг мы его уже перепровили из локального хранилища
                                 repGenFormat = Convert.ToInt32(res.Split('#')[0]);
                         }
                     }
@@ -436,7 +436,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                             {
                                 ddlrepGenFormat.Items.Add(s);
                             }
-                            if (repGenFormat == 0)//чтобы не перезаписывать значение вдруг мы его уже перепровили из локального хранилища
+                            if (repGenFormat == (int)Allabex.Repmaker.GenFormats.None)//чтобы не перезаписывать значение вдруг мы его уже перепровили из локального хранилища
                             {
                                 ddlrepGenFormat.SelectedIndex = Convert.ToInt32(res.Split('#')[0]) - 1;
                                 repGenFormat = ddlrepGenFormat.SelectedIndex + 1;

@@ -25,7 +25,7 @@ namespace VALSANO.Web.SmartBudget.Forms
         private bool
             dllError = false;
         private int
-            repGenFormat = 0;
+            repGenFormat = (int)GenFormats.None;
         private List<string>
             result;
         
@@ -2278,7 +2278,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                                     // The server setting is applied only while repGenFormat is
                                     // still 0. A format set earlier in this form's life is never
                                     // overwritten here.
-                                    if (repGenFormat == 0)
+                                    if (repGenFormat == (int)GenFormats.None)
                                        repGenFormat = Convert.ToInt32(gen_format_all.Split('#')[0]); 
                                }
                             }                        
@@ -2287,7 +2287,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                         // Format 4 means DBF export for an Excel template. Every other value goes
                         // to bwGenDll, where 0 and 3 give HTML, 1 gives Excel and 2 gives
                         // OpenOffice.
-                        if (repGenFormat == 4)
+                        if (repGenFormat == (int)GenFormats.DBF)
                         {
                             bwGenDBF.RunWorkerAsync();
                             fmProgress = new FormMessage("Пожалуйста подождите...", "Идет выгрузка данных в формат ДБФ");
@@ -2329,9 +2329,9 @@ namespace VALSANO.Web.SmartBudget.Forms
                 Repmaker rp = new Repmaker();
                 switch (repGenFormat)
                 {
-                    case 0:
-                    case 2:
-                    case 3://HTML
+                    case (int)GenFormats.None:
+                    case (int)GenFormats.Calc:
+                    case (int)GenFormats.HTML://HTML
                         {
                             if (result.Count > 1)
                             {
@@ -2355,7 +2355,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                             }
                             break;
                         }
-                    case 1://Excel
+                    case (int)GenFormats.Excel://Excel
                         {
                             if (result.Count > 1)
                             {
@@ -2514,7 +2514,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                             // Format 0 means no server setting was found, and it is handled as
                             // HTML. Generator reportType 4 is used for HTML in both case 0 and
                             // case 3.
-                            case 0:
+                            case (int)GenFormats.None:
                                 {
                                     KSBase.ClientLogger.Warn("Настройка 'Формат генерируемых отчётов' в базе не найдена. Используем HTML формат.");
                                     rm.reportType = ExportTo.create_html;
@@ -2531,7 +2531,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                                     }
                                     break;
                                 }
-                            case 1:
+                            case (int)GenFormats.Excel:
                                 {
                                     KSBase.ClientLogger.Debug("Формат генерируемых отчётов - Excel.");
                                     rm.reportType = ExportTo.create_excel;
@@ -2548,7 +2548,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                                     }
                                     break;
                                 }
-                            case 2:
+                            case (int)GenFormats.Calc:
                                 {
                                     KSBase.ClientLogger.Debug("Формат генерируемых отчётов - Open Office.");
                                     rm.reportType = ExportTo.create_calc;
@@ -2565,7 +2565,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                                     }
                                     break;
                                 }
-                            case 3:
+                            case (int)GenFormats.HTML:
                                 {
                                     KSBase.ClientLogger.Debug("Формат генерируемых отчётов - HTML.");
                                     rm.reportType = ExportTo.create_html;

@@ -503,9 +503,9 @@ namespace VALSANO.Web.SmartBudget.Forms
             // opens as a spreadsheet.
             switch(repGenFormat)
             { 
-                case 0:
-                case 2:
-                case 3:
+                case (int)GenFormats.None:
+                case (int)GenFormats.Calc:
+                case (int)GenFormats.HTML:
                 {
                     // More than one generated file is shown in a chooser instead of being opened
                     // directly.
@@ -530,7 +530,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     RunProcess(fileName, " ");
                 }
                 break;
-                case 1:
+                case (int)GenFormats.Excel:
                 {
                     if (result.Count > 1)
                     {
