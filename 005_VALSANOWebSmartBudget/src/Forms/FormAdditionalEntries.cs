@@ -16,7 +16,6 @@ using KSPrimary = VALSANO.Web.SmartBudget.KSPrimary;
 
 using VALSANO.Web.SmartBudget.Service;
 using VALSANO.Web.SmartBudget.KSCommon;
-using cs = VALSANO.Web.SmartBudget.KSPrimary.Misc;
 
 namespace VALSANO.Web.SmartBudget.Forms
 {
@@ -96,7 +95,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             foreach (ColumnDescription column in schema.DocListColumns)
             {
                 uc = dataSource.Band.Columns.Add(column.Title);
-                if (cs.IsStringsEqual(column.FieldData, "prop"))
+                if (KSPrimary.Misc.IsStringsEqual(column.FieldData, "prop"))
                 {
                     uc.ReadOnly = Infragistics.Win.DefaultableBoolean.True;
                 }
@@ -121,7 +120,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                     if (m_document.GetColumnType(dc).Name.Equals("DateTime", StringComparison.InvariantCultureIgnoreCase))
                     {
                         DateTime dt;
-                        if (!cs.IsStringEmpty(data) && CommonUtils.TryParseDate(data.ToString(), out dt))
+                        if (!KSPrimary.Misc.IsStringEmpty(data) && CommonUtils.TryParseDate(data.ToString(), out dt))
                         {
                             // Dates are shown in the short date format of the current culture.
                             // Text that cannot be parsed as a date is shown as it is and is still
@@ -205,7 +204,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 {
                     // A blank date is skipped rather than written, so the document keeps its
                     // previous value for that field.
-                    if (cs.IsStringEmpty(value.ToString()))
+                    if (KSPrimary.Misc.IsStringEmpty(value.ToString()))
                     {
                         continue;
                     }
