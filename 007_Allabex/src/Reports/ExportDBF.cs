@@ -1147,6 +1147,7 @@ namespace Allabex.Reports
                     OdCom = new OdbcCommand();
                     foreach (DataColumn dc in DSF.Tables[t].Columns)
                     {
+                        if (dc.DataType == typeof(Guid)) continue;
                         fields = fields + "[" + dc.ColumnName + "],";
                         if (dr[dc.ColumnName] != DBNull.Value)
                         {
@@ -1226,6 +1227,7 @@ namespace Allabex.Reports
                             string value = "";
                             foreach (DataColumn dc in ds.Tables[tablename].Columns)
                             {
+                                if (dc.DataType == typeof(Guid)) continue;
                                 fields += string.Format("[{0}],", dc.ColumnName);
                                 if (dr[dc.ColumnName] != DBNull.Value)
                                 {
@@ -1523,6 +1525,7 @@ namespace Allabex.Reports
                     string value = "";
                     foreach (DataColumn dc in ds.Tables[tablename].Columns)
                     {
+                        if (dc.DataType == typeof(Guid)) continue;
                         fields += string.Format("[{0}],", dc.ColumnName);
                         if (dr[dc.ColumnName] != DBNull.Value)
                         {
