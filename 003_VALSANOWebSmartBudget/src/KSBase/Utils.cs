@@ -300,6 +300,15 @@ namespace VALSANO.Web.SmartBudget.KSBase {
 		#region методы исполнения функций
 
 		/// <summary>
+		/// The plugin class's CallParametersAttribute, whatever other attributes the class carries;
+		/// null when it has none
+		/// </summary>
+		public static CallParametersAttribute GetCallParameters(object plugin) {
+			object[] attributes = plugin.GetType().GetCustomAttributes(typeof(CallParametersAttribute), false);
+			return attributes.Length > 0 ? (CallParametersAttribute)attributes[0] : null;
+		}
+
+		/// <summary>
 		/// метод вызова плагина по строке вызова
 		/// </summary>
 		/// <param name="pluginCallStr">строка вызова плагина нпример, KSProject.TestPlugin</param>
@@ -325,9 +334,7 @@ namespace VALSANO.Web.SmartBudget.KSBase {
 					return null;
 				}
 				try {
-					object[] attributes = pluginObj.GetType().GetCustomAttributes(typeof(CallParametersAttribute), false);
-					// Only CallParametersAttribute is read, whatever other attributes the class carries.
-					CallParametersAttribute attr = attributes.Length > 0 ? attributes[0] as CallParametersAttribute : null;
+					CallParametersAttribute attr = GetCallParameters(pluginObj);
 
 					if(attr == null) {
 						MessageBox.Show("Ошибка получения параметров модуля.", "", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -223,9 +223,7 @@ namespace VALSANO.Web.SmartBudget.Forms
 			try
 			{
 				//Получаем информацию о параметрах плагина (CallParametersAttribute)
-				var methodAttributes = pluginInterface.GetType().GetCustomAttributes(typeof(CallParametersAttribute), false);
-				// Only CallParametersAttribute is read, whatever other attributes the class carries.
-				var callAttributes = methodAttributes.Length > 0 ? methodAttributes[0] as CallParametersAttribute : null;
+				var callAttributes = Utils.GetCallParameters(pluginInterface);
 				if (callAttributes == null)
 				{
 					MessageBox.Show("Ошибка получения параметров модуля.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);

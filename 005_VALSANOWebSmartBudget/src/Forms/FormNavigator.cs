@@ -392,9 +392,7 @@ namespace VALSANO.Web.SmartBudget.Forms
                 // Для этого есть соглашение, что навигатор есть парент всех визуалных форм открываемых из него
 
                 //1) Получаем атрибут
-                object[] attributes = pluginInterface.GetType().GetCustomAttributes(typeof(CallParametersAttribute), false);
-                // Only CallParametersAttribute is read, whatever other attributes the class carries.
-                var info = attributes.Length > 0 ? attributes[0] as CallParametersAttribute : null;
+                var info = Utils.GetCallParameters(pluginInterface);
                 if (info == null)
                 {
                     //значит нарушили кодинг конвенешн

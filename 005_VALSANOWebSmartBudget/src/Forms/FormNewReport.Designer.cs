@@ -1256,9 +1256,7 @@ namespace VALSANO.Web.SmartBudget.Forms
             try
             {
                 //Получаем имя метода для вызова
-                object[] objAttrs = plugin.GetType().GetCustomAttributes(typeof(VALSANO.Web.SmartBudget.KSBase.CallParametersAttribute), false);
-
-                VALSANO.Web.SmartBudget.KSBase.CallParametersAttribute attr = objAttrs.Length > 0 ? objAttrs[0] as VALSANO.Web.SmartBudget.KSBase.CallParametersAttribute : null;
+                VALSANO.Web.SmartBudget.KSBase.CallParametersAttribute attr = VALSANO.Web.SmartBudget.KSBase.Utils.GetCallParameters(plugin);
                 if (attr == null)
                 {
                     MessageBox.Show("Ошибка получения параметров модуля.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
