@@ -1246,11 +1246,8 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// </summary>
         private void ExportAutomat()
         {
-            if (bwLongOperationDo.IsBusy)
-            {
-                MessageBox.Show("Выполняется другая операция. Повторите попытку позже.", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (LongOperationRefused())
                 return;
-            }
             // Запрашиваем подтверждение, если есть изменения в автомате 
             if (DataChanged)
             {
@@ -1287,11 +1284,8 @@ namespace VALSANO.Web.SmartBudget.Settings
         /// </summary>
         private void ImportAutomat()
         {
-            if (bwLongOperationDo.IsBusy)
-            {
-                MessageBox.Show("Выполняется другая операция. Повторите попытку позже.", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (LongOperationRefused())
                 return;
-            }
             if (openFileDialog.ShowDialog() != DialogResult.OK)
             {
                 return;
@@ -1368,11 +1362,8 @@ namespace VALSANO.Web.SmartBudget.Settings
         private void generateButton_Click(object sender, EventArgs e)
         {
             ClientLogger.Debug("Пересоздание хранимой процедуры автомата");
-            if (bwLongOperationDo.IsBusy)
-            {
-                MessageBox.Show("Выполняется другая операция. Повторите попытку позже.", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (LongOperationRefused())
                 return;
-            }
             m_asyncOperMode = LongOperationType.ReBuildAutomat;
             bwLongOperationDo.RunWorkerAsync();
             m_statusmanager.StartProgress("Пересоздание хранимой процедуры автомата", false);
@@ -1526,6 +1517,18 @@ namespace VALSANO.Web.SmartBudget.Settings
                 return false;
             }
             return bwGetOperData.IsBusy || bwLongOperationDo.IsBusy;
+        }
+
+        /// <summary>
+        /// Export, import and rebuild share one worker: while it runs, another of them is refused
+        /// with a notice
+        /// </summary>
+        private bool LongOperationRefused()
+        {
+            if (!bwLongOperationDo.IsBusy)
+                return false;
+            MessageBox.Show("Выполняется другая операция. Повторите попытку позже.", "Внимание", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            return true;
         }
 
         #region Обработка событий контролов
