@@ -47,7 +47,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 string[] bkNames = new string[] { "dep", "div", "tgt", "exp", "item", "add_bk" };
                 for (int i = 0; i < bkValues.Length; ++i)
                 {
-                    string bkAdd = Misc.IsStringEmpty(bkValues[i]) || bkValues[i].Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase)
+                    string bkAdd = IsNullValue(bkValues[i])
                         ? string.Format(" AND {0} IS NULL", bkNames[i])
                         : string.Format(" AND {0} = {1}", bkNames[i], bkValues[i]);
                     whiteCalc += bkAdd;
@@ -229,12 +229,20 @@ namespace VALSANO.Web.SmartBudget.Services
         }
 
         /// <summary>
+        /// Пустое значение параметра или текст "null" означают NULL
+        /// </summary>
+        private static bool IsNullValue(string value)
+        {
+            return Misc.IsStringEmpty(value) || value.Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        /// <summary>
         /// числовой параметр запроса: пусто или null дают NULL
         /// </summary>
         private static SqlParameter NumberParameter(string name, string value)
         {
             var parameter = new SqlParameter(name, SqlDbType.Decimal) { Precision = 20, Scale = 0, Value = DBNull.Value };
-            if (!Misc.IsStringEmpty(value) && !value.Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase))
+            if (!IsNullValue(value))
                 parameter.Value = decimal.Parse(value, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
             return parameter;
         }
@@ -306,7 +314,7 @@ namespace VALSANO.Web.SmartBudget.Services
                 string[] bkNames = new string[] { "dep", "div", "tgt", "exp", "item", "add_bk" };
                 for (int i = 0; i < bkValues.Length; ++i)
                 {
-                    string bkAdd = Misc.IsStringEmpty(bkValues[i]) || bkValues[i].Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase)
+                    string bkAdd = IsNullValue(bkValues[i])
                         ? string.Format(" AND {0} IS NULL", bkNames[i])
                         : string.Format(" AND {0} = {1}", bkNames[i], bkValues[i]);
                     whiteCalc += bkAdd;
@@ -393,7 +401,7 @@ namespace VALSANO.Web.SmartBudget.Services
 
         private static string SqlEquals(string column, string value)
         {
-            return value.Trim().Equals("null", StringComparison.InvariantCultureIgnoreCase)
+            return IsNullValue(value)
                 ? " and " + column + " IS NULL"
                 : " and " + column + "=" + value;
         }
