@@ -91,6 +91,21 @@ namespace SmartBudget.Tests
         }
 
         [Fact]
+        public void ScannerReadsAPaymentOrderOfItsLibrary()
+        {
+            using (new ClientSession("operator", "operator"))
+            using (FormDocList list = DocumentUi.OpenList(DocumentListTests.CODE, "2"))
+            using (FormScannerInput form = new FormScannerInput(DocumentUi.List(list)))
+            {
+                form.Show();
+                Infragistics.Win.Misc.UltraButton input = (Infragistics.Win.Misc.UltraButton)Field(form, "inputButton");
+                DocumentUi.WaitFor(() => input.Enabled);
+                input.PerformClick();
+                Assert.Contains("считаны.", ((Control)Field(form, "outputText")).Text);
+            }
+        }
+
+        [Fact]
         public void PaymentOrderFileParsesIntoTheScriptsTheServiceRuns()
         {
             // the payment scanner's file (209н: amounts in kopecks), on one line

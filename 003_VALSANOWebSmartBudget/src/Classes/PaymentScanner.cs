@@ -151,10 +151,9 @@ namespace VALSANO.Web.SmartBudget.Classes
 
         private static T GetDelegate<T>(IntPtr hLib, string functionName)
         {
-            // Storing the address in an int truncates 64-bit pointers, so this only works in a
-            // 32-bit process; a missing export gives zero, and that throws.
-            int ptr = ScanLib.GetProcAddress(hLib, functionName);
-            object func = Marshal.GetDelegateForFunctionPointer(new IntPtr(ptr), typeof(T));
+            // A missing export gives zero, and that throws.
+            IntPtr ptr = ScanLib.GetProcAddress(hLib, functionName);
+            object func = Marshal.GetDelegateForFunctionPointer(ptr, typeof(T));
             return (T)func;
         }
 

@@ -13,10 +13,9 @@ namespace VALSANO.Web.SmartBudget.Classes
         [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "LoadLibrary")]
         internal static extern IntPtr LoadLibrary(String lpLibFileName);
         /// <summary>
-        /// Ansi charset is used because GetProcAddress takes only ANSI names; the address comes
-        /// back as int, so it is only 32 bits wide.
+        /// Ansi charset is used because GetProcAddress takes only ANSI names.
         /// </summary>
         [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "GetProcAddress", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
-        internal static extern int GetProcAddress(IntPtr hModule, String lpProcName);
+        internal static extern IntPtr GetProcAddress(IntPtr hModule, String lpProcName);
     }
 }
