@@ -220,9 +220,9 @@ namespace VALSANO.Web.SmartBudget.KSPrimary
 
                     while ((entry = s.GetNextEntry()) != null)
                     {
-                        // Only entries whose names end in a separator count as folders, matching
-                        // the naming that ZipDirectory uses.
-                        if (entry.Name.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                        // Entries whose names end in a separator count as folders: '/', as zip tools
+                        // write them, or '\', as ZipDirectory names them on Windows.
+                        if (entry.IsDirectory)
                         {
                             string path = string.Format(@"{0}{1}{2}", dirPath.TrimEnd(Path.DirectorySeparatorChar),
                                                         Path.DirectorySeparatorChar,
