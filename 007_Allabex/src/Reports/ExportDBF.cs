@@ -21,7 +21,7 @@ namespace Allabex.Reports
     {
         /// <summary>
         /// These paths are static, so every constructor call resets them for all instances. Without
-        /// a sessionID, pathOut keeps its previous value.
+        /// a sessionID, pathOut is null.
         /// </summary>
         public static string pathTempl;
         public static string pathOut;
@@ -72,8 +72,8 @@ namespace Allabex.Reports
             }
             else
             {
-                // Without a session, tables go straight into tempFolder, and pathOut is left
-                // unchanged.
+                // Without a session, tables go straight into tempFolder, and there is no pathOut.
+                pathOut = null;
                 pathDbf = tempFolder;
             }
             pathTempl = reportDir;
