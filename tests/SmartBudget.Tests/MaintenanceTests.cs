@@ -8,8 +8,10 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinEditors;
+using Infragistics.Win.UltraWinTree;
 using KSCommon.Services;
 using VALSANO.Web.SmartBudget.Classes;
+using VALSANO.Web.SmartBudget.Common;
 using VALSANO.Web.SmartBudget.Forms;
 using VALSANO.Web.SmartBudget.Interfaces;
 using VALSANO.Web.SmartBudget.KSBase;
@@ -164,6 +166,38 @@ namespace SmartBudget.Tests
                 Assert.DoesNotContain("10.03.2026", benefits.Rows[0]["cText"].ToString());
                 Assert.Equal("T05" + name, territories.Rows[0]["cNameFile"]);
                 Assert.Equal("45000000000|г. Москва\r\n45286560000|Тверской район", territories.Rows[0]["cText"]);
+            }
+        }
+
+        [Fact]
+        public void ColumnSettingsOfAListInTheCacheOpenNoDocument()
+        {
+            using (new ClientSession("operator", "operator"))
+            {
+                SmartClientSettings.Authorized = true;
+                // the column settings of a document list, as GridSettings saves them: "DOCUMENTS_" but no "#"
+                string layout = Path.Combine(Path.Combine(Mapper.UserCachePath, "Layouts"), "DOCUMENTS_T" + DateTime.Now.Ticks + ".xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(layout));
+                File.WriteAllText(layout, "");
+                try
+                {
+                    using (FormSelectTemporary form = new FormSelectTemporary(false, false))
+                    {
+                        form.Show();
+                        UltraTree tree = Field<UltraTree>(form, "cacheTree");
+                        Func<TreeNodesCollection, UltraTreeNode> find = null;
+                        find = nodes => nodes.Cast<UltraTreeNode>()
+                            .Select(n => ((NodeData)n.Tag).Path == layout ? n : find(n.Nodes)).FirstOrDefault(n => n != null);
+                        tree.ActiveNode = find(tree.Nodes);
+                        Assert.NotNull(tree.ActiveNode);
+                        typeof(FormSelectTemporary).GetMethod("openMenuItem_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
+                        Assert.Empty(Application.OpenForms.OfType<FormDocument>());
+                    }
+                }
+                finally
+                {
+                    File.Delete(layout);
+                }
             }
         }
 

@@ -1810,8 +1810,9 @@ namespace VALSANO.Web.SmartBudget.Forms
 
             string name = Path.GetFileNameWithoutExtension(data.Path);
 
-            // A local document is a file whose name starts with "DOCUMENTS_", ignoring case.
-            return data.IsFile && name.StartsWith("DOCUMENTS_", StringComparison.InvariantCultureIgnoreCase);
+            // A local document is a file whose name starts with "DOCUMENTS_", ignoring case, and
+            // has the form "CODE#SUB" (a list's column settings, "DOCUMENTS_X.xml", is none).
+            return data.IsFile && name.StartsWith("DOCUMENTS_", StringComparison.InvariantCultureIgnoreCase) && name.Contains("#");
         }
 
         private void cacheTree_MouseDoubleClick(object sender, MouseEventArgs e)
